@@ -11,6 +11,9 @@ using UnityEngine;
 
 public class CameraController : MonoBehaviour
 {
+	// Camera states for CombatController's camera calls, as EW_CAMERA_TYPE values; the sub type is the blend time in seconds.
+	public enum StateType { eNormal = (int)EW_CAMERA_TYPE.NORMAL, eFocus = (int)EW_CAMERA_TYPE.FOCUS_OBJ }
+	public enum StateSubType { eCameraTrigger_Focus = 2 }
 	protected static CameraController _instance = null;
 	protected Camera _coreCamera;
 	private Transform thisTransform;

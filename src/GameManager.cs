@@ -161,6 +161,18 @@ public partial class GameManager : MonoBehaviour
         saveObject[name] = arrayTmp;
     }
 
+    public void LoadList(SaveObject saveObject, List<string> list, string name)
+    {
+        SaveArray arrayTmp = saveObject[name] as SaveArray;
+        if (arrayTmp != null)
+        {
+            foreach (string s in arrayTmp)
+            {
+                list.Add(s);
+            }
+        }
+    }
+
     private int _otherDragonPoint = 0;
     public int OtherDragpnPoint 
     { 
@@ -660,7 +672,7 @@ public partial class GameManager : MonoBehaviour
     /// before the popup manager is ready. The string form of StartCoroutine is what lets
     /// StopCoroutine find it by name.
     /// </summary>
-    public void ShowStateMessagePopup(string message, ButtonConfig midButtonConfig, ButtonConfig closeButtonConfig)
+    public void ShowStateMessagePopup(string message, ButtonConfig midButtonConfig, ButtonConfig closeButtonConfig = null)
     {
         StopCoroutine("WaitShowMessagePopup");
         _popupMessage = message;
@@ -3087,6 +3099,8 @@ public partial class GameManager : MonoBehaviour
     {
         SinglePlay = 0,
         Multiplay = 1,
+        LOCAL = SinglePlay,
+        Training = 2,
     }
 
     /// <summary>

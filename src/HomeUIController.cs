@@ -9,7 +9,7 @@
  */
 using UnityEngine;
 using System.Collections;
-using AAds;
+using static AAds;
 using System.Collections.Generic;
 using GooglePlayGames;
 

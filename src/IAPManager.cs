@@ -2,9 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
-using AJavaTools;
-using AStats;
-using AAds;
+using static AJavaTools;
+using static AStats;
+using static AAds;
 using PlayHaven;
 using UnityEngine;
 

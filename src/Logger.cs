@@ -21,6 +21,7 @@ public enum LOG_TYPE
     GiftData,
     PushData,
     IAPPurchasedData,
+    LevelProgress,
     Normal
 }
 public class Logger : MonoBehaviour

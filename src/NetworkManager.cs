@@ -25,6 +25,7 @@ public class NetworkManager : MonoBehaviour{
 	{
 		PURE_PHOTON_MODE,
 		GC_INVITE_PHOTON_MODE,
+		PHOTON_MODE = PURE_PHOTON_MODE,
 	}
 	private const int CONNECT_COUNT_ALLOWED = 32;
 	public const string LEVEL_ID = "Level_ID";

@@ -195,12 +195,12 @@ public class NetworkSync_Reliable : NetworkSyncController
 					{
 						_controller.HitPoint	= _syncDataRecv_R.hitPoint;
 					}
-					if ( _controller.CurrentState == EW_STATE_LIST.STATE_INACTIVE )
+					if ( (EW_STATE_LIST)_controller.CurrentState == EW_STATE_LIST.STATE_INACTIVE )
 					{
 						_controller.SetNextState(EW_STATE_LIST.STATE_DESTORY, true);
 					}	
-					else if ( _controller.CurrentState == EW_STATE_LIST.STATE_KNOCKBACK ||
-							  _controller.CurrentState == EW_STATE_LIST.STATE_DOWN 			)
+					else if ( (EW_STATE_LIST)_controller.CurrentState == EW_STATE_LIST.STATE_KNOCKBACK ||
+							  (EW_STATE_LIST)_controller.CurrentState == EW_STATE_LIST.STATE_DOWN 			)
 					{
 						_controller.ClearActionSwitchFlag(EW_ACTION.SWITCH_NODAMAGE);
 					}	

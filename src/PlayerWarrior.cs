@@ -596,7 +596,7 @@ public class PlayerWarrior : ActionController {
         // In single-player dragon or arena levels, an indicator is bound from slot 0 regardless of
         // _NID.
         if (CombatController.Instance.IsDragonLevel() || CombatController.Instance.IsArenaLevel()) {
-            if (GameManager.Instance.SelectedGameMode == GAME_MODE.GAME_MODE_SINGLE) {
+            if (GameManager.Instance.SelectedGameMode == GameManager.GameMode.SinglePlay) {
                 this.StartCoroutine(this.BindPlayerIndicatorInDragon());
             }
         }

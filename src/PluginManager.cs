@@ -49,6 +49,8 @@ public class PluginManager : MonoBehaviour
 		damageBuff,
 		defenceBuff,
 		none,
+		shop,
+		shopPopup,
 	}
 
 	/// <summary>

@@ -1,0 +1,10 @@
+/*
+ * Categories of the debug console's output.
+ */
+public enum EW_OUTPUT_TYPE
+{
+    DAMAGE = 0,
+    NETWORK,
+    SCORE,
+    SAVE,
+}

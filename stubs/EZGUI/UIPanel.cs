@@ -1,0 +1,4 @@
+// Stand-in for EZ GUI's UIPanel, no animation: a panel (see UIPanelBase).
+public class UIPanel : UIPanelBase
+{
+}

@@ -1,0 +1,35 @@
+// Stand-in for Photon's PhotonPlayer: a player of this process (the only one there is), with its
+// room actor number, name and custom properties.
+using System.Collections;
+
+public class PhotonPlayer
+{
+	/// <summary>Actor number in the room, -1 outside a room.</summary>
+	public int ID { get; internal set; }
+	public string name;
+	public readonly bool isLocal;
+	public readonly Hashtable customProperties = new Hashtable();
+
+	internal PhotonPlayer(bool isLocal, int id, string name)
+	{
+		this.isLocal = isLocal;
+		ID = id;
+		this.name = name;
+	}
+
+	/// <summary>Merges the given properties in; a null value removes its key.</summary>
+	public void SetCustomProperties(Hashtable propertiesToSet)
+	{
+		if (propertiesToSet == null) return;
+		foreach (DictionaryEntry e in propertiesToSet)
+		{
+			if (e.Value == null) customProperties.Remove(e.Key);
+			else customProperties[e.Key] = e.Value;
+		}
+	}
+
+	public override string ToString()
+	{
+		return "#" + ID + " '" + name + "'";
+	}
+}

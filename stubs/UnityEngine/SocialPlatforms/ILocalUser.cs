@@ -1,0 +1,11 @@
+// Stand-in for Unity's ILocalUser: the signed-in player of a social platform.
+using System;
+
+namespace UnityEngine.SocialPlatforms
+{
+    public interface ILocalUser
+    {
+        bool authenticated { get; }
+        void Authenticate(Action<bool> callback);
+    }
+}
