@@ -281,6 +281,7 @@ public class CombatController : MonoBehaviour
 
     void Start()
     {
+        FindSceneParts();
         CollectSpawnPoints();
         _triggers = FindObjectsOfType(typeof(Trigger)) as Trigger[];
         if (_triggers == null)
@@ -353,6 +354,19 @@ public class CombatController : MonoBehaviour
             ShowResurgeWindow(true);
         }
         CheckTriggers();
+    }
+
+    /// <summary>
+    /// Screen parts left unset are taken from the scene; without a stick this object gets one.
+    /// </summary>
+    private void FindSceneParts()
+    {
+        if (_hud == null) _hud = FindObjectOfType(typeof(HUD)) as HUD;
+        if (_buttonInput == null) _buttonInput = FindObjectOfType(typeof(ButtonInput)) as ButtonInput;
+        if (_pauseWindow == null) _pauseWindow = FindObjectOfType(typeof(PauseWindow)) as PauseWindow;
+        if (_resurgeWindow == null) _resurgeWindow = FindObjectOfType(typeof(ResurgeWindow)) as ResurgeWindow;
+        if (_joyStick == null) _joyStick = FindObjectOfType(typeof(JoyStick)) as JoyStick;
+        if (_joyStick == null) _joyStick = gameObject.AddComponent<JoyStick>();
     }
 
     #region players

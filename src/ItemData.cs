@@ -58,9 +58,20 @@ public class ItemData
         get { return LoadPrefab(ref _picPrefab, "_pic"); }
     }
 
+    /// <summary>
+    /// The mask is a sprite that screens tint with _maskColor.
+    /// </summary>
     public GameObject MaskPrefab
     {
-        get { return LoadPrefab(ref _maskPrefab, "_mask"); }
+        get
+        {
+            if (_maskPrefab == null)
+            {
+                PackedSprite mask = Resources.Load("Items/" + _nameId + "_mask", typeof(PackedSprite)) as PackedSprite;
+                _maskPrefab = mask == null ? null : mask.gameObject;
+            }
+            return _maskPrefab;
+        }
     }
 
     public GameObject InstancePrefab

@@ -364,7 +364,7 @@ public class PlayerProfile
 
     public int CurrentHardCurrency
     {
-        get { return _currentHardCurrency; }
+        get { return GWalletHelper.LocalHardCurrency; }
     }
 
     public int CurrentLevel
@@ -642,13 +642,11 @@ public class PlayerProfile
             spentCurrency = true;
             AddHardCurrency(-cost.HardCurrency);
                 
-            #if EW2_TEMPLATE
                 #if UNITY_ANDROID
                 GWalletHelper.SubtractCurrency(cost.HardCurrency, gWalletActivityType, gWalletTransactionTag);
                 #elif UNITY_IOS
                 GWalletHelper.SubtractCurrency(cost.HardCurrency, gWalletActivityType, gWalletTransactionTag);
                 #endif
-            #endif
         }
         else if (cost._softCurrency > 0 && cost.SoftCurrency <= CurrentSoftCurrency)
         {

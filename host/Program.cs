@@ -1,0 +1,130 @@
+// The start: does the Unity player's part. It builds the boot scene, runs frames of 1/30 s and
+// takes a user's input from standard input, one command a line:
+//   tap NAME [N]   tap the EZ GUI control on the active object NAME (a path as "show" prints it,
+//                  or its end; N picks the N-th of several matches, as "show" numbers them)
+//   key NAME       press a key for one frame (key Escape is back)
+//   wait SECONDS   let that much time pass
+//   show           print the visible texts and buttons
+//   quit           quit (also at the end of input)
+// Options: --data-dir DIR (save and preferences, env UNITY_DATA_PATH), --assets DIR (data/).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static class Program
+{
+    const float Step = 1f / 30f;
+
+    public static int Main(string[] args)
+    {
+        for (int i = 0; i + 1 < args.Length; i++)
+        {
+            if (args[i] == "--data-dir") Environment.SetEnvironmentVariable("UNITY_DATA_PATH", args[++i]);
+            else if (args[i] == "--assets") Assets.Dir = args[++i];
+        }
+        if (Assets.Dir == null) { Console.Error.WriteLine("no data/ folder found (use --assets DIR)"); return 1; }
+        Environment.SetEnvironmentVariable("UNITY_APP_DATA", Assets.Dir);
+        LanguageTextManager.StringsPath = System.IO.Path.Combine(Assets.Dir, "strings.json");
+
+        Scenes.BuildBoot();
+        Run(60);
+        string line;
+        while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null && Do(line)) { }
+        Quit();
+        return 0;
+    }
+
+    /// <summary>Carries out one command line (tests call it too); false for quit.</summary>
+    public static bool Do(string line)
+    {
+        string[] w = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        int n;
+        double secs;
+        if (w.Length == 0 || w[0].StartsWith("#")) return true;
+        Console.WriteLine("> " + line.Trim());
+        if (w[0] == "quit") return false;
+        else if (w[0] == "tap" && w.Length > 1) Tap(w[1], w.Length > 2 && int.TryParse(w[2], out n) ? n : 1);
+        else if (w[0] == "key" && w.Length > 1) Key(w[1]);
+        else if (w[0] == "wait" && w.Length > 1 && double.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out secs))
+            Run((int)Math.Ceiling(secs / Step));
+        else if (w[0] == "show") Show();
+        else Console.WriteLine("commands: tap NAME [N] | key NAME | wait SECONDS | show | quit");
+        Run(5);
+        return true;
+    }
+
+    /// <summary>Runs that many frames of 1/30 s.</summary>
+    public static void Run(int frames)
+    {
+        for (int i = 0; i < frames && !EngineLoop.QuitRequested; i++) EngineLoop.Frame(Step);
+    }
+
+    static void Key(string name)
+    {
+        KeyCode k;
+        if (!Enum.TryParse(name, true, out k)) { Console.WriteLine("no key " + name); return; }
+        Input.SetKeyDown(k);
+        EngineLoop.Frame(Step);
+        Input.SetKeyUp(k);
+    }
+
+    static void Tap(string name, int n)
+    {
+        List<AutoSpriteControlBase> found = new List<AutoSpriteControlBase>();
+        foreach (AutoSpriteControlBase c in Object.FindObjectsOfType<AutoSpriteControlBase>())
+        {
+            string path = PathOf(c.transform);
+            if (path == name || path.EndsWith("/" + name)) found.Add(c);
+        }
+        if (found.Count < n) { Console.WriteLine("no active control " + name + (n > 1 ? " #" + n : "")); return; }
+        try { found[n - 1].Tap(); }
+        catch (Exception e) { Console.Error.WriteLine("[Exception] " + e); }
+    }
+
+    // Every visible text: SpriteTexts and control labels on active objects, not hidden. A path
+    // met again is numbered (#2, #3...) as "tap PATH N" counts it.
+    static void Show()
+    {
+        foreach (UIPanelManager m in Object.FindObjectsOfType<UIPanelManager>())
+            if (m.CurrentPanel != null) Console.WriteLine("[panel] " + PathOf(m.CurrentPanel.transform));
+        Dictionary<string, int> seen = new Dictionary<string, int>();
+        foreach (SpriteText t in Object.FindObjectsOfType<SpriteText>())
+            if (!t.IsHidden() && !string.IsNullOrEmpty(t.Text)) Console.WriteLine(Numbered(seen, t.transform) + ": " + t.Text);
+        seen.Clear();
+        foreach (AutoSpriteControlBase b in Object.FindObjectsOfType<AutoSpriteControlBase>())
+        {
+            string label = Numbered(seen, b.transform);
+            if (!b.IsHidden() && (b.Text != "" || b.methodToInvoke != "" || b.Data != null))
+                Console.WriteLine("[button] " + label + (b.Text != "" ? ": " + b.Text : "") + (b.controlIsEnabled ? "" : " (disabled)"));
+        }
+    }
+
+    static string Numbered(Dictionary<string, int> seen, Transform t)
+    {
+        string path = PathOf(t);
+        int n;
+        seen.TryGetValue(path, out n);
+        seen[path] = ++n;
+        return n > 1 ? path + " #" + n : path;
+    }
+
+    static string PathOf(Transform t)
+    {
+        StringBuilder sb = new StringBuilder(t.name);
+        for (Transform p = t.parent; p != null; p = p.parent) sb.Insert(0, p.name + "/");
+        return sb.ToString();
+    }
+
+    // As the player quits: OnApplicationQuit, then every object is destroyed (OnDestroy saves the
+    // game) and the preferences are written.
+    public static void Quit()
+    {
+        if (!EngineLoop.QuitRequested) Application.Quit();
+        foreach (Transform t in Object.FindObjectsOfType<Transform>())
+            if (t != null && t.parent == null) Object.DestroyImmediate(t.gameObject);
+        PlayerPrefs.Save();
+    }
+}

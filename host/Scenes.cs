@@ -1,0 +1,336 @@
+// The game's scenes as short lists of its components on named objects: the boot scene (the
+// GameManager and the managers that live across scenes), the home map "WorldMap_first_playable",
+// each level's map scene, "combatScene" and the skill camera preview. Load is the
+// Application.SceneLoader. Inspector references are left to the Filler (blank placeholders,
+// tables from data/) unless set here.
+using System;
+using UnityEngine;
+
+public static class Scenes
+{
+    static readonly string[] HomePanels =
+    {
+        "HomePanel", "StorePanel", "InventoryPanel", "StageSelect", "LevelSelectPanel", "Options",
+        "MissionPanel", "LobbyPanel", "RoomPanel", "GameCenterLobbyPanel",
+        "SkillUpgradePanel", "EquipmentUpgradePanel", "WeaponUpgradePanel", "UpgradeSuccessPanel",
+        "BlackSmithPanel", "DeconstructPanel", "DragonTitlePanel"
+    };
+
+    // The item name colours by rarity (weapon and armour _rareColor 1...5).
+    static readonly Color[] RareColors = { Color.white, Color.green, Color.blue, new Color(0.6f, 0.2f, 0.8f), new Color(1f, 0.5f, 0f) };
+
+    /// <summary>The first scene: registers the scene loader and wakes the GameManager (whose
+    /// Start then asks for the tutorial level or the home map).</summary>
+    public static void BuildBoot()
+    {
+        Application.SceneLoader = Load;
+        SceneBuild s = new SceneBuild();
+        // SceneManager keeps this root (DontDestroyOnLoad), and with it the managers under it,
+        // which wake after the GameManager has built its tables and loaded the save.
+        GameManager gm = s.Add<GameManager>("GameManager");
+        gm._sceneManager = s.Add<SceneManager>("GameManager");
+        // Its tables come from data/ by class name (the Filler), the second ones of a class here.
+        gm._enemyDataList2 = Assets.Load<EnemyDataBase>("EnemyDataBase2");
+        gm._armorEquipmentUpdateCostDataList = Assets.Load<EquipmentUpdateCostDataList>("EquipmentUpdateCostDataList_Armor");
+        gm._dragonArmorUpgradeDataBase = Assets.Load<DragonEquipmentUpgradeCostDataBase>("DragonEquipmentUpgradeCostDataBase_Armor");
+        s.Obj("GameManager", typeof(TipManager));
+        s.Obj("GameManager/LoadingTip", typeof(LoadingTip));
+        s.Obj("GameManager/AppManager", typeof(AppManager));
+        s.Obj("GameManager/PluginManager", typeof(PluginManager));
+        s.Add<NetworkManager>("GameManager/NetworkManager")._networkSyncComponentPrefab = Prefab("NetworkSyncComponent", null, G("NetworkComponentController"));
+        s.Obj("GameManager/NetworkManager", typeof(PhotonView), typeof(NetworkView));
+        s.Obj("GameManager/IAPManager", typeof(IAPManager));
+        s.Obj("GameManager/StoreDataManager", typeof(StoreDataManager));
+        s.Obj("GameManager/GiftManager", typeof(GiftManager));
+        s.Obj("GameManager/IAPRecommendManager", typeof(IAPRecommendManager));
+        s.Obj("GameManager/DailyBonusManager", typeof(DailyBonusManager));
+        s.Obj("GameManager/MissionManager", typeof(MissionManager));
+        s.Obj("GameManager/BossRushManager", typeof(BossRushManager));
+        s.Obj("GameManager/SoundManager", typeof(SoundManager));
+        s.Obj("GameManager/TutorialManager", typeof(TutorialManager));
+        s.Obj("GameManager/ZenmetorPushManager", typeof(ZenmetorPushManager));
+        s.Obj("GameManager/FlurryBehaviourScript", typeof(FlurryBehaviourScript));
+        s.Obj("GameManager/GCReceiver", typeof(GCReceiver));
+        s.Obj("GameManager/GameCenterMultiplayerEventListener", typeof(GameCenterMultiplayerEventListener));
+        s.Add<StateMessagePopupManager>("GameManager/StateMessagePopupManager")._generalPopupPrefab = Prefab("GeneralPopup", null, typeof(GeneralPopupControl));
+        s.Finish();
+    }
+
+    /// <summary>The scene loader: builds the named scene's objects.</summary>
+    public static void Load(string scene)
+    {
+        SceneBuild s = new SceneBuild();
+        if (scene == "WorldMap_first_playable") Home(s);
+        else if (scene == "combatScene") Combat(s);
+        else if (scene == "SkillCameraEditorScene") SkillCameraEditor(s);
+        else Map(s, scene);
+        s.Finish();
+    }
+
+    // ---------------- the home map ----------------
+
+    static void Home(SceneBuild s)
+    {
+        s.Obj("MainCamera", typeof(Camera)).tag = "MainCamera";
+        s.Obj("UICamera", typeof(Camera), typeof(UIManager));
+        s.Obj("Ground", typeof(CollisionTile));
+        s.Obj("Managers", typeof(MaterialManager));
+        s.Obj("CameraAnchors/towerSelection", typeof(TowerViewAnimation));
+        // The warrior shown on the map: its collider, its idle, showing-off and run clips (single
+        // and dual wield), its animated model and the attack_offset node its moves read.
+        s.Obj("PlayerSimple", typeof(PlayerSimple), typeof(BoxCollider));
+        s.Add<StateBase>("PlayerSimple")._stateCodeInfo = new StateCodeInfo[]
+        {
+            new StateCodeInfo { _state = EW_STATE_LIST.STATE_IDLE, _aniName = new string[] { "idle", "idle_dual" } },
+            new StateCodeInfo { _state = EW_STATE_LIST.STATE_IDLE_1, _aniName = new string[] { "idle_1", "idle_1_dual" } },
+            new StateCodeInfo { _state = EW_STATE_LIST.STATE_RUN, _aniName = new string[] { "run", "run_dual" } },
+        };
+        s.Obj("PlayerSimple/model", typeof(Animation), typeof(AnimationViewer));
+        s.Obj("PlayerSimple/attack_offset");
+        Popups(s);
+
+        // The home screen: a panel manager over its screens; the home panel's buttons are set
+        // in the inspector to call HomeUIController.
+        HomeUIController home = s.Add<HomeUIController>("HomeUI");
+        // Its panels wake with the scene, then all but the first one are dismissed.
+        UIPanelManager panels = s.Add<UIPanelManager>("HomeUI");
+        foreach (string p in HomePanels) s.Obj("HomeUI/" + p, typeof(UIPanel));
+        s.After(delegate
+        {
+            foreach (string p in HomePanels) panels.transform.Find(p).gameObject.SetActive(false);
+            panels.BringIn("HomePanel");
+        });
+        // The options screen holds the server picker panel (with its button list).
+        s.Add<OptionsController>("HomeUI/Options")._itemCardPrefab = Prefab("AboutCard", null);
+        home._serverCfg = s.Add<UIPanel>("HomeUI/Options/ServerPanel");
+        s.Add<ServerCfgController>("HomeUI/Options/ServerPanel")._serverBtnPrefab = Prefab("ServerButton", "Button", typeof(UIStateToggleBtn));
+        s.Obj("HomeUI/Options/ServerPanel/ServerList", typeof(UIScrollList));
+        s.Button("HomeUI/HomePanel/SinglePlayButton", home, "GoToSinglePlay");
+        s.Button("HomeUI/HomePanel/StoreButton", home, "GoToStore");
+        s.Button("HomeUI/HomePanel/InventoryButton", home, "GoToInventory");
+        s.Button("HomeUI/HomePanel/SkillButton", home, "GoToSkillUpgrade");
+        s.Button("HomeUI/HomePanel/QuestButton", home, "GoToQuest");
+        s.Button("HomeUI/HomePanel/OptionsButton", home, "GoToOption");
+        s.Button("HomeUI/_inventoryBack", home, "GoToHome");
+        s.Button("HomeUI/_storeBack", home, "GoToHome");
+        s.Button("HomeUI/_upgradeBack", home, "GoToHome");
+        // The main menu writes the home buttons' labels.
+        MainMenuController menu = s.Add<MainMenuController>("HomeUI/HomePanel/MainMenu");
+        menu._singlePlayerText = s.Add<SpriteText>("HomeUI/HomePanel/SinglePlayButton/label");
+        menu._shopText = s.Add<SpriteText>("HomeUI/HomePanel/StoreButton/label");
+        menu._inventoryText = s.Add<SpriteText>("HomeUI/HomePanel/InventoryButton/label");
+        menu._skillText = s.Add<SpriteText>("HomeUI/HomePanel/SkillButton/label");
+        menu._questText = s.Add<SpriteText>("HomeUI/HomePanel/QuestButton/label");
+        menu._btnQuestExclamationGreen = s.Obj("HomeUI/HomePanel/QuestButton/exclamationGreen", typeof(PackedSprite));
+        menu._btnQuestExclamationYellow = s.Obj("HomeUI/HomePanel/QuestButton/exclamationYellow", typeof(PackedSprite));
+
+        // Tower select: a button over each tower of the tower table.
+        StageSelectController stages = s.Add<StageSelectController>("StageSelectUI");
+        TowerDataBase towers = GameManager.Instance._towerDataBase;
+        int count = towers == null ? 0 : towers._dataTable.Length;
+        stages._towerSelectButtonControllers = new TowerSelectButtonController[count];
+        for (int i = 0; i < count; i++)
+        {
+            string id = towers._dataTable[i]._towerId;
+            TowerSelectButtonController b = s.Add<TowerSelectButtonController>("HomeUI/StageSelect/Tower_" + id);
+            b._towerId = id;
+            b._isDungeon = towers._dataTable[i]._isDungeon;
+            stages._towerSelectButtonControllers[i] = b;
+        }
+
+        LevelSelectController levels = s.Add<LevelSelectController>("LevelSelectUI");
+        levels._levelSelectButtons = s.Many<UIButton>(levels, "_levelSelectButtons", 10);
+        levels._levelFinishedIcon = s.Many<PackedSprite>(levels, "_levelFinishedIcon", 10);
+        levels._levelRankText = s.Many<SpriteText>(levels, "_levelRankText", 10);
+        levels._dungeonTexts = s.Many<SpriteText>(levels, "_dungeonTexts", 10);
+        levels._dragonLevelSelectButtons = s.Many<UIButton>(levels, "_dragonLevelSelectButtons", 5);
+        levels._dragonLevelFinishedIcons = s.Many<PackedSprite>(levels, "_dragonLevelFinishedIcons", 5);
+        levels._dragonLevelRankText = s.Many<SpriteText>(levels, "_dragonLevelRankText", 5);
+        levels._bossRushButtonControllers = s.Many<BossRushSelectButtonController>(levels, "_bossRushButtonControllers", 5);
+        // The recommended item's background, one a rare colour (1...5).
+        levels._weaponBg = s.Many<PackedSprite>(levels, "_weaponBg", 5);
+
+        GameObject storeItem = Prefab("StoreItem", null, typeof(UIListItemContainer), typeof(StoreCardBoxController));
+        storeItem.GetComponent<StoreCardBoxController>()._rareColors = RareColors;
+        s.Add<StoreUIController>("StoreUI")._storeItemPrefab = storeItem;
+        s.Add<StoreCategoryController>("StoreCategoryUI")._filterPrefab = Prefab("StoreFilter", null, typeof(StoreFilterHandler));
+        InventoryController inventory = s.Add<InventoryController>("InventoryUI");
+        inventory._itemCardPrefab = Prefab("ItemCard", null, typeof(UIListItemContainer), typeof(ItemCardBoxController));
+        inventory._rareColors = RareColors;
+        s.Add<InventoryFilterController>("InventoryFilterUI")._filterButtonPrefab = Prefab("FilterButton", null, typeof(UIButton), typeof(FilterItemController));
+        ItemDetailController detail = s.Add<ItemDetailController>("ItemDetailUI");
+        detail._currentAttributeText = s.Many<SpriteText>(detail, "_currentAttributeText", 4);
+        detail._equippedAttributeText = s.Many<SpriteText>(detail, "_equippedAttributeText", 4);
+        s.Obj("EquipmentUpgradeUI", typeof(EquipmentUpgradeController));
+        s.Obj("EquipmentUpgradeSuccessUI", typeof(EquipmentUpgradeSuccessUIController));
+        s.Obj("SkillUpgradeUI", typeof(SkillUpgradeController));
+        s.Obj("ItemPackDetailUI", typeof(ItemPackDetailController));
+        s.Obj("IAPPackDetailUI", typeof(IAPPackDetailController));
+        s.Obj("RecommendIAPPopup", typeof(RecommendIAPPopupController));
+        s.Obj("IapOneTimeRecommendPopup", typeof(IapOneTimeRecommendPopupController));
+        s.Obj("GangnamPopup", typeof(GangnamPopupController));
+        s.Add<DailyBonusUIControler>("DailyBonusUI")._itemPrefab = Prefab("DailyBonusCard", null, typeof(UIListItemContainer), typeof(ItemDailyBonusCard));
+        MissionUIController missions = s.Add<MissionUIController>("MissionUI");
+        missions._missionCardPrefab = Prefab("MissionCard", null, typeof(UIListItemContainer), typeof(ItemMissionCardController));
+        Prefab(missions._missionCardPrefab, "button/labelText", typeof(SpriteText));
+        s.Obj("StatesBar", typeof(HomeStatesBarController));
+        s.Obj("DoubleCoinBuff", typeof(DoubleCoinBuffController));
+        s.Obj("Notification", typeof(NotificationControl));
+
+        s.Obj("LobbyUI", typeof(LobbyController));
+        s.Add<RoomCardListController>("LobbyUI/RoomCardList")._roomCardBoxPrefab = Prefab("RoomCard", null, typeof(RoomCardBoxController));
+        s.Obj("RoomUI", typeof(RoomController));
+        s.Add<PlayerCardListController>("RoomUI/PlayerCardList")._playerCardBoxPrefab = Prefab("PlayerCard", null, typeof(PlayerCardBoxController));
+        s.Obj("GameCenterLobbyUI", typeof(GameCenterLobbyController));
+    }
+
+    // ---------------- a level's map ----------------
+
+    // The level's ground: its settings (music, light), its walkable floor and, as
+    // data/scenes/SCENE.json lists them (SceneBuild.FromJson), the spawn points, triggers and
+    // mechanisms placed on it; without that file only the player's spawn point.
+    const string DefaultLayout = "[{\"name\": \"PlayerSpawn\", \"components\": {\"SpawnPointInfo\": {}}}]";
+
+    static void Map(SceneBuild s, string scene)
+    {
+        s.Obj(scene, typeof(SceneSettings), typeof(CollisionTile));
+        string layout = Assets.Find("scenes/" + scene);
+        s.FromJson(layout != null ? System.IO.File.ReadAllText(layout) : DefaultLayout, scene);
+    }
+
+    // ---------------- the combat scene ----------------
+
+    static void Combat(SceneBuild s)
+    {
+        // The level's hub: the warrior it spawns (data/prefabs/PlayerWarrior.json) at the map's
+        // "PlayerSpawn", and the enemy kinds of the enemy table, their prefabs built from
+        // data/prefabs/ID.json (else Enemy.json), as SceneBuild.FromJson reads a layout.
+        CombatController combat = s.Add<CombatController>("CombatController");
+        combat.PlayerPrefab = Character("PlayerWarrior");
+        if (combat.PlayerPrefab == null) Debug.LogWarning("[host] no data/prefabs/PlayerWarrior.json: no player");
+        combat._playerspawn = GameObject.Find("PlayerSpawn");
+        EnemyManager enemies = s.Add<EnemyManager>("CombatController");
+        EnemyDataBase table = GameManager.Instance._enemyDataList;
+        enemies._enemies = new Enemy[table == null ? 0 : table._dataTable.Length];
+        for (int i = 0; i < enemies._enemies.Length; i++)
+        {
+            string id = table._dataTable[i]._id;
+            enemies._enemies[i] = new Enemy();
+            enemies._enemies[i]._id = id;
+            enemies._enemies[i]._prefab = Character(id) ?? Character("Enemy", id);
+            if (enemies._enemies[i]._prefab == null) Debug.LogWarning("[host] no data/prefabs/" + id + ".json nor Enemy.json");
+        }
+        Popups(s);
+        CameraRig(s);
+        s.Obj("UICamera", typeof(Camera), typeof(UIManager));
+        // The players' HUD heads wake before the HUD, which hides them in its Awake.
+        HUD_PLAYER_INFO[] heads = new HUD_PLAYER_INFO[2];
+        for (int i = 0; i < heads.Length; i++)
+        {
+            heads[i] = s.Add<HUD_PLAYER_INFO>("HUDPlayerInfo" + i);
+            s.Obj("HUDPlayerInfo" + i + "/energyBar");
+        }
+        s.Add<HUD>("HUD").playersHudInfo = heads;
+        s.Obj("ButtonInput", typeof(ButtonInput));
+        s.Obj("PauseWindow", typeof(PauseWindow));
+        ResurgeWindow resurge = s.Add<ResurgeWindow>("ResurgeWindow");
+        resurge._box = Prefab("Box", null, typeof(PackedSprite));
+        resurge._resurgePanel = Prefab("ResurgePanel", null, typeof(UIListItem));
+        Prefab(resurge._resurgePanel, "Icon");
+        s.Obj("SummaryUI", typeof(SummaryUIController));
+        s.Obj("MultiSummaryUI", typeof(MultiSummaryController));
+        s.Obj("DragonPopup", typeof(DragonPopupController));
+        s.Obj("CriticalBar", typeof(EZCriticalBar));
+        s.Obj("BossRushTimer", typeof(BossRushTimerController));
+        s.Obj("Managers", typeof(AiManager));
+        // The enemies' arrows, blood bars (normal, elite, crystal, dragon) and elite names.
+        s.Add<ArrowManager>("Managers")._arrowUp = Prefab("ArrowUp", null, G("Arrow"));
+        BloodBarManager bars = s.Add<BloodBarManager>("Managers");
+        bars._bloodBars = new GameObject[4];
+        for (int i = 0; i < 4; i++)
+        {
+            bars._bloodBars[i] = Prefab("BloodBar" + i, null, typeof(EZBloodBar));
+            bars._bloodBars[i].GetComponent<EZBloodBar>()._dragonBloodBar = i == 3;
+        }
+        s.Add<MonsterNameManager>("Managers")._monsterName = Prefab("MonsterName", null, typeof(MonsterName));
+        // Loot: coin drops are a ParticleLoot prefab; item drops are thrown with these forces.
+        LootManager loot = s.Add<LootManager>("Managers");
+        loot._lootMoney = Prefab("LootMoney", null, G("ParticleLoot"));
+        loot._lootForce = new Vector3[10];
+        for (int i = 0; i < loot._lootForce.Length; i++)
+            loot._lootForce[i] = Quaternion.Euler(0f, 36f * i, 0f) * new Vector3(0f, 6f, 2f);
+        s.Obj("Managers", G("ComboCounter"), G("DotManager"), G("ParticleManager"), G("MaterialManager"));
+    }
+
+    // The skill camera preview (an editor scene): the camera rig and the previewer.
+    static void SkillCameraEditor(SceneBuild s)
+    {
+        CameraController rig = CameraRig(s);
+        s.Add<SkillCameraEditorScene>("SkillCameraEditor").Controller = rig;
+    }
+
+    // ---------------- helpers ----------------
+
+    // The camera rig: CameraController shakes its "cameraeffect" child and the camera, whose
+    // Animation's default clip is the idle one.
+    static CameraController CameraRig(SceneBuild s)
+    {
+        CameraController rig = s.Add<CameraController>("CameraRig");
+        s.Obj("CameraRig/cameraeffect", typeof(Animation));
+        GameObject cam = s.Obj("CameraRig/cameraeffect/MainCamera", typeof(Camera), typeof(Animation));
+        cam.tag = "MainCamera";
+        cam.GetComponent<Animation>().clip = Resources.Load<AnimationClip>("idle");
+        return rig;
+    }
+
+    // A character prefab (a unit with its modules, model and nodes) from data/prefabs/NAME.json,
+    // named as, or null when there is no such layout.
+    static GameObject Character(string name, string named = null)
+    {
+        string layout = Assets.Find("prefabs/" + name);
+        return layout == null ? null : SceneBuild.PrefabFromJson(named ?? name, System.IO.File.ReadAllText(layout));
+    }
+
+    // Each scene's popup manager, with its popup prefabs.
+    static void Popups(SceneBuild s)
+    {
+        PopupManager popups = s.Add<PopupManager>("PopupManager");
+        popups._generalPopupPrefab = Prefab("GeneralPopup", null, typeof(GeneralPopupControl));
+        popups._levelRecommendPopupPrefab = Prefab("LevelRecommendPopup", null, typeof(LevelRecommendPopupController));
+        popups._hcScPopupPrefab = Prefab("HcScPopup", null, typeof(HcScPopupController));
+    }
+
+    // A class of the game named by string: one that other parts of the game provide.
+    static Type G(string name)
+    {
+        Type t = typeof(GameManager).Assembly.GetType(name);
+        if (t == null) Debug.LogWarning("[host] the game has no class " + name);
+        return t != null && typeof(Component).IsAssignableFrom(t) ? t : null;
+    }
+
+    // A prefab with these components; child, when given, puts the components on a child.
+    static GameObject Prefab(string name, string child, params Type[] types)
+    {
+        GameObject p = EngineLoop.NewPrefab(name);
+        Prefab(p, child, types);
+        return p;
+    }
+
+    static void Prefab(GameObject p, string child, params Type[] types)
+    {
+        GameObject go = p;
+        if (child != null)
+            foreach (string n in child.Split('/'))
+            {
+                Transform t = go.transform.Find(n);
+                if (t == null)
+                {
+                    t = new GameObject(n).transform;
+                    t.parent = go.transform;
+                }
+                go = t.gameObject;
+            }
+        foreach (Type t in types)
+            if (t != null) Filler.Fill(go.AddComponent(t), null);
+    }
+}

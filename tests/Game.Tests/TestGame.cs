@@ -1,0 +1,45 @@
+// Shared set-up for the tests: every test starts the game anew as the host does (a fresh engine,
+// its own save folder, the boot scene from host/), then drives it with the host's commands.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class TestGame
+{
+    /// <summary>A fresh engine with an empty save folder of its own; nothing built yet.</summary>
+    public static string Fresh()
+    {
+        EngineLoop.Reset();
+        string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dir);
+        Environment.SetEnvironmentVariable("UNITY_APP_DATA", Assets.Dir);
+        LanguageTextManager.StringsPath = Path.Combine(Assets.Dir, "strings.json");
+        return dir;
+    }
+
+    /// <summary>Boots the game as the host does, in the save folder given (a new one if null),
+    /// and lets a second pass.</summary>
+    public static void Boot(string dir = null)
+    {
+        if (dir == null) Fresh();
+        else
+        {
+            EngineLoop.Reset();
+            Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dir);
+        }
+        Scenes.BuildBoot();
+        Wait(1);
+    }
+
+    /// <summary>Lets that many seconds of frames pass.</summary>
+    public static void Wait(float seconds) { Program.Run((int)Math.Ceiling(seconds * 30)); }
+
+    /// <summary>A host command line: "tap NAME", "key Escape", "wait 2", "show".</summary>
+    public static void Do(string line) { Program.Do(line); }
+
+    public static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+}
