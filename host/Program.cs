@@ -2,6 +2,8 @@
 // takes a user's input from standard input, one command a line:
 //   tap NAME [N]   tap the EZ GUI control on the active object NAME (a path as "show" prints it,
 //                  or its end; N picks the N-th of several matches, as "show" numbers them)
+//   press NAME [N] hold the control down (a combat button, which the game polls) until
+//   release NAME [N]   it is let go
 //   key NAME       press a key for one frame (key Escape is back)
 //   wait SECONDS   let that much time pass
 //   show           print the visible texts and buttons
@@ -47,11 +49,13 @@ public static class Program
         Console.WriteLine("> " + line.Trim());
         if (w[0] == "quit") return false;
         else if (w[0] == "tap" && w.Length > 1) Tap(w[1], w.Length > 2 && int.TryParse(w[2], out n) ? n : 1);
+        else if ((w[0] == "press" || w[0] == "release") && w.Length > 1)
+            Tap(w[1], w.Length > 2 && int.TryParse(w[2], out n) ? n : 1, w[0]);
         else if (w[0] == "key" && w.Length > 1) Key(w[1]);
         else if (w[0] == "wait" && w.Length > 1 && double.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out secs))
             Run((int)Math.Ceiling(secs / Step));
         else if (w[0] == "show") Show();
-        else Console.WriteLine("commands: tap NAME [N] | key NAME | wait SECONDS | show | quit");
+        else Console.WriteLine("commands: tap NAME [N] | press NAME [N] | release NAME [N] | key NAME | wait SECONDS | show | quit");
         Run(5);
         return true;
     }
@@ -71,7 +75,7 @@ public static class Program
         Input.SetKeyUp(k);
     }
 
-    static void Tap(string name, int n)
+    static void Tap(string name, int n, string how = "tap")
     {
         List<AutoSpriteControlBase> found = new List<AutoSpriteControlBase>();
         foreach (AutoSpriteControlBase c in Object.FindObjectsOfType<AutoSpriteControlBase>())
@@ -80,7 +84,12 @@ public static class Program
             if (path == name || path.EndsWith("/" + name)) found.Add(c);
         }
         if (found.Count < n) { Console.WriteLine("no active control " + name + (n > 1 ? " #" + n : "")); return; }
-        try { found[n - 1].Tap(); }
+        try
+        {
+            if (how == "press") found[n - 1].Press();
+            else if (how == "release") found[n - 1].Release();
+            else found[n - 1].Tap();
+        }
         catch (Exception e) { Console.Error.WriteLine("[Exception] " + e); }
     }
 

@@ -11,7 +11,7 @@ public static class Scenes
     static readonly string[] HomePanels =
     {
         "HomePanel", "StorePanel", "InventoryPanel", "StageSelect", "LevelSelectPanel", "Options",
-        "MissionPanel", "LobbyPanel", "RoomPanel", "GameCenterLobbyPanel",
+        "MissionPanel", "LobbyPanel", "RoomPanel", "GameCenterLobbyPanel", "ServerPanel",
         "SkillUpgradePanel", "EquipmentUpgradePanel", "WeaponUpgradePanel", "UpgradeSuccessPanel",
         "BlackSmithPanel", "DeconstructPanel", "DragonTitlePanel"
     };
@@ -24,6 +24,15 @@ public static class Scenes
     public static void BuildBoot()
     {
         Application.SceneLoader = Load;
+        // The Resources assets (the equipment pieces "Items/ID" and their drops "Items/ID_drop"):
+        // prefabs laid out in data/prefabs/PATH.json, built once a boot.
+        System.Collections.Generic.Dictionary<string, GameObject> assets = new System.Collections.Generic.Dictionary<string, GameObject>();
+        Resources.Assets = delegate(string path, Type t)
+        {
+            GameObject p;
+            if (!assets.TryGetValue(path, out p)) assets[path] = p = Character(path, path.Substring(path.LastIndexOf('/') + 1));
+            return p == null || t == typeof(UnityEngine.Object) || t == typeof(GameObject) ? p : (UnityEngine.Object)p.GetComponent(t);
+        };
         SceneBuild s = new SceneBuild();
         // SceneManager keeps this root (DontDestroyOnLoad), and with it the managers under it,
         // which wake after the GameManager has built its tables and loaded the save.
@@ -33,11 +42,12 @@ public static class Scenes
         gm._enemyDataList2 = Assets.Load<EnemyDataBase>("EnemyDataBase2");
         gm._armorEquipmentUpdateCostDataList = Assets.Load<EquipmentUpdateCostDataList>("EquipmentUpdateCostDataList_Armor");
         gm._dragonArmorUpgradeDataBase = Assets.Load<DragonEquipmentUpgradeCostDataBase>("DragonEquipmentUpgradeCostDataBase_Armor");
-        s.Obj("GameManager", typeof(TipManager));
+        // The loading tips (string ids) that SceneManager shows while a scene loads.
+        s.Add<TipManager>("GameManager")._loadingTips = new string[] { "IDS_LOADING_TIP_01", "IDS_LOADING_TIP_02", "IDS_LOADING_TIP_03" };
         s.Obj("GameManager/LoadingTip", typeof(LoadingTip));
         s.Obj("GameManager/AppManager", typeof(AppManager));
         s.Obj("GameManager/PluginManager", typeof(PluginManager));
-        s.Add<NetworkManager>("GameManager/NetworkManager")._networkSyncComponentPrefab = Prefab("NetworkSyncComponent", null, G("NetworkComponentController"));
+        s.Add<NetworkManager>("GameManager/NetworkManager")._networkSyncComponentPrefab = NetworkSyncComponent();
         s.Obj("GameManager/NetworkManager", typeof(PhotonView), typeof(NetworkView));
         s.Obj("GameManager/IAPManager", typeof(IAPManager));
         s.Obj("GameManager/StoreDataManager", typeof(StoreDataManager));
@@ -102,9 +112,14 @@ public static class Scenes
         });
         // The options screen holds the server picker panel (with its button list).
         s.Add<OptionsController>("HomeUI/Options")._itemCardPrefab = Prefab("AboutCard", null);
-        home._serverCfg = s.Add<UIPanel>("HomeUI/Options/ServerPanel");
-        s.Add<ServerCfgController>("HomeUI/Options/ServerPanel")._serverBtnPrefab = Prefab("ServerButton", "Button", typeof(UIStateToggleBtn));
+        GameObject serverButton = Prefab("ServerButton", "Button", typeof(UIStateToggleBtn));
+        s.Add<UIPanel>("HomeUI/Options/ServerPanel");
+        s.Add<ServerCfgController>("HomeUI/Options/ServerPanel")._serverBtnPrefab = serverButton;
         s.Obj("HomeUI/Options/ServerPanel/ServerList", typeof(UIScrollList));
+        // The server picker asked before the first lobby: a home panel of its own, with OK.
+        home._serverCfg = s.Add<UIPanel>("HomeUI/ServerPanel");
+        s.Add<ServerCfgController>("HomeUI/ServerPanel")._serverBtnPrefab = serverButton;
+        s.Obj("HomeUI/ServerPanel/ServerList", typeof(UIScrollList));
         s.Button("HomeUI/HomePanel/SinglePlayButton", home, "GoToSinglePlay");
         s.Button("HomeUI/HomePanel/StoreButton", home, "GoToStore");
         s.Button("HomeUI/HomePanel/InventoryButton", home, "GoToInventory");
@@ -146,7 +161,10 @@ public static class Scenes
         levels._dragonLevelSelectButtons = s.Many<UIButton>(levels, "_dragonLevelSelectButtons", 5);
         levels._dragonLevelFinishedIcons = s.Many<PackedSprite>(levels, "_dragonLevelFinishedIcons", 5);
         levels._dragonLevelRankText = s.Many<SpriteText>(levels, "_dragonLevelRankText", 5);
-        levels._bossRushButtonControllers = s.Many<BossRushSelectButtonController>(levels, "_bossRushButtonControllers", 5);
+        // A boss-rush stage button for each level of the boss rush table.
+        BossRushManager rush = BossRushManager.Instance;
+        levels._bossRushButtonControllers = s.Many<BossRushSelectButtonController>(levels, "_bossRushButtonControllers",
+            rush == null || rush._levelDatas == null ? 0 : rush._levelDatas.Levels.Length);
         // The recommended item's background, one a rare colour (1...5).
         levels._weaponBg = s.Many<PackedSprite>(levels, "_weaponBg", 5);
 
@@ -157,6 +175,9 @@ public static class Scenes
         InventoryController inventory = s.Add<InventoryController>("InventoryUI");
         inventory._itemCardPrefab = Prefab("ItemCard", null, typeof(UIListItemContainer), typeof(ItemCardBoxController));
         inventory._rareColors = RareColors;
+        s.Button("InventoryUI/_buttonEquip", inventory, "Equip");
+        s.Button("InventoryUI/_buttonUpgrade", inventory, "UpGrade");
+        s.Button("InventoryUI/_buttonSell", inventory, "Sell");
         s.Add<InventoryFilterController>("InventoryFilterUI")._filterButtonPrefab = Prefab("FilterButton", null, typeof(UIButton), typeof(FilterItemController));
         ItemDetailController detail = s.Add<ItemDetailController>("ItemDetailUI");
         detail._currentAttributeText = s.Many<SpriteText>(detail, "_currentAttributeText", 4);
@@ -169,7 +190,10 @@ public static class Scenes
         s.Obj("RecommendIAPPopup", typeof(RecommendIAPPopupController));
         s.Obj("IapOneTimeRecommendPopup", typeof(IapOneTimeRecommendPopupController));
         s.Obj("GangnamPopup", typeof(GangnamPopupController));
-        s.Add<DailyBonusUIControler>("DailyBonusUI")._itemPrefab = Prefab("DailyBonusCard", null, typeof(UIListItemContainer), typeof(ItemDailyBonusCard));
+        // A daily bonus card's highlight carries the glow clip that today's card plays.
+        GameObject bonusCard = Prefab("DailyBonusCard", null, typeof(UIListItemContainer), typeof(ItemDailyBonusCard));
+        Prefab(bonusCard, "_highLight", typeof(Animation));
+        s.Add<DailyBonusUIControler>("DailyBonusUI")._itemPrefab = bonusCard;
         MissionUIController missions = s.Add<MissionUIController>("MissionUI");
         missions._missionCardPrefab = Prefab("MissionCard", null, typeof(UIListItemContainer), typeof(ItemMissionCardController));
         Prefab(missions._missionCardPrefab, "button/labelText", typeof(SpriteText));
@@ -177,11 +201,33 @@ public static class Scenes
         s.Obj("DoubleCoinBuff", typeof(DoubleCoinBuffController));
         s.Obj("Notification", typeof(NotificationControl));
 
-        s.Obj("LobbyUI", typeof(LobbyController));
-        s.Add<RoomCardListController>("LobbyUI/RoomCardList")._roomCardBoxPrefab = Prefab("RoomCard", null, typeof(RoomCardBoxController));
-        s.Obj("RoomUI", typeof(RoomController));
-        s.Add<PlayerCardListController>("RoomUI/PlayerCardList")._playerCardBoxPrefab = Prefab("PlayerCard", null, typeof(PlayerCardBoxController));
-        s.Obj("GameCenterLobbyUI", typeof(GameCenterLobbyController));
+        // The lobby: create and back buttons, and the paged room list whose cards' join buttons
+        // call OnJoin.
+        LobbyController lobby = s.Add<LobbyController>("LobbyUI");
+        s.Button("LobbyUI/CreateButton", lobby, "GoToCreateRoom");
+        lobby._createButtonText = s.Add<SpriteText>("LobbyUI/CreateButton/label");
+        s.Button("LobbyUI/BackButton", lobby, "BackToMainMenu");
+        GameObject roomCard = Prefab("RoomCard", null, typeof(RoomCardBoxController));
+        RoomCardBoxController card = roomCard.GetComponent<RoomCardBoxController>();
+        card._joinButton.scriptWithMethodToInvoke = card;
+        card._joinButton.methodToInvoke = "OnJoin";
+        // (the list is kept out of the scene's parts that other screens' list fields pick from)
+        s.At("LobbyUI/RoomCardList").AddComponent<UIPageScrollList>();
+        s.Add<RoomCardListController>("LobbyUI/RoomCardList")._roomCardBoxPrefab = roomCard;
+        // The room: start (shown to the host of a full room) and back buttons, two player cards.
+        RoomController room = s.Add<RoomController>("RoomUI");
+        s.Button("RoomUI/StartButton", room, "StartLevel");
+        room._startButton = s.Add<UIButton>("RoomUI/StartButton").gameObject;
+        room._startButtonText = s.Add<SpriteText>("RoomUI/StartButton/label");
+        s.Button("RoomUI/BackButton", room, "BackToLobby");
+        PlayerCardListController players = s.Add<PlayerCardListController>("RoomUI/PlayerCardList");
+        players._playerCardBoxPrefab = Prefab("PlayerCard", null, typeof(PlayerCardBoxController));
+        players._playerlist = new System.Collections.Generic.List<GameObject>();
+        for (int i = 1; i <= 2; i++) players._playerlist.Add(s.Obj("RoomUI/PlayerCardList/Player" + i, typeof(PlayerCardBoxController)));
+        // The Game Center lobby: its photos are sprites.
+        GameCenterLobbyController gc = s.Add<GameCenterLobbyController>("GameCenterLobbyUI");
+        gc._hostPhoto = s.Obj("GameCenterLobbyUI/HostPhoto", typeof(Renderer), typeof(SimpleSprite));
+        gc._clientPhoto = s.Obj("GameCenterLobbyUI/ClientPhoto", typeof(Renderer), typeof(SimpleSprite));
     }
 
     // ---------------- a level's map ----------------
@@ -232,8 +278,12 @@ public static class Scenes
         }
         s.Add<HUD>("HUD").playersHudInfo = heads;
         s.Obj("ButtonInput", typeof(ButtonInput));
-        s.Obj("PauseWindow", typeof(PauseWindow));
+        // The pause and revive windows sit in front of the UI camera (z > 0); moved out, behind it.
+        s.Obj("PauseWindow", typeof(PauseWindow)).transform.position = new Vector3(0f, 0f, 10f);
         ResurgeWindow resurge = s.Add<ResurgeWindow>("ResurgeWindow");
+        resurge.transform.position = new Vector3(0f, 0f, 10f);
+        // Short of hard currency, both offer hard currency packs in this popup.
+        s.Obj("RecommendIAPPopup", typeof(RecommendIAPPopupController));
         resurge._box = Prefab("Box", null, typeof(PackedSprite));
         resurge._resurgePanel = Prefab("ResurgePanel", null, typeof(UIListItem));
         Prefab(resurge._resurgePanel, "Icon");
@@ -242,7 +292,8 @@ public static class Scenes
         s.Obj("DragonPopup", typeof(DragonPopupController));
         s.Obj("CriticalBar", typeof(EZCriticalBar));
         s.Obj("BossRushTimer", typeof(BossRushTimerController));
-        s.Obj("Managers", typeof(AiManager));
+        // Two enemies may attack at once.
+        s.Add<AiManager>("Managers")._maxTicketsCanHave = 2;
         // The enemies' arrows, blood bars (normal, elite, crystal, dragon) and elite names.
         s.Add<ArrowManager>("Managers")._arrowUp = Prefab("ArrowUp", null, G("Arrow"));
         BloodBarManager bars = s.Add<BloodBarManager>("Managers");
@@ -298,6 +349,44 @@ public static class Scenes
         popups._generalPopupPrefab = Prefab("GeneralPopup", null, typeof(GeneralPopupControl));
         popups._levelRecommendPopupPrefab = Prefab("LevelRecommendPopup", null, typeof(LevelRecommendPopupController));
         popups._hcScPopupPrefab = Prefab("HcScPopup", null, typeof(HcScPopupController));
+    }
+
+    // The network body of a combat unit: a Photon group and a Unity-network group, each with a
+    // reliable and an unreliable synced view and an RPC view (whose RPCs NetworkRPCController takes).
+    static GameObject NetworkSyncComponent()
+    {
+        GameObject p = EngineLoop.NewPrefab("NetworkSyncComponent");
+        NetworkComponentController c = p.AddComponent<NetworkComponentController>();
+        c._photonSyncCom = SyncGroup(p, "Photon", typeof(PhotonView));
+        c._thisPhotonViewReliable = c._photonSyncCom.transform.Find("Reliable").GetComponent<PhotonView>();
+        c._thisPhotonViewUnreliable = c._photonSyncCom.transform.Find("Unreliable").GetComponent<PhotonView>();
+        c._thisPhotonViewRPC = c._photonSyncCom.transform.Find("RPC").GetComponent<PhotonView>();
+        c._networkSyncCom = SyncGroup(p, "Unity", typeof(NetworkView));
+        c._thisNetworkViewReliable = c._networkSyncCom.transform.Find("Reliable").GetComponent<NetworkView>();
+        c._thisNetworkViewUnreliable = c._networkSyncCom.transform.Find("Unreliable").GetComponent<NetworkView>();
+        c._thisNetworkViewRPC = c._networkSyncCom.transform.Find("RPC").GetComponent<NetworkView>();
+        return p;
+    }
+
+    static GameObject SyncGroup(GameObject p, string name, Type view)
+    {
+        Type[] parts = { typeof(NetworkSync_Reliable), typeof(NetworkSync_Unreliable), typeof(NetworkRPCController) };
+        string[] names = { "Reliable", "Unreliable", "RPC" };
+        for (int i = 0; i < parts.Length; i++)
+        {
+            GameObject go = new GameObject(names[i]);
+            go.transform.parent = (p.transform.Find(name) ?? NewChild(p, name)).transform;
+            go.AddComponent(view);
+            go.AddComponent(parts[i]);
+        }
+        return p.transform.Find(name).gameObject;
+    }
+
+    static Transform NewChild(GameObject p, string name)
+    {
+        Transform t = new GameObject(name).transform;
+        t.parent = p.transform;
+        return t;
     }
 
     // A class of the game named by string: one that other parts of the game provide.

@@ -12,8 +12,9 @@ public class AppManager : MonoBehaviour
 {
 	public enum UpdateErrorType
 	{
-		None,
+		// NoError is the default: the gift download reads a field it never set as success.
 		NoError,
+		None,
 		NetworkError,
 		TimeOutError,
 		ConnectionError,

@@ -287,7 +287,7 @@ public class Attacker : EquipBase
     {
         if (_owner.IsPlayerSelf && ComboCounter.Instance != null)
         {
-            ComboCounter.Instance.CurrentCount++;
+            _owner.AddComboCount();
         }
         if (_dotType != EW_HIT_DOT_TYPE_SET.UNVALID && addDot != null && _owner.CanHaveDotEffect(_dotChance))
         {

@@ -305,7 +305,6 @@ public class CombatController : MonoBehaviour
             }
             profile.OnXpPerCentChange += OnXpPercentChange;
             profile.OnLevelUp += OnLevelUp;
-            profile.AddLevelEnterTime(GameManager.Instance.SelectedStageId);
         }
 
         SpawnLocalPlayer();
@@ -1192,6 +1191,9 @@ public class CombatController : MonoBehaviour
         if (!isWin)
         {
             CheckSendWaveEvent("lose");
+            // After a lost level the store opens and recommends a purchase for it (HomeUIController).
+            GameManager.Instance.GoToStore = true;
+            GameManager.Instance.NeedTryShowFailRecommendInStore = true;
             BackHome();
             return;
         }

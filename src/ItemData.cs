@@ -50,7 +50,8 @@ public class ItemData
 
     public static ItemType GetItemType(ItemData data)
     {
-        return (ItemType)data._type;
+        // An IAP offer's "0" item is no item: no kind (the store card's attribute list is empty).
+        return data == null ? 0 : (ItemType)data._type;
     }
 
     public GameObject PicPrefab

@@ -105,6 +105,8 @@ public class RoomController : MonoBehaviour {
 		{
 			if( item == NetworkManager.RoomCustomPropertiesType.LevelID.ToString() )
 				roomType = NetworkManager.RoomCustomPropertiesType.LevelID;
+			else
+				roomType = NetworkManager.RoomCustomPropertiesType.INVALID;
 			
 			strValue = room.customProperties[item].ToString();
 			switch( roomType )

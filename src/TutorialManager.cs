@@ -236,11 +236,18 @@ public class TutorialManager : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Asks for a save now: the home screen's UI tutorial that follows turns saving off until it ends.
+	/// </summary>
 	private void FinishTutorialLevel()
 	{
 		_isTutorialLevel = false;
 		_isTutorialLevelFinish = true;
 		_curLevelStep = -1;
+		if (GameManager.Instance != null)
+		{
+			GameManager.Instance.Save();
+		}
 	}
 
 	public static void Save(SaveObject saveObject, SaveDocument document)

@@ -6,10 +6,16 @@ namespace UnityEngine
 {
     public static class Resources
     {
+        /// <summary>The assets the player has, when the host registers them: the asset at a path
+        /// (as a Resources folder holds it), or null for none, which gets a placeholder.</summary>
+        public static Func<string, Type, Object> Assets;
+
         public static Object Load(string path) { return Load(path, typeof(Object)); }
 
         public static Object Load(string path, Type systemTypeInstance)
         {
+            Object asset = Assets != null ? Assets(path, systemTypeInstance) : null;
+            if (asset != null) return asset;
             string name = path.Substring(path.LastIndexOf('/') + 1);
             Object o;
             if (systemTypeInstance == typeof(Object) || systemTypeInstance == typeof(GameObject))
