@@ -1,9 +1,11 @@
 // The start: does the Unity player's part. It builds the boot scene, runs frames of 1/30 s and
 // takes a user's input from standard input, one command a line:
 //   tap NAME [N]   tap the EZ GUI control on the active object NAME (a path as "show" prints it,
-//                  or its end; N picks the N-th of several matches, as "show" numbers them)
+//                  or its end; N picks the N-th of several matches, as "show" numbers them),
+//                  else the OnGUI button of that text
 //   press NAME [N] hold the control down (a combat button, which the game polls) until
 //   release NAME [N]   it is let go
+//   stick X Z      hold the combat stick toward (X, Z) on the ground (stick 0 0 lets it go)
 //   key NAME       press a key for one frame (key Escape is back)
 //   wait SECONDS   let that much time pass
 //   show           print the visible texts and buttons
@@ -51,11 +53,12 @@ public static class Program
         else if (w[0] == "tap" && w.Length > 1) Tap(w[1], w.Length > 2 && int.TryParse(w[2], out n) ? n : 1);
         else if ((w[0] == "press" || w[0] == "release") && w.Length > 1)
             Tap(w[1], w.Length > 2 && int.TryParse(w[2], out n) ? n : 1, w[0]);
+        else if (w[0] == "stick" && w.Length > 2) Stick(F(w[1]), F(w[2]));
         else if (w[0] == "key" && w.Length > 1) Key(w[1]);
         else if (w[0] == "wait" && w.Length > 1 && double.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out secs))
             Run((int)Math.Ceiling(secs / Step));
         else if (w[0] == "show") Show();
-        else Console.WriteLine("commands: tap NAME [N] | press NAME [N] | release NAME [N] | key NAME | wait SECONDS | show | quit");
+        else Console.WriteLine("commands: tap NAME [N] | press NAME [N] | release NAME [N] | stick X Z | key NAME | wait SECONDS | show | quit");
         Run(5);
         return true;
     }
@@ -64,6 +67,20 @@ public static class Program
     public static void Run(int frames)
     {
         for (int i = 0; i < frames && !EngineLoop.QuitRequested; i++) EngineLoop.Frame(Step);
+    }
+
+    static float F(string s)
+    {
+        float f;
+        return float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : 0f;
+    }
+
+    // A thumb on the combat scene's on-screen stick.
+    static void Stick(float x, float z)
+    {
+        CombatController.JoyStick stick = Object.FindObjectOfType<CombatController.JoyStick>();
+        if (stick == null) { Console.WriteLine("no stick"); return; }
+        stick.Stick(x != 0f || z != 0f, new Vector3(x, 0f, z).normalized);
     }
 
     static void Key(string name)
@@ -83,6 +100,7 @@ public static class Program
             string path = PathOf(c.transform);
             if (path == name || path.EndsWith("/" + name)) found.Add(c);
         }
+        if (found.Count < n && GUI.Shown.Contains("[" + name + "]")) { GUI.Press = name; return; }
         if (found.Count < n) { Console.WriteLine("no active control " + name + (n > 1 ? " #" + n : "")); return; }
         try
         {
@@ -99,6 +117,7 @@ public static class Program
     {
         foreach (UIPanelManager m in Object.FindObjectsOfType<UIPanelManager>())
             if (m.CurrentPanel != null) Console.WriteLine("[panel] " + PathOf(m.CurrentPanel.transform));
+        foreach (string g in GUI.Shown) Console.WriteLine("[gui] " + g);
         Dictionary<string, int> seen = new Dictionary<string, int>();
         foreach (SpriteText t in Object.FindObjectsOfType<SpriteText>())
             if (!t.IsHidden() && !string.IsNullOrEmpty(t.Text)) Console.WriteLine(Numbered(seen, t.transform) + ": " + t.Text);

@@ -276,7 +276,10 @@ public static class Scenes
             heads[i] = s.Add<HUD_PLAYER_INFO>("HUDPlayerInfo" + i);
             s.Obj("HUDPlayerInfo" + i + "/energyBar");
         }
-        s.Add<HUD>("HUD").playersHudInfo = heads;
+        HUD hud = s.Add<HUD>("HUD");
+        hud.playersHudInfo = heads;
+        // The player's dragon title text shown over the head.
+        hud._titleText = Prefab("TitleText", null, typeof(SpriteText));
         s.Obj("ButtonInput", typeof(ButtonInput));
         // The pause and revive windows sit in front of the UI camera (z > 0); moved out, behind it.
         s.Obj("PauseWindow", typeof(PauseWindow)).transform.position = new Vector3(0f, 0f, 10f);
@@ -317,7 +320,23 @@ public static class Scenes
     static void SkillCameraEditor(SceneBuild s)
     {
         CameraController rig = CameraRig(s);
-        s.Add<SkillCameraEditorScene>("SkillCameraEditor").Controller = rig;
+        // The default camera 8 back and 6 up from the previewed target; the move previewed is
+        // one of data/SkillCameraList.json. The combat hub is there for the rig (whose Start
+        // reads its player spawn), bare: no player, screens or placeholders.
+        FeatureCamera view = s.Add<FeatureCamera>("CameraRig/DefaultCamera");
+        view.Translation = new Vector3(0f, 6f, -8f);
+        view.FieldOfView = 45f;
+        view.ClipPlanes = new Vector2(0.3f, 200f);
+        view.Target = s.Obj("PreviewTarget").transform;
+        rig.DefaultCamera = view;
+        CombatController combat = s.Add<CombatController>("CombatController");
+        s.Then(delegate
+        {
+            while (combat.transform.childCount > 0) UnityEngine.Object.DestroyImmediate(combat.transform.GetChild(0).gameObject);
+        });
+        SkillCameraEditorScene preview = s.Add<SkillCameraEditorScene>("SkillCameraEditor");
+        preview.Controller = rig;
+        preview.PrevewSkill = "whirlwind";
     }
 
     // ---------------- helpers ----------------

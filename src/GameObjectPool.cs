@@ -51,9 +51,20 @@ public class GameObjectPool : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// In a match a unit taken here is also bound to its network views and made on the other
+	/// peers, as GameManager.InstanceObject does; AcquireLocal takes it for this peer alone.
+	/// </summary>
 	public GameObject Acquire(GameObject prefab, Vector3 position, Quaternion rotation, bool isNeedCache)
 	{
-		return AcquireLocal(prefab, position, rotation, isNeedCache);
+		GameObject obj = AcquireLocal(prefab, position, rotation, isNeedCache);
+		IObjectEW ewObj = obj.GetComponent<IObjectEW>();
+		if (GameManager.Instance.SelectedGameMode == GameManager.GameMode.Multiplay && ewObj
+			&& (ewObj.ObjectType == EW_OBJECT_TYPE.OBJ_CHARACTER || ewObj.ObjectType == EW_OBJECT_TYPE.OBJ_ENEMY))
+		{
+			NetworkManager.Instance.BindNetworkComponent(obj, prefab.name, position, rotation);
+		}
+		return obj;
 	}
 
 	public GameObject AcquireLocal(GameObject prefab, Vector3 position, Quaternion rotation)

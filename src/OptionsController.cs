@@ -306,6 +306,21 @@ public class OptionsController : MonoBehaviour
             SoundManager.Instance.PlaySoundEffect("ui_button_normal01");
 		}
 	}
+
+    public void HideItemButtonTapped()
+    {
+        SoundManager.Instance.PlaySoundEffect("ui_button_normal01");
+        if (_hideItemInStoreButton.ToggleState() == (int)UIStateToggleBtn.UI_TOGGLE_BTN_STATE.UITOGGLEBTN_STATE1)
+        {
+            _hideItemInStoreButton.SetToggleState((int)UIStateToggleBtn.UI_TOGGLE_BTN_STATE.UITOGGLEBTN_STATE2);
+            GameManager.Instance.PlayerProfile.IsHideStoreItemByPower = false;
+        }
+        else
+        {
+            _hideItemInStoreButton.SetToggleState((int)UIStateToggleBtn.UI_TOGGLE_BTN_STATE.UITOGGLEBTN_STATE1);
+            GameManager.Instance.PlayerProfile.IsHideStoreItemByPower = true;
+        }
+    }
 	
 	/// <summary>
 	/// Re-reads both toggles from SoundManager when the tab opens, so they match its current flags

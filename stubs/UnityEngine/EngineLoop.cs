@@ -35,7 +35,7 @@ namespace UnityEngine
 
         // ---------------- frame ----------------
 
-        /// <summary>Runs one frame: pending Starts, Update, Invokes, coroutines, LateUpdate,
+        /// <summary>Runs one frame: pending Starts, Update, Invokes, coroutines, LateUpdate, OnGUI,
         /// end-of-frame coroutines, then the deferred destroys.</summary>
         public static void Frame(float deltaTime)
         {
@@ -60,6 +60,9 @@ namespace UnityEngine
                 RunInvokes();
                 StepCoroutines();
                 CallAll(snap, "LateUpdate");
+                GUI.BeginPass();
+                CallAll(snap, "OnGUI");
+                GUI.EndPass();
                 inEndPhase = true;
                 StepCoroutines();
                 inEndPhase = false;

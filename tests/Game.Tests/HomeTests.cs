@@ -9,7 +9,7 @@ public class HomeTests
     // A returning player: the first start (the tutorial level) writes a save with the tutorial
     // finished and today's daily bonus taken; the next start reads it and GameManager.Start sends
     // the player HOME.
-    static string Home()
+    static void Home()
     {
         if (Assets.Dir == null) Assets.Dir = Data();
         string dir = TestGame.Fresh();
@@ -21,7 +21,6 @@ public class HomeTests
         TestGame.Boot(dir);
         TestGame.Wait(2);
         Assert.Equal(GameManager.State.HOME, GameManager.Instance.CurrentState);
-        return dir;
     }
 
     // data/ beside tests/, for a build folder outside the tree.

@@ -1,7 +1,6 @@
 // Multiplayer, played from the home screen of a returning player: the Photon lobby (server
 // choice, room list, create, the room screen, leave), the Game Center invite lobby and a match
 // started in a room. The Photon stand-in has no second machine: this player is alone in a room.
-using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -54,6 +53,7 @@ public class NetworkTests
         Lobby();
         Assert.Equal("LobbyPanel", Panel());
         Assert.True(GameManager.Instance.PlayerProfile.ServerAreaHaveSelected);
+        Assert.Equal(GameManager.Instance.LateGameConst.PHOTON_SERVER_ADDRESS[0], PhotonNetwork.PhotonServerSettings.ServerAddress);
         Assert.True(PhotonNetwork.connected);
         LobbyController lobby = LobbyController.Instance;
         Assert.Equal(S("IDS_MASSAGE_NO_ROOM_LIST"), lobby._message.Text);
@@ -148,19 +148,49 @@ public class NetworkTests
     }
 
     [Fact]
-    public void Explore()
+    public void RoomOnALevelThePlayerHasNotUnlockedIsNotListed()
+    {
+        Lobby();
+        GameManager.Instance.SelectedStageId = "tower_02_level_01_normal";
+        NetworkManager.Instance.LaunchServer();
+        TestGame.Wait(0.5f);
+        Assert.Equal("tower_02_level_01_normal", PhotonNetwork.room.customProperties["LevelID"]);
+        RoomCardListController list = LobbyController.Instance._roomCardListController;
+        list.StartUpdateRoomList();
+        TestGame.Wait(0.5f);
+        Assert.Empty(list.RoomsInfo);
+        Assert.Equal(S("IDS_MASSAGE_NO_ROOM_LIST"), LobbyController.Instance._message.Text);
+    }
+
+    [Fact]
+    public void MatchStartedInTheRoomRunsWithThisPlayerAsHost()
     {
         Lobby();
         CreateRoom("LobbyUI/CreateButton");
+        // The host's start button (shown once the room is full: here the room never fills).
         RoomController.Instance.SendMessage("StartLevel");
-        TestGame.Wait(6);
-        PlayerWarrior pw = TestGame.Find<PlayerWarrior>();
-        Console.WriteLine("=== STATE " + GameManager.Instance.CurrentState + " " + PhotonNetwork.room + " player " + pw + " nc " + (pw ? pw.Networkcontroller : null) + " mine " + (pw ? pw.IsMine : false) + " sync " + (pw ? pw.IsNetworkSyncEnabled : false));
-        foreach (ActionController a in CombatController.Instance.Enemys) Console.WriteLine("=== enemy " + a + " nc " + a.Networkcontroller + " hp " + a.HitPoint + " mine " + a.IsMine);
-        NetworkManager nm = NetworkManager.Instance;
-        Console.WriteLine("=== NM mp " + nm.IsMultiplayerEnabled + " server " + nm._isServer + " mode " + GameManager.Instance.SelectedGameMode + " count " + nm.PlayerCountStartLevel + " enemies " + CombatController.Instance.Enemys.Count);
-        TestGame.Wait(10);
-        Console.WriteLine("=== enemies " + CombatController.Instance.Enemys.Count);
-        foreach (ActionController a in CombatController.Instance.Enemys) Console.WriteLine("=== enemy " + a + " nc " + a.Networkcontroller + " hp " + a.HitPoint + " mine " + a.IsMine);
+        TestGame.Wait(2);
+        // The level-load RPC reached every player in the room: this one, alone.
+        Assert.Equal(GameManager.State.COMBAT, GameManager.Instance.CurrentState);
+        Assert.Equal(GameManager.GameMode.Multiplay, GameManager.Instance.SelectedGameMode);
+        Assert.Equal("tower_01_level_01_normal", GameManager.Instance.SelectedStageId);
+        Assert.True(NetworkManager.Instance.IsMultiplayerEnabled && NetworkManager.Instance._isServer);
+        Assert.Equal(1, GameManager.Instance.GetPlayerCount());
+
+        // The host spawns the zombie bound to network views it owns; its setup came by RPC.
+        CombatController cc = CombatController.Instance;
+        ActionController zombie = Assert.Single(cc.Enemys);
+        Assert.True(zombie.IsNetworkSyncEnabled && zombie.IsMine);
+        Assert.Equal(200f, zombie.HitPoint);
+        Assert.True(zombie.IsAlive);
+
+        TestGame.Do("press ButtonInput/_button0");
+        for (int i = 0; i < 40 && zombie.IsAlive; i++) TestGame.Wait(0.5f);
+        TestGame.Do("release ButtonInput/_button0");
+        Assert.False(zombie.IsAlive);
+        // Once it has fallen the host's destroy RPC reaches its RPC view: it leaves the enemies.
+        TestGame.Wait(5);
+        Assert.Empty(cc.Enemys);
+        Assert.Equal(1, cc.KillCount);
     }
 }

@@ -2,6 +2,7 @@
 // its own save folder, the boot scene from host/), then drives it with the host's commands.
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -12,6 +13,7 @@ public static class TestGame
     /// <summary>A fresh engine with an empty save folder of its own; nothing built yet.</summary>
     public static string Fresh()
     {
+        if (Assets.Dir == null) Assets.Dir = Path.Combine(Here(), "..", "..", "data");
         EngineLoop.Reset();
         string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
@@ -40,6 +42,8 @@ public static class TestGame
 
     /// <summary>A host command line: "tap NAME", "key Escape", "wait 2", "show".</summary>
     public static void Do(string line) { Program.Do(line); }
+
+    static string Here([CallerFilePath] string path = "") { return Path.GetDirectoryName(path); }
 
     public static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 }
