@@ -10,7 +10,8 @@
 //   wait SECONDS   let that much time pass
 //   show           print the visible texts and buttons
 //   quit           quit (also at the end of input)
-// Options: --data-dir DIR (save and preferences, env UNITY_DATA_PATH), --assets DIR (data/).
+// Options: --data-dir DIR (save and preferences, env UNITY_DATA_PATH), --assets DIR (data/),
+// --scene NAME (after the boot, play that editor or debug scene).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -24,10 +25,12 @@ public static class Program
 
     public static int Main(string[] args)
     {
+        string scene = null;
         for (int i = 0; i + 1 < args.Length; i++)
         {
             if (args[i] == "--data-dir") Environment.SetEnvironmentVariable("UNITY_DATA_PATH", args[++i]);
             else if (args[i] == "--assets") Assets.Dir = args[++i];
+            else if (args[i] == "--scene") scene = args[++i];
         }
         if (Assets.Dir == null) { Console.Error.WriteLine("no data/ folder found (use --assets DIR)"); return 1; }
         Environment.SetEnvironmentVariable("UNITY_APP_DATA", Assets.Dir);
@@ -35,6 +38,8 @@ public static class Program
 
         Scenes.BuildBoot();
         Run(60);
+        // An editor or debug scene (SkillCameraEditorScene, TestGetUserInfoLib) played on its own.
+        if (scene != null) { Application.LoadLevel(scene); Run(5); }
         string line;
         while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null && Do(line)) { }
         Quit();

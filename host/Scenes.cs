@@ -73,6 +73,7 @@ public static class Scenes
         if (scene == "WorldMap_first_playable") Home(s);
         else if (scene == "combatScene") Combat(s);
         else if (scene == "SkillCameraEditorScene") SkillCameraEditor(s);
+        else if (scene == "TestGetUserInfoLib") s.Obj("TestGetUserInfoLib", typeof(TestGetUserInfoLib));
         else Map(s, scene);
         s.Finish();
     }
@@ -254,6 +255,7 @@ public static class Scenes
         CombatController combat = s.Add<CombatController>("CombatController");
         combat.PlayerPrefab = Character("PlayerWarrior");
         if (combat.PlayerPrefab == null) Debug.LogWarning("[host] no data/prefabs/PlayerWarrior.json: no player");
+        combat._playerPrefabNames = new string[] { "PlayerWarriorDual", "PlayerWarrior" };
         combat._playerspawn = GameObject.Find("PlayerSpawn");
         EnemyManager enemies = s.Add<EnemyManager>("CombatController");
         EnemyDataBase table = GameManager.Instance._enemyDataList;

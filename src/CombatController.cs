@@ -184,8 +184,6 @@ public class CombatController : MonoBehaviour
     private Trigger[] _triggers = new Trigger[0];
     private List<Trigger> _triggersInside = new List<Trigger>();
 
-    private static string _afterHome = null;
-
     public static CombatController Instance
     {
         get
@@ -388,7 +386,13 @@ public class CombatController : MonoBehaviour
         {
             prefab = PlayerDualPrefab;
         }
-        GameManager.Instance.InstanceObject(prefab, pos, rot);
+        GameObject player = GameManager.Instance.InstanceObject(prefab, pos, rot);
+        // In a match the other peers make this player from its name (index 1 is PlayerPrefab,
+        // 0 the dual one), as NetworkManager.OnRPCNetworkInstanceObjectByPhoton reads it.
+        if (GameManager.Instance.SelectedGameMode == GameManager.GameMode.Multiplay && _playerPrefabNames.Length > 1)
+        {
+            NetworkManager.Instance.BindNetworkComponent(player, _playerPrefabNames[prefab == PlayerPrefab ? 1 : 0], pos, rot);
+        }
     }
 
     /// <summary>
@@ -774,12 +778,14 @@ public class CombatController : MonoBehaviour
     {
         GameManager.Instance.PlayerProfile.AddHardCurrency(-hc);
         PlayerPrefs.SetInt("CrashHc", PlayerPrefs.GetInt("CrashHc", 0) + hc);
+        PlayerPrefs.Save();
         GameManager.Instance.Save();
     }
 
     public void ClearCrashHc()
     {
         PlayerPrefs.SetInt("CrashHc", 0);
+        PlayerPrefs.Save();
     }
 
     /// <summary>
@@ -1045,6 +1051,13 @@ public class CombatController : MonoBehaviour
     private void GroupCleared(int groupId)
     {
         _groupEnemies.Remove(groupId);
+        // The flying dragon lands once its wave is dead, and leaves its crystal stage once the
+        // crystals are broken.
+        GameObject dragon = groupId == _dragonWaveGroupId || groupId == _dragonCrystalGroupId ? GameObject.FindWithTag("dragon") : null;
+        if (dragon != null)
+        {
+            dragon.SendMessage(groupId == _dragonWaveGroupId ? "Land" : "GoToNextBossStage", SendMessageOptions.DontRequireReceiver);
+        }
         _isWaveTimerOn = false;
         if (_hud != null)
         {
@@ -1308,7 +1321,8 @@ public class CombatController : MonoBehaviour
     }
 
     /// <summary>
-    /// Leaves combat for HOME; panel names the home screen to open once HOME is entered.
+    /// Leaves combat for HOME; panel names the home screen to open, which HomeUIController opens
+    /// from GameManager's GoTo flags once the home scene has started.
     /// </summary>
     private void GoHome(string panel)
     {
@@ -1318,47 +1332,26 @@ public class CombatController : MonoBehaviour
         {
             SummaryUIController.Instance.Hide();
         }
-        _afterHome = panel;
-        if (panel != null)
-        {
-            GameManager.Instance.EventOnEnterState -= OnEnterHome;
-            GameManager.Instance.EventOnEnterState += OnEnterHome;
-        }
-        GameManager.Instance.GotoState(GameManager.State.HOME);
-    }
-
-    private static void OnEnterHome(GameManager.State state)
-    {
-        if (state != GameManager.State.HOME)
-        {
-            return;
-        }
-        GameManager.Instance.EventOnEnterState -= OnEnterHome;
-        HomeUIController home = HomeUIController.Instance;
-        string panel = _afterHome;
-        _afterHome = null;
-        if (home == null)
-        {
-            return;
-        }
+        GameManager gm = GameManager.Instance;
         switch (panel)
         {
             case "inventory":
-                home.GoToInventory();
+                gm.GoToInventory = true;
                 break;
             case "skill":
-                home.GoToSkillUpgrade();
+                gm.GoToSkill = true;
                 break;
             case "store":
-                home.GoToStore();
+                gm.GoToStore = true;
                 break;
             case "gclobby":
-                home.DoToGCLobby();
+                gm.GoToGCLobby = true;
                 break;
             case "levelselect":
-                home.GoToLevelSelect();
+                gm.GoToLevelSelect = true;
                 break;
         }
+        gm.GotoState(GameManager.State.HOME);
     }
     #endregion
 

@@ -147,6 +147,19 @@ public class BootTests
     }
 
     [Fact]
+    public void UserInfoDebugScreenPostsEachAnswerOnTopOfItsLog()
+    {
+        TestGame.Boot();
+        Application.LoadLevel("TestGetUserInfoLib");
+        TestGame.Wait(0.1f);
+        TestGame.Do("tap GetUDID");
+        TestGame.Do("tap GetCurrentPlatformName");
+        Assert.Contains("GetCurrentPlatformName\nGetUDID\n", GUI.Shown);
+        TestGame.Do("tap ClearMessage");
+        Assert.DoesNotContain("GetCurrentPlatformName\nGetUDID\n", GUI.Shown);
+    }
+
+    [Fact]
     public void LoggerPrintsEnabledCategoriesOnlyInDebugOrStageBuilds()
     {
         System.IO.TextWriter console = System.Console.Out, errors = System.Console.Error;

@@ -1,0 +1,137 @@
+// Single-player combat and its loot, played from the start: a new player boots into the
+// tutorial level (data/scenes/Level_Tutorial.json), whose spawn zone under the start sends one
+// zombie_01 (data/prefabs/Enemy.json) at the warrior (data/prefabs/PlayerWarrior.json).
+using System;
+using UnityEngine;
+using Xunit;
+
+public class CombatTests
+{
+    // data/ beside tests/, for a build folder outside the tree.
+    static string Data([System.Runtime.CompilerServices.CallerFilePath] string file = "")
+    {
+        return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(file), "..", "..", "data");
+    }
+
+    static CombatController Tutorial()
+    {
+        if (Assets.Dir == null) Assets.Dir = Data();
+        TestGame.Boot();
+        TestGame.Wait(1);
+        Assert.Equal(GameManager.State.COMBAT, GameManager.Instance.CurrentState);
+        return CombatController.Instance;
+    }
+
+    static PlayerProfile Profile { get { return GameManager.Instance.PlayerProfile; } }
+
+    [Fact]
+    public void AttackButtonFightsTheTutorialToVictory()
+    {
+        CombatController cc = Tutorial();
+        PlayerWarrior player = (PlayerWarrior)cc.PlayerController;
+        // The warrior wears the save's sword (its Attacker) and the enemy came out of its spawn
+        // point and walks up under its AI.
+        Attacker sword = (Attacker)player._currentWeapon[0];
+        Assert.Equal(player, sword.Owner);
+        ActionController zombie = Assert.Single(cc.Enemys);
+        Assert.Equal("zombie_01", zombie._id);
+        Assert.Equal(200f, zombie.HitPoint);
+        Assert.True(zombie.transform.position.z < 3f);
+        Assert.True(TestGame.Find<HUD>().playersHudInfo[0].GetEnergyPercent() > 0.5f);
+
+        // ButtonInput polls the held button; the combo swings until the zombie is dead.
+        TestGame.Do("press ButtonInput/_button0");
+        for (int i = 0; i < 40 && zombie.IsAlive; i++) TestGame.Wait(0.5f);
+        TestGame.Do("release ButtonInput/_button0");
+        Assert.False(zombie.IsAlive);
+        Assert.True(zombie.HitPoint <= 0f);
+        Assert.True(GameManager.Instance.MaxComboHit >= 10);
+        // The zombie fought back.
+        Assert.True(player.HitPoint < player.FullHpValue);
+
+        // Its death clears the only wave group: the level is won and the summary shown.
+        TestGame.Wait(5);
+        Assert.Empty(cc.Enemys);
+        Assert.Equal(1, cc.KillCount);
+        Assert.Equal("SSS", SummaryUIController.Instance._rankText.Text);
+        Assert.True(Profile.MaxCombo >= 10);
+    }
+
+    [Fact]
+    public void DeadEnemysLootFallsAtItsPlaceAndIsPickedUp()
+    {
+        Tutorial();
+        Vector3 at = CombatController.Instance.Player.transform.position;
+        int sc = Profile.CurrentSoftCurrency;
+        // zombie_elite_01's group: money 30 (weight 4), helm_02 (1), element_02 (2); three rolls
+        // that always hit, each a coin crate (the double-coin buff may double it) collected after
+        // a second or an item at the
+        // player's feet, picked up into the level's bag.
+        LootManager.Loot("zombie_elite_01", 0, 1f, 3, at, null, new Vector3(0f, 5f, 0f));
+        TestGame.Wait(2);
+        int gained = Profile.CurrentSoftCurrency - sc;
+        int crates = 3 - Profile.TempInventory.Inventory.Count;
+        Assert.Equal(crates > 0, gained > 0);
+        if (crates > 0) Assert.Equal(0, gained % (30 * crates));
+        foreach (ItemInventory item in Profile.TempInventory.Inventory)
+            Assert.Contains(item.ItemData._nameId, new[] { "helm_02", "element_02" });
+
+        // A roll that never hits drops nothing.
+        LootManager.Loot("zombie_elite_01", 0, 0f, 3, at, null, Vector3.zero);
+        TestGame.Wait(2);
+        Assert.Equal(gained, Profile.CurrentSoftCurrency - sc);
+    }
+
+    // Presses attack again and again (held half a second each) until the enemy is dead, or 20 s;
+    // an enemy that walked past the warrior (units don't collide) is faced with the stick first.
+    static void Kill(ActionController enemy)
+    {
+        Transform player = CombatController.Instance.Player.transform;
+        for (int i = 0; i < 40 && enemy.IsAlive; i++)
+        {
+            Vector3 to = enemy.transform.position - player.position;
+            if (Vector3.Angle(player.forward, to) > 50f)
+            {
+                TestGame.Do(FormattableString.Invariant($"stick {to.x} {to.z}"));
+                TestGame.Do("stick 0 0");
+            }
+            TestGame.Do("press ButtonInput/_button0");
+            TestGame.Wait(0.5f);
+            TestGame.Do("release ButtonInput/_button0");
+        }
+        Assert.False(enemy.IsAlive);
+    }
+
+    [Fact]
+    public void ClearedGroupOpensItsDoorAndTheNextZoneSpawnsTheNext()
+    {
+        if (Assets.Dir == null) Assets.Dir = Data();
+        string dir = TestGame.Fresh();
+        TestGame.Boot(dir);
+        TutorialManager.Instance.IsTutorialLevelFinish = true;
+        TutorialManager.Instance.IsTutorialUIFInish = true;
+        GameManager.Instance.SaveImmediately();
+        TestGame.Boot(dir);
+        TestGame.Wait(2);
+        // Tower 1, floor 1 (data/scenes/Level_Tower01_01.json): a zone at the start with a
+        // zombie whose group opens Door1, and a second zone behind the door.
+        GameManager.Instance.SelectedStageId = "tower_01_level_01_normal";
+        GameManager.Instance.GotoState(GameManager.State.COMBAT);
+        TestGame.Wait(3);
+        CombatController cc = CombatController.Instance;
+        Collider door = TestGame.Find<MechanismSimple>()._normalModel.transform.Find("doorMesh").collider;
+        Assert.True(door.enabled);
+        Kill(Assert.Single(cc.Enemys));
+        TestGame.Wait(4);
+        Assert.False(door.enabled);
+        Assert.True(string.IsNullOrEmpty(SummaryUIController.Instance._rankText.Text));
+
+        // Walking through the door into the second zone spawns its zombie.
+        TestGame.Do("stick 0 1");
+        for (int i = 0; i < 100 && cc.Enemys.Count == 0; i++) TestGame.Wait(0.1f);
+        TestGame.Do("stick 0 0");
+        Kill(Assert.Single(cc.Enemys));
+        TestGame.Wait(5);
+        Assert.False(string.IsNullOrEmpty(SummaryUIController.Instance._rankText.Text));
+    }
+}
