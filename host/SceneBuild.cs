@@ -100,7 +100,7 @@ public class SceneBuild
     }
 
     /// <summary>Objects described in a JSON list, as a scene file holds them: each has a "name"
-    /// (a path under root, "" for root itself), optional "tag", "position" [x, y, z] and
+    /// (a path under root, "" for root itself), optional "tag", "position" [x, y, z], "active" and
     /// "components": class name to its field values (a string names another object under root
     /// for an object field; an enum field takes its name or number, an enum inside a list a
     /// number). What a layout leaves out stays unset, but for the tables from data/.</summary>
@@ -112,6 +112,7 @@ public class SceneBuild
             string path = (string)o["name"] == "" ? root : root + "/" + (string)o["name"];
             GameObject go = At(path);
             if (o.Keys.Contains("tag")) go.tag = (string)o["tag"];
+            if (o.Keys.Contains("active")) go.SetActive((bool)o["active"]);
             if (o.Keys.Contains("position"))
                 go.transform.position = new Vector3(F(o["position"][0]), F(o["position"][1]), F(o["position"][2]));
             if (!o.Keys.Contains("components")) continue;

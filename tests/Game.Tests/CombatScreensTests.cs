@@ -51,7 +51,7 @@ public class CombatScreensTests
         Assert.Equal(hc - 5, Profile.CurrentHardCurrency);   // AttackBuffPrice, charged once
         Assert.Equal(5, PlayerPrefs.GetInt("CrashHc", 0));
         Assert.False(pause._buffAttackButton.gameObject.activeSelf);
-        //Assert.Contains(cc.PlayerController._selfBufferEffect, b => b.BufferType == EW_BUFFER_TYPE.ATTACK);
+        Assert.Contains(cc.PlayerController._selfBufferEffect, b => b.BufferType == EW_BUFFER_TYPE.ATTACK);
 
         TestGame.Do("tap PauseWindow/_button3");
         Assert.False(SoundManager.Instance.EnableBGM);
@@ -104,6 +104,7 @@ public class CombatScreensTests
         CombatController cc = Combat("tower_01", "tower_01_level_01_normal");
         ResurgeWindow window = TestGame.Find<ResurgeWindow>();
         int hc = Profile.CurrentHardCurrency;
+        cc.PlayerController.HitPoint = 1f;
         cc.PlayerDeadNotification(true, true);
         TestGame.Wait(2.5f);
         Assert.True(window.IsShowing());
@@ -112,6 +113,8 @@ public class CombatScreensTests
         Assert.False(window.IsShowing());
         Assert.True(Profile.UseRreeHcToRevive);
         Assert.Equal(hc, Profile.CurrentHardCurrency);
+        TestGame.Wait(1.5f);   // the revive clip, then full health
+        Assert.Equal(cc.PlayerController.FullHpValue, cc.PlayerController.HitPoint);
 
         cc.PlayerDeadNotification(true, true);
         TestGame.Wait(2.5f);
@@ -167,9 +170,9 @@ public class CombatScreensTests
         Assert.Equal("A", Profile.GetLevelRank("tower_01_level_03_normal"));
         Assert.True(summary._rightButton.controlIsEnabled);
         // Experience from the fight's kills: 150 takes level 1 (100) to 2, and the HUD follows.
-        //cc.EnemyDeadAddXp(150);
-        //Assert.Equal(2, Profile.CurrentLevel);
-        //Assert.Equal("2", TestGame.Find<HUD>()._level.Text);
+        cc.EnemyDeadAddXp(150);
+        Assert.Equal(2, Profile.CurrentLevel);
+        Assert.Equal("2", TestGame.Find<HUD>()._level.Text);
         TestGame.Do("tap SummaryUI/_rightButton");
         TestGame.Wait(3);
         Assert.Equal(GameManager.State.HOME, GameManager.Instance.CurrentState);

@@ -22,6 +22,23 @@ public class CombatTests
         return CombatController.Instance;
     }
 
+    // A returning player (the tutorial done) sent into a level of a tower.
+    static CombatController Level(string stageId)
+    {
+        if (Assets.Dir == null) Assets.Dir = Data();
+        string dir = TestGame.Fresh();
+        TestGame.Boot(dir);
+        TutorialManager.Instance.IsTutorialLevelFinish = true;
+        TutorialManager.Instance.IsTutorialUIFInish = true;
+        GameManager.Instance.SaveImmediately();
+        TestGame.Boot(dir);
+        TestGame.Wait(2);
+        GameManager.Instance.SelectedStageId = stageId;
+        GameManager.Instance.GotoState(GameManager.State.COMBAT);
+        TestGame.Wait(1);
+        return CombatController.Instance;
+    }
+
     static PlayerProfile Profile { get { return GameManager.Instance.PlayerProfile; } }
 
     [Fact]
@@ -39,6 +56,13 @@ public class CombatTests
         Assert.True(zombie.transform.position.z < 3f);
         Assert.True(TestGame.Find<HUD>().playersHudInfo[0].GetEnergyPercent() > 0.5f);
 
+        // Hurt by the zombie's claws, the warrior drinks a health potion (the save holds three).
+        for (int i = 0; i < 10 && player.HitPoint >= player.FullHpValue; i++) TestGame.Wait(0.5f);
+        float hurt = player.HitPoint;
+        TestGame.Do("tap ButtonInput/_button4");
+        Assert.True(player.HitPoint > hurt);
+        Assert.Equal(2, Profile.PlayerInventory.GetDrugCount(0));
+
         // ButtonInput polls the held button; the combo swings until the zombie is dead.
         TestGame.Do("press ButtonInput/_button0");
         for (int i = 0; i < 40 && zombie.IsAlive; i++) TestGame.Wait(0.5f);
@@ -46,8 +70,6 @@ public class CombatTests
         Assert.False(zombie.IsAlive);
         Assert.True(zombie.HitPoint <= 0f);
         Assert.True(GameManager.Instance.MaxComboHit >= 10);
-        // The zombie fought back.
-        Assert.True(player.HitPoint < player.FullHpValue);
 
         // Its death clears the only wave group: the level is won and the summary shown.
         TestGame.Wait(5);
@@ -65,8 +87,7 @@ public class CombatTests
         int sc = Profile.CurrentSoftCurrency;
         // zombie_elite_01's group: money 30 (weight 4), helm_02 (1), element_02 (2); three rolls
         // that always hit, each a coin crate (the double-coin buff may double it) collected after
-        // a second or an item at the
-        // player's feet, picked up into the level's bag.
+        // a second or an item at the player's feet, picked up into the level's bag.
         LootManager.Loot("zombie_elite_01", 0, 1f, 3, at, null, new Vector3(0f, 5f, 0f));
         TestGame.Wait(2);
         int gained = Profile.CurrentSoftCurrency - sc;
@@ -105,20 +126,9 @@ public class CombatTests
     [Fact]
     public void ClearedGroupOpensItsDoorAndTheNextZoneSpawnsTheNext()
     {
-        if (Assets.Dir == null) Assets.Dir = Data();
-        string dir = TestGame.Fresh();
-        TestGame.Boot(dir);
-        TutorialManager.Instance.IsTutorialLevelFinish = true;
-        TutorialManager.Instance.IsTutorialUIFInish = true;
-        GameManager.Instance.SaveImmediately();
-        TestGame.Boot(dir);
-        TestGame.Wait(2);
         // Tower 1, floor 1 (data/scenes/Level_Tower01_01.json): a zone at the start with a
         // zombie whose group opens Door1, and a second zone behind the door.
-        GameManager.Instance.SelectedStageId = "tower_01_level_01_normal";
-        GameManager.Instance.GotoState(GameManager.State.COMBAT);
-        TestGame.Wait(3);
-        CombatController cc = CombatController.Instance;
+        CombatController cc = Level("tower_01_level_01_normal");
         Collider door = TestGame.Find<MechanismSimple>()._normalModel.transform.Find("doorMesh").collider;
         Assert.True(door.enabled);
         Kill(Assert.Single(cc.Enemys));
@@ -133,5 +143,51 @@ public class CombatTests
         Kill(Assert.Single(cc.Enemys));
         TestGame.Wait(5);
         Assert.False(string.IsNullOrEmpty(SummaryUIController.Instance._rankText.Text));
+    }
+
+    [Fact]
+    public void DesertTrapBlowsSandAroundItUntilBroken()
+    {
+        // Tower 1, floor 2 (data/scenes/Level_Tower01_02.json): a sand trap
+        // (data/prefabs/desert_trap_01.json) two steps ahead of the start.
+        CombatController cc = Level("tower_01_level_02_normal");
+        MechanismDesert trap = Assert.IsType<MechanismDesert>(Assert.Single(cc.Enemys));
+        Assert.Equal(EW_OBJECT_TYPE.OBJ_MECHANISM, trap.ObjectType);
+        float hp = cc.PlayerController.HitPoint;
+        TestGame.Wait(4);
+        Assert.True(cc.PlayerController.HitPoint < hp);
+        Kill(trap);
+        TestGame.Wait(8);
+        Assert.False(string.IsNullOrEmpty(SummaryUIController.Instance._rankText.Text));
+    }
+
+    [Fact]
+    public void SkillAndDefenceButtonsWhirlAndBlock()
+    {
+        CombatController cc = Tutorial();
+        PlayerWarrior player = (PlayerWarrior)cc.PlayerController;
+        ActionController zombie = Assert.Single(cc.Enemys);
+
+        // Defence held: the zombie's claws land on the guard, parried or absorbed, not on the warrior.
+        TestGame.Do("press ButtonInput/_button2");
+        TestGame.Wait(0.5f);
+        Assert.Equal((short)EW_STATE_LIST.STATE_DEFENCE, player.CurrentState);
+        float hp = player.HitPoint;
+        for (int i = 0; i < 40 && player.CurrentDefenseSkill.DefenseStep == EW_DEFENCE_ACTION.HOLD; i++) TestGame.Wait(0.1f);
+        Console.WriteLine("DBG " + player.CurrentDefenseSkill.DefenseStep + " st " + player.CurrentState + " hp " + player.HitPoint + "/" + hp + " z " + zombie.CurrentState + " d " + Vector3.Distance(zombie.transform.position, player.transform.position));
+        Assert.Contains(player.CurrentDefenseSkill.DefenseStep, new[] { EW_DEFENCE_ACTION.PARRYATT, EW_DEFENCE_ACTION.RECOIL });
+        Assert.Equal(hp, player.HitPoint);
+        TestGame.Do("release ButtonInput/_button2");
+        for (int i = 0; i < 40 && Vector3.Distance(zombie.transform.position, player.transform.position) > 2f; i++) TestGame.Wait(0.1f);
+
+        // The skill button whirls (the dash skill's first step, 10 rage) and hurts the zombie around.
+        float rage = player.PowerPoint, zombieHp = zombie.HitPoint;
+        TestGame.Do("press ButtonInput/_button1");
+        TestGame.Wait(0.1f);
+        Assert.Equal((short)EW_STATE_LIST.STATE_SKILL, player.CurrentState);
+        Assert.True(player.PowerPoint <= rage - 10f);
+        TestGame.Wait(0.3f);
+        TestGame.Do("release ButtonInput/_button1");
+        Assert.True(zombie.HitPoint < zombieHp);
     }
 }

@@ -11,7 +11,6 @@ public class HomeTests
     // the player HOME.
     static void Home()
     {
-        if (Assets.Dir == null) Assets.Dir = Data();
         string dir = TestGame.Fresh();
         TestGame.Boot(dir);
         TutorialManager.Instance.IsTutorialLevelFinish = true;
@@ -23,11 +22,6 @@ public class HomeTests
         Assert.Equal(GameManager.State.HOME, GameManager.Instance.CurrentState);
     }
 
-    // data/ beside tests/, for a build folder outside the tree.
-    static string Data([System.Runtime.CompilerServices.CallerFilePath] string file = "")
-    {
-        return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(file), "..", "..", "data");
-    }
 
     static string Panel() { return TestGame.Find<HomeUIController>().GetComponent<UIPanelManager>().CurrentPanel.name; }
 

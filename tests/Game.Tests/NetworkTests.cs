@@ -7,20 +7,11 @@ using Xunit;
 
 public class NetworkTests
 {
-    // data/ beside the sources when the tests run from a build folder elsewhere.
-    static NetworkTests() { if (Assets.Dir == null) Assets.Dir = Here() + "/../../data"; }
-    static string Here([System.Runtime.CompilerServices.CallerFilePath] string f = "") { return System.IO.Path.GetDirectoryName(f); }
-
     // A returning player (tutorial finished) on the home screen.
     static void Home()
     {
-        string dir = TestGame.Fresh();
-        TestGame.Boot(dir);
-        TutorialManager.Instance.IsTutorialLevelFinish = true;
-        TutorialManager.Instance.IsTutorialUIFInish = true;
-        GameManager.Instance.SaveImmediately();
-        TestGame.Boot(dir);
-        TestGame.Wait(3);
+        TestGame.Returning();
+        TestGame.Wait(1);
     }
 
     // Multiplayer, then the first visit's server picker: the server, OK; the lobby connects.

@@ -13,17 +13,7 @@ public class ShopTests
 
     // A returning player: a first start saved with the tutorials finished, then started again,
     // on the home screen with the initial save's 20 gems.
-    static string Returning()
-    {
-        string dir = TestGame.Fresh();
-        TestGame.Boot(dir);
-        TutorialManager.Instance.IsTutorialLevelFinish = true;
-        TutorialManager.Instance.IsTutorialUIFInish = true;
-        GameManager.Instance.SaveImmediately();
-        TestGame.Boot(dir);
-        TestGame.Wait(2);
-        return dir;
-    }
+    static string Returning() { return TestGame.Returning(); }
 
     static void OpenStore()
     {
@@ -119,6 +109,12 @@ public class ShopTests
         ItemInventory bought = TapCard("breast_01", false);
         TestGame.Do("tap InventoryUI/_buttonEquip");
         Assert.True(bought.ItemInfo.IsEquiped);
+        ItemCardBoxController card = null;
+        for (int i = 0; i < inv._list.Count; i++)
+            if (inv._list.GetItem(i).gameObject.GetComponent<ItemCardBoxController>().ItemInventory == bought)
+                card = inv._list.GetItem(i).gameObject.GetComponent<ItemCardBoxController>();
+        Assert.Equal(LanguageTextManager.GetString(bought.ItemData._displayName), card._itemName.Text);
+        Assert.Equal(LanguageTextManager.GetString("IDS_EQUIPPED"), card._equippedText.Text);
         ItemInventory old = TapCard("breast_01", false);
         int sc = Profile.CurrentSoftCurrency + (int)(old.GetScore() * old.ItemData._sellPrice);
         TestGame.Do("tap InventoryUI/_buttonSell");

@@ -37,6 +37,20 @@ public static class TestGame
         Wait(1);
     }
 
+    /// <summary>A returning player: a first start saved with the tutorials finished, then the
+    /// game started again on that save, on the home screen. Gives the save folder.</summary>
+    public static string Returning()
+    {
+        string dir = Fresh();
+        Boot(dir);
+        TutorialManager.Instance.IsTutorialLevelFinish = true;
+        TutorialManager.Instance.IsTutorialUIFInish = true;
+        GameManager.Instance.SaveImmediately();
+        Boot(dir);
+        Wait(2);
+        return dir;
+    }
+
     /// <summary>Lets that many seconds of frames pass.</summary>
     public static void Wait(float seconds) { Program.Run((int)Math.Ceiling(seconds * 30)); }
 
