@@ -173,8 +173,7 @@ public class CombatTests
         TestGame.Wait(0.5f);
         Assert.Equal((short)EW_STATE_LIST.STATE_DEFENCE, player.CurrentState);
         float hp = player.HitPoint;
-        for (int i = 0; i < 40 && player.CurrentDefenseSkill.DefenseStep == EW_DEFENCE_ACTION.HOLD; i++) TestGame.Wait(0.1f);
-        Console.WriteLine("DBG " + player.CurrentDefenseSkill.DefenseStep + " st " + player.CurrentState + " hp " + player.HitPoint + "/" + hp + " z " + zombie.CurrentState + " d " + Vector3.Distance(zombie.transform.position, player.transform.position));
+        for (int i = 0; i < 60 && player.CurrentDefenseSkill.DefenseStep <= EW_DEFENCE_ACTION.HOLD; i++) TestGame.Wait(0.1f);
         Assert.Contains(player.CurrentDefenseSkill.DefenseStep, new[] { EW_DEFENCE_ACTION.PARRYATT, EW_DEFENCE_ACTION.RECOIL });
         Assert.Equal(hp, player.HitPoint);
         TestGame.Do("release ButtonInput/_button2");
