@@ -33,7 +33,9 @@ public class EquipBase : IObjectEW
             int slot = (int)att.HitParames;
             if (slot >= 0 && slot < hitParams.Length)
             {
-                hitParams[slot] += att.HitValues;
+                // Attributes are whole percent points; the critical slots hold fractions.
+                bool percent = att.HitParames == EW_HIT_PARAMS.CRITICAL || att.HitParames == EW_HIT_PARAMS.CRITICAL_DAMAGE;
+                hitParams[slot] += percent ? att.HitValues * 0.01f : att.HitValues;
             }
             if (i == 0)
             {

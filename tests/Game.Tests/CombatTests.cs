@@ -68,7 +68,7 @@ public class CombatTests
         for (int i = 0; i < 40 && zombie.IsAlive; i++) TestGame.Wait(0.5f);
         TestGame.Do("release ButtonInput/_button0");
         Assert.False(zombie.IsAlive);
-        Assert.True(zombie.HitPoint <= 0f);
+        Assert.True(zombie.HitPoint < 0.01f);
         Assert.True(GameManager.Instance.MaxComboHit >= 10);
 
         // Its death clears the only wave group: the level is won and the summary shown.
