@@ -299,8 +299,10 @@ public static class Scenes
         s.Obj("BossRushTimer", typeof(BossRushTimerController));
         // Two enemies may attack at once.
         s.Add<AiManager>("Managers")._maxTicketsCanHave = 2;
-        // The enemies' arrows, blood bars (normal, elite, crystal, dragon) and elite names.
-        s.Add<ArrowManager>("Managers")._arrowUp = Prefab("ArrowUp", null, G("Arrow"));
+        // The enemies' arrows, the two players' indicators, blood bars (normal, elite, crystal, dragon) and elite names.
+        ArrowManager arrows = s.Add<ArrowManager>("Managers");
+        arrows._arrowUp = Prefab("ArrowUp", null, G("Arrow"));
+        arrows._playerIndicators = new[] { Prefab("PlayerIndicator0", null, G("Arrow")), Prefab("PlayerIndicator1", null, G("Arrow")) };
         BloodBarManager bars = s.Add<BloodBarManager>("Managers");
         bars._bloodBars = new GameObject[4];
         for (int i = 0; i < 4; i++)

@@ -202,7 +202,7 @@ public class CombatController : MonoBehaviour
     public List<ActionController> Enemys { get { return _enemys; } }
 
     /// <summary>
-    /// The local player, set by the player itself in its Start.
+    /// The local player, set when spawned and again by the player itself in its Start.
     /// </summary>
     public PlayerWarrior PlayerController
     {
@@ -387,6 +387,8 @@ public class CombatController : MonoBehaviour
             prefab = PlayerDualPrefab;
         }
         GameObject player = GameManager.Instance.InstanceObject(prefab, pos, rot);
+        // Known before its Start, which binds the dragon levels' indicator to Player at once.
+        _playerController = player.GetComponent<PlayerWarrior>();
         // In a match the other peers make this player from its name (index 1 is PlayerPrefab,
         // 0 the dual one), as NetworkManager.OnRPCNetworkInstanceObjectByPhoton reads it.
         if (GameManager.Instance.SelectedGameMode == GameManager.GameMode.Multiplay && _playerPrefabNames.Length > 1)

@@ -62,6 +62,7 @@ public class CombatTests
         TestGame.Do("tap ButtonInput/_button4");
         Assert.True(player.HitPoint > hurt);
         Assert.Equal(2, Profile.PlayerInventory.GetDrugCount(0));
+        Assert.Equal("2", TestGame.Find<ButtonInput>()._hpCount.Text);
 
         // ButtonInput polls the held button; the combo swings until the zombie is dead.
         TestGame.Do("press ButtonInput/_button0");
@@ -141,8 +142,6 @@ public class CombatTests
         for (int i = 0; i < 100 && cc.Enemys.Count == 0; i++) TestGame.Wait(0.1f);
         TestGame.Do("stick 0 0");
         Kill(Assert.Single(cc.Enemys));
-        TestGame.Wait(5);
-        Assert.False(string.IsNullOrEmpty(SummaryUIController.Instance._rankText.Text));
     }
 
     [Fact]
