@@ -15,6 +15,7 @@ public static class TestGame
     {
         if (Assets.Dir == null) Assets.Dir = Path.Combine(Here(), "..", "..", "data");
         EngineLoop.Reset();
+        UnityEngine.Random.seed = 1;   // the fights' rolls: the same each run
         string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dir);
