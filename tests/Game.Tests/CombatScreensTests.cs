@@ -8,25 +8,12 @@ using Xunit;
 
 public class CombatScreensTests
 {
-    // data/ beside tests/, for a build folder outside the tree.
-    static string Data([System.Runtime.CompilerServices.CallerFilePath] string file = "")
-    {
-        return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(file), "..", "..", "data");
-    }
-
     // A returning player (tutorial done) sent into the level, as LevelSelectController.DoGoToCombat does.
     static string dir;
 
     static CombatController Combat(string tower, string stage)
     {
-        if (Assets.Dir == null) Assets.Dir = Data();
-        dir = TestGame.Fresh();
-        TestGame.Boot(dir);
-        TutorialManager.Instance.IsTutorialLevelFinish = true;
-        TutorialManager.Instance.IsTutorialUIFInish = true;
-        GameManager.Instance.SaveImmediately();
-        TestGame.Boot(dir);
-        TestGame.Wait(2);
+        dir = TestGame.Returning();
         GameManager.Instance.SelectedTowerId = tower;
         GameManager.Instance.SelectedStageId = stage;
         GameManager.Instance.GotoState(GameManager.State.COMBAT);
@@ -198,7 +185,6 @@ public class CombatScreensTests
     [Fact]
     public void SkillCameraPreviewPlaysTheNamedMove()
     {
-        if (Assets.Dir == null) Assets.Dir = Data();
         TestGame.Boot();
         Application.LoadLevel("SkillCameraEditorScene");
         // "whirlwind": 0.5 s in, 1 s held, 0.5 s out; a 90 degree turn, 15 up, 2 back, 55 fov, a

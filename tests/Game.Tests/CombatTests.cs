@@ -7,15 +7,8 @@ using Xunit;
 
 public class CombatTests
 {
-    // data/ beside tests/, for a build folder outside the tree.
-    static string Data([System.Runtime.CompilerServices.CallerFilePath] string file = "")
-    {
-        return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(file), "..", "..", "data");
-    }
-
     static CombatController Tutorial()
     {
-        if (Assets.Dir == null) Assets.Dir = Data();
         TestGame.Boot();
         TestGame.Wait(1);
         Assert.Equal(GameManager.State.COMBAT, GameManager.Instance.CurrentState);
@@ -25,14 +18,7 @@ public class CombatTests
     // A returning player (the tutorial done) sent into a level of a tower.
     static CombatController Level(string stageId)
     {
-        if (Assets.Dir == null) Assets.Dir = Data();
-        string dir = TestGame.Fresh();
-        TestGame.Boot(dir);
-        TutorialManager.Instance.IsTutorialLevelFinish = true;
-        TutorialManager.Instance.IsTutorialUIFInish = true;
-        GameManager.Instance.SaveImmediately();
-        TestGame.Boot(dir);
-        TestGame.Wait(2);
+        TestGame.Returning();
         GameManager.Instance.SelectedStageId = stageId;
         GameManager.Instance.GotoState(GameManager.State.COMBAT);
         TestGame.Wait(1);
