@@ -9,6 +9,7 @@
 //   key NAME       press a key for one frame (key Escape is back)
 //   wait SECONDS   let that much time pass
 //   show           print the visible texts and buttons
+//   invite         Game Center's own invite (outside the game) to the other games on the server
 //   quit           quit (also at the end of input)
 // Options: --data-dir DIR (save and preferences, env UNITY_DATA_PATH), --assets DIR (data/),
 // --scene NAME (after the boot, play that editor or debug scene).
@@ -63,6 +64,7 @@ public static class Program
         else if (w[0] == "wait" && w.Length > 1 && double.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out secs))
             Run((int)Math.Ceiling(secs / Step));
         else if (w[0] == "show") Show();
+        else if (w[0] == "invite") GameCenterApp.Invite();
         else Console.WriteLine("commands: tap NAME [N] | press NAME [N] | release NAME [N] | stick X Z | key NAME | wait SECONDS | show | quit");
         Run(5);
         return true;

@@ -49,6 +49,8 @@ public static class Scenes
         s.Obj("GameManager/PluginManager", typeof(PluginManager));
         s.Add<NetworkManager>("GameManager/NetworkManager")._networkSyncComponentPrefab = NetworkSyncComponent();
         s.Obj("GameManager/NetworkManager", typeof(PhotonView), typeof(NetworkView));
+        // A player hosts a Game Center match unless he accepts an invite (the inspector's value).
+        s.Add<NetworkManager>("GameManager/NetworkManager")._isGCHost = true;
         s.Obj("GameManager/IAPManager", typeof(IAPManager));
         s.Obj("GameManager/StoreDataManager", typeof(StoreDataManager));
         s.Obj("GameManager/GiftManager", typeof(GiftManager));
@@ -64,6 +66,8 @@ public static class Scenes
         s.Obj("GameManager/GameCenterMultiplayerEventListener", typeof(GameCenterMultiplayerEventListener));
         s.Add<StateMessagePopupManager>("GameManager/StateMessagePopupManager")._generalPopupPrefab = Prefab("GeneralPopup", null, typeof(GeneralPopupControl));
         s.Finish();
+        // Photon's settings name the first server of the game's list (Game Center's link goes there).
+        PhotonNetwork.PhotonServerSettings.ServerAddress = gm.LateGameConst.PHOTON_SERVER_ADDRESS[0];
     }
 
     /// <summary>The scene loader: builds the named scene's objects.</summary>
@@ -257,6 +261,8 @@ public static class Scenes
         if (combat.PlayerPrefab == null) Debug.LogWarning("[host] no data/prefabs/PlayerWarrior.json: no player");
         combat._playerPrefabNames = new string[] { "PlayerWarriorDual", "PlayerWarrior" };
         combat._playerspawn = GameObject.Find("PlayerSpawn");
+        // Its view for the match's RPCs (a scene view: the same number in every game).
+        s.Add<PhotonView>("CombatController").viewID = new PhotonViewID(2, null);
         EnemyManager enemies = s.Add<EnemyManager>("CombatController");
         EnemyDataBase table = GameManager.Instance._enemyDataList;
         enemies._enemies = new Enemy[table == null ? 0 : table._dataTable.Length];

@@ -37,11 +37,7 @@ public class RoomCardBoxController : MonoBehaviour
     void Awake()
     {
         _joinButton.Text = LanguageTextManager.GetString("IDS_JOIN");
-    }
-	
-	// Use this for initialization
-	void Start()
-	{
+		// Cleared as the card is made, before the list fills it in that frame.
 		_roomName.Text = string.Empty;
         _stageName.Text = string.Empty;
         _levelName.Text = string.Empty;

@@ -1,5 +1,5 @@
-// Stand-in for Photon's PhotonPlayer: a player of this process (the only one there is), with its
-// room actor number, name and custom properties.
+// Stand-in for Photon's PhotonPlayer: this game's player or another game's in the same room, with
+// its room actor number, name and custom properties (this game's go to the server as they change).
 using System.Collections;
 
 public class PhotonPlayer
@@ -26,6 +26,7 @@ public class PhotonPlayer
 			if (e.Value == null) customProperties.Remove(e.Key);
 			else customProperties[e.Key] = e.Value;
 		}
+		if (isLocal) PhotonNetwork.SendPlayer();
 	}
 
 	public override string ToString()

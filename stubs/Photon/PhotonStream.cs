@@ -1,6 +1,6 @@
-// Stand-in for Photon's PhotonStream and PhotonMessageInfo. With no second machine no view state
-// is ever sent, so the stand-in never calls OnPhotonSerializeView; the stream still reads back in
-// order what was written to it.
+// Stand-in for Photon's PhotonStream and PhotonMessageInfo: the values a view's
+// OnPhotonSerializeView writes, in order, sent to the other games (PhotonNetwork.SendViews), where
+// the same method reads them back; and who sent a message, when.
 using System.Collections.Generic;
 
 public class PhotonStream
@@ -14,6 +14,15 @@ public class PhotonStream
 	{
 		isWriting = write;
 	}
+
+	internal PhotonStream(bool write, object[] values) : this(write)
+	{
+		data.AddRange(values);
+	}
+
+	internal int Count { get { return data.Count; } }
+
+	internal object[] ToArray() { return data.ToArray(); }
 
 	/// <summary>Writes the value when writing; otherwise reads the next value into it.</summary>
 	public void Serialize<T>(ref T value)

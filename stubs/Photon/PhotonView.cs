@@ -1,7 +1,9 @@
 // Stand-in for Photon's PhotonView and PhotonViewID: a view id on an object, found by number, and
-// RPCs delivered by name to the [RPC] methods of the components on the view's object. Only this
-// process is in the room, so targets that mean this machine (All, AllBuffered, the master client
-// when it is this one) run the method at once and Others reach nobody.
+// RPCs delivered by name to the [RPC] methods of the components on the view's object. Targets that
+// mean this game (All, AllBuffered, the master client when it is this one) run the method here at
+// once; the others of the room (All, Others, their buffered kinds, a master client elsewhere) get
+// it through the server. A view this game owns is written by the OnPhotonSerializeView of the
+// components on its object, and read back by the same method on the other games' view.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -65,11 +67,24 @@ public class PhotonView : MonoBehaviour
 			Debug.LogError("PhotonView.RPC " + methodName + ": not connected");
 			return;
 		}
-		bool local = target == PhotonTargets.All || target == PhotonTargets.AllBuffered
-			|| (target == PhotonTargets.MasterClient && PhotonNetwork.isMasterClient);
-		if (!local) return;
+		bool all = target == PhotonTargets.All || target == PhotonTargets.AllBuffered;
+		bool master = target == PhotonTargets.MasterClient;
 		object[] args = parameters ?? new object[0];
-		PhotonMessageInfo info = new PhotonMessageInfo(PhotonNetwork.player, PhotonNetwork.time);
+		if (!master || !PhotonNetwork.isMasterClient)
+			PhotonNetwork.SendRpc(master ? 1 : 0, target == PhotonTargets.AllBuffered || target == PhotonTargets.OthersBuffered, id.ID, methodName, args);
+		if (all || (master && PhotonNetwork.isMasterClient))
+			RunRpc(methodName, args, new PhotonMessageInfo(PhotonNetwork.player, PhotonNetwork.time));
+	}
+
+	internal static List<PhotonView> All()
+	{
+		views.RemoveAll(v => v == null);
+		return new List<PhotonView>(views);
+	}
+
+	/// <summary>Runs the [RPC] method of that name on the components of the view's object.</summary>
+	internal void RunRpc(string methodName, object[] args, PhotonMessageInfo info)
+	{
 		foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
 		{
 			MethodInfo m = FindRpc(mb.GetType(), methodName, args.Length);
@@ -82,6 +97,19 @@ public class PhotonView : MonoBehaviour
 				call[args.Length] = info;
 			}
 			try { m.Invoke(mb, call); }
+			catch (TargetInvocationException e) { Debug.LogError((e.InnerException ?? e).ToString()); }
+		}
+	}
+
+	/// <summary>Has the components of the view's object write (or read) their state.</summary>
+	internal void Serialize(PhotonStream stream, PhotonMessageInfo info)
+	{
+		foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
+		{
+			if (!mb.enabled) continue;
+			MethodInfo m = mb.GetType().GetMethod("OnPhotonSerializeView", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			if (m == null) continue;
+			try { m.Invoke(mb, new object[] { stream, info }); }
 			catch (TargetInvocationException e) { Debug.LogError((e.InnerException ?? e).ToString()); }
 		}
 	}
