@@ -258,6 +258,7 @@ public static class Scenes
         // data/prefabs/ID.json (else Enemy.json), as SceneBuild.FromJson reads a layout.
         CombatController combat = s.Add<CombatController>("CombatController");
         combat.PlayerPrefab = Character("PlayerWarrior");
+        combat.PlayerDualPrefab = combat.PlayerPrefab;   // the second player of a match: the same warrior here
         if (combat.PlayerPrefab == null) Debug.LogWarning("[host] no data/prefabs/PlayerWarrior.json: no player");
         combat._playerPrefabNames = new string[] { "PlayerWarriorDual", "PlayerWarrior" };
         combat._playerspawn = GameObject.Find("PlayerSpawn");

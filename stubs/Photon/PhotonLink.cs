@@ -22,6 +22,7 @@ internal sealed class PhotonLink : MonoBehaviour
 	static PhotonLink pump;
 	static volatile int id;
 	static float lastSerialize;
+	static readonly List<object[]> held = new List<object[]>();
 
 	/// <summary>This game's number on the server (0 without a link).</summary>
 	internal static int Id { get { return client != null ? id : 0; } }
@@ -101,30 +102,39 @@ internal sealed class PhotonLink : MonoBehaviour
 		pump = go.AddComponent<PhotonLink>();
 	}
 
-	// At the end of the frame: what came in, in order; an RPC to a view that already had one this
-	// frame waits for the next frame (a scene it asked for loads in between). Then, ten times a
-	// second, the state of this game's views goes out.
+	// At the end of the frame, what came in, in order. An RPC is for the level its sender was on:
+	// it waits until this game is on that level too (the scene a match starts loads in between),
+	// and is dropped once one from a later level has come. Then, ten times a second, the state of
+	// this game's views goes out.
 	void LateUpdate()
 	{
-		HashSet<int> served = new HashSet<int>();
 		object[] m;
-		while (PhotonNetwork.isMessageQueueRunning && inbox.TryPeek(out m))
+		while (PhotonNetwork.isMessageQueueRunning && inbox.TryDequeue(out m))
 		{
-			string kind = (string)m[0];
-			if (kind == "rpc" && !served.Add(PhotonNetwork.RpcView(m))) break;
-			inbox.TryDequeue(out m);
-			try
-			{
-				if (kind.StartsWith("gc")) GameCenterMultiplayerManager.Receive(m);
-				else PhotonNetwork.Receive(m);
-			}
-			catch (Exception e) { Debug.LogError(e.ToString()); }
+			if ((string)m[0] == "rpc") held.Add(m);
+			else Handle(m);
 		}
+		string level = Application.loadedLevelName;
+		int last = held.FindLastIndex(delegate (object[] h) { return PhotonNetwork.LevelOf(h) == level; });
+		List<object[]> now = held.GetRange(0, last + 1);
+		held.RemoveRange(0, last + 1);
+		foreach (object[] h in now)
+			if (PhotonNetwork.LevelOf(h) == level) Handle(h);
 		if (Time.time - lastSerialize >= 0.1f || Time.time < lastSerialize)
 		{
 			lastSerialize = Time.time;
 			PhotonNetwork.SendViews();
 		}
+	}
+
+	static void Handle(object[] m)
+	{
+		try
+		{
+			if (((string)m[0]).StartsWith("gc")) GameCenterMultiplayerManager.Receive(m);
+			else PhotonNetwork.Receive(m);
+		}
+		catch (Exception e) { Debug.LogError(e.ToString()); }
 	}
 }
 

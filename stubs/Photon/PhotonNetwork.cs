@@ -287,10 +287,11 @@ public static class PhotonNetwork
 	/// <summary>An RPC for the room's others (target 0) or its master client (1).</summary>
 	internal static void SendRpc(int target, bool buffered, int viewID, string method, object[] args)
 	{
-		if (current != null && !offline) PhotonLink.Send("rpc", target, buffered, Wire.Pack(new object[] { viewID, method, args }));
+		if (current != null && !offline) PhotonLink.Send("rpc", target, buffered, Wire.Pack(new object[] { viewID, method, args, Application.loadedLevelName }));
 	}
 
-	internal static int RpcView(object[] m) { return (int)((object[])Wire.Unpack((byte[])m[2]))[0]; }
+	/// <summary>The level the sender of an RPC was on.</summary>
+	internal static string LevelOf(object[] m) { return (string)((object[])Wire.Unpack((byte[])m[2]))[3]; }
 
 	/// <summary>The state of this game's views, written by their OnPhotonSerializeView, to the others.</summary>
 	internal static void SendViews()
@@ -305,7 +306,7 @@ public static class PhotonNetwork
 			v.Serialize(s, info);
 			if (s.Count > 0) states.Add(new object[] { v.viewID.ID, s.ToArray() });
 		}
-		if (states.Count > 0) PhotonLink.Send("view", Wire.Pack(states.ToArray()));
+		if (states.Count > 0) PhotonLink.Send("view", Wire.Pack(new object[] { Application.loadedLevelName, states.ToArray() }));
 	}
 
 	static PhotonPlayer PlayerOf(int actor)
@@ -364,7 +365,9 @@ public static class PhotonNetwork
 				break;
 			case "view":
 				PhotonMessageInfo from = new PhotonMessageInfo(PlayerOf((int)m[1]), time);
-				foreach (object[] s in (object[])Wire.Unpack((byte[])m[2]))
+				object[] sent = (object[])Wire.Unpack((byte[])m[2]);
+				if ((string)sent[0] != Application.loadedLevelName) break;
+				foreach (object[] s in (object[])sent[1])
 				{
 					PhotonView v = PhotonView.Find((int)s[0]);
 					if (v != null && (v.owner == null || !v.owner.isLocal)) v.Serialize(new PhotonStream(false, (object[])s[1]), from);
