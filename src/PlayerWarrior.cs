@@ -377,6 +377,7 @@ public class PlayerWarrior : ActionController {
             this.IsPlayerSelf = true;
         }
         else {
+            this.IsPlayerSelf = false;
             this.SetActionSwitchFlag(ActionSwitch.ACTION_SWITCH_NETWORK_MIRROR);
             this._canAccetInput = false;
             this.SetActionSwitchFlag(ActionSwitch.ACTION_SWITCH_NETWORK_INVISIBLE);

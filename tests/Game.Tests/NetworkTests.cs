@@ -161,6 +161,63 @@ public class NetworkTests : IDisposable
     }
 
     [Fact]
+    public void MatchRunsInBothGames()
+    {
+        TwoGames();
+        Lobby(TestGame.Do);
+        Lobby(l => b.Do(l));
+        CreateRoom("LobbyUI/CreateButton");
+        Assert.True(b.Shows("RoomCard(Clone)/_membersInfo: 1/2"));
+        b.Do("tap RoomCard(Clone)/_joinButton");
+        Assert.True(b.Shows("[panel] HomeUI/RoomPanel"));
+        TestGame.Wait(0.5f);
+        TestGame.Do("tap RoomUI/StartButton");
+        Assert.True(b.Shows("ButtonInput/_hpCount"));
+        TestGame.Wait(1);
+
+        // B's warrior, made here by its spawn RPC, moves as B moves it.
+        CombatController cc = CombatController.Instance;
+        PlayerWarrior other = UnityEngine.Object.FindObjectsOfType<PlayerWarrior>().Single(p => !p.IsMine);
+        Vector3 from = other.transform.position;
+        b.Do("stick 1 0", "wait 1", "stick 0 0");
+        TestGame.Wait(1);
+        Assert.True(other.transform.position.x > from.x + 1f, from + " to " + other.transform.position);
+
+        // The host's zombies: A kills the first, walks through the door, kills the second.
+        Kill(Assert.Single(cc.Enemys));
+        TestGame.Wait(4);
+        TestGame.Do("stick 0 1");
+        for (int i = 0; i < 100 && cc.Enemys.Count == 0; i++) TestGame.Wait(0.1f);
+        TestGame.Do("stick 0 0");
+        Kill(Assert.Single(cc.Enemys));
+        // The host's victory ends B's level too: both show the two-player summary.
+        Assert.True(b.Shows("MultiSummaryUI/_tipsText: " + S("IDS_MULTI_WAIT_HOST")));
+        TestGame.Wait(4);
+        Assert.True(MultiSummaryController.Instance.IsShowing);
+        Assert.Equal("1P", MultiSummaryController.Instance._idText.Text);
+    }
+
+    // Attack until the enemy is dead (B's frames run alongside), facing it first.
+    void Kill(ActionController enemy)
+    {
+        Transform player = CombatController.Instance.PlayerController.transform;
+        TestGame.Do("press ButtonInput/_button0");
+        for (int i = 0; i < 100 && enemy.IsAlive; i++)
+        {
+            Vector3 to = enemy.transform.position - player.position;
+            if (Vector3.Angle(player.forward, to) > 50f)
+            {
+                TestGame.Do(FormattableString.Invariant($"stick {to.x} {to.z}"));
+                TestGame.Do("stick 0 0");
+            }
+            TestGame.Wait(0.5f);
+            b.Do("wait 0.5");
+        }
+        TestGame.Do("release ButtonInput/_button0");
+        Assert.False(enemy.IsAlive);
+    }
+
+    [Fact]
     public void RoomOnALevelThePlayerHasNotUnlockedIsNotListed()
     {
         TestGame.Returning();
