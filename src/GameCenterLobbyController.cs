@@ -282,6 +282,8 @@ public class GameCenterLobbyController : MonoBehaviour
         // Join button hidden.
         NetworkManager.Instance._isGCHost = false;
         IsAutoJoinEnabled = true;
+        // The peer takes the host's part.
+        GameCenterMultiplayerBinding.sendRawMessageToAllPeers("GCReceiver", "receivedSwitchToHost", new byte[0], true);
         OnHostChanged();
     }
 

@@ -167,6 +167,8 @@ public class GameCenterMultiplayerEventListener : MonoBehaviour
     {
         Debug.Log("showInviteInterface");
         PopupManager.Instance.Close();
+        // Game Center's matchmaker takes the invite and connects the match.
+        GameCenterMultiplayerBinding.showMatchmakerWithMinPlayers(2, 2);
         NetworkManager.Instance._isGCHost = false;
         if (CombatController.Instance != null)
         {

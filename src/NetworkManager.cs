@@ -386,6 +386,14 @@ public class NetworkManager : MonoBehaviour{
 	{
 		SetRoomInfo();
 		_isServer = true;
+		// The Game Center host tells its guest where the room is: the server, then the room's name.
+		if(_multiConnMode == MULTI_CONNECTION_MODE.GC_INVITE_PHOTON_MODE)
+		{
+			GameCenterMultiplayerBinding.sendRawMessageToAllPeers("GCReceiver", "receivedHostServerRegion"
+				, System.Text.Encoding.UTF8.GetBytes(GameCenterLobbyController.Instance.HostServerAddress), true);
+			GameCenterMultiplayerBinding.sendRawMessageToAllPeers("GCReceiver", "receivedRoomName"
+				, System.Text.Encoding.UTF8.GetBytes(PhotonNetwork.room.name), true);
+		}
 	}
 	
 	private void OnPhotonPlayerConnected(PhotonPlayer player)

@@ -218,6 +218,32 @@ public class NetworkTests : IDisposable
     }
 
     [Fact]
+    public void GameCenterInviteBringsTheGuestIntoTheHostsRoom()
+    {
+        TwoGames();
+        Lobby(TestGame.Do);
+        TestGame.Do("tap LobbyUI/BackButton");
+        // A's player invites from Game Center's own app; B accepts in the game's popup.
+        TestGame.Do("invite");
+        Assert.True(b.Shows(S("IDS_MULTI_INVITE")));
+        b.Do("tap GeneralPopup(Clone)/_leftButton");
+        // The match connects; the peers' mode messages open both invite lobbies, A hosting.
+        Assert.True(b.Shows("GameCenterLobbyUI/_message: " + S("IDS_GAMECENTER_GUEST_MASSAGE")));
+        TestGame.Wait(1);
+        Assert.Equal("GameCenterLobbyPanel", Panel());
+        Assert.True(NetworkManager.Instance._isGCHost && GameCenterMultiplayerManager.IsConnneted);
+        Assert.False(GameCenterLobbyController.Instance._createButton.IsHidden());
+
+        // A's new room is hidden from the lobby; its name reaches B, which joins it by itself.
+        CreateRoom("GameCenterLobbyUI/_createButton");
+        Assert.False(PhotonNetwork.room.visible);
+        Assert.True(b.Shows("[panel] HomeUI/RoomPanel"));
+        TestGame.Wait(0.5f);
+        Assert.Equal(2, PhotonNetwork.room.playerCount);
+        Assert.True(RoomController.Instance._startButton.activeSelf);
+    }
+
+    [Fact]
     public void RoomOnALevelThePlayerHasNotUnlockedIsNotListed()
     {
         TestGame.Returning();
