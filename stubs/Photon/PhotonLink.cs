@@ -131,8 +131,8 @@ internal sealed class PhotonLink : MonoBehaviour
 	{
 		try
 		{
-			if (((string)m[0]).StartsWith("gc")) GameCenterMultiplayerManager.Receive(m);
-			else PhotonNetwork.Receive(m);
+			if (((string)m[0]).StartsWith("gc") || (string)m[0] == "closed") GameCenterMultiplayerManager.Receive(m);
+			if (!((string)m[0]).StartsWith("gc")) PhotonNetwork.Receive(m);
 		}
 		catch (Exception e) { Debug.LogError(e.ToString()); }
 	}

@@ -105,6 +105,9 @@ public static class GameCenterMultiplayerManager
 				peer = 0;
 				Raise(playerDisconnected, "G" + m[1]);
 				break;
+			case "closed":
+				if (peer != 0) Receive(new object[] { "gcdisconnected", peer });
+				break;
 			case "gcmsg":
 				GameObject go = GameObject.Find((string)m[1]);
 				if (go != null) go.SendMessage((string)m[2], (byte[])m[3], SendMessageOptions.DontRequireReceiver);
