@@ -375,6 +375,8 @@ public class PlayerWarrior : ActionController {
             this._NickName = NetworkManager.Instance.NickName;
             CombatController.Instance.OnSetNickNameText(_NID, this._NickName);
             this.IsPlayerSelf = true;
+            // A networked copy of the player: Start and the equipment update tell the others.
+            this.SetActionSwitchFlag(ActionSwitch.ACTION_SWITCH_IS_NOT_PLAYER_SELF);
         }
         else {
             this.IsPlayerSelf = false;

@@ -183,18 +183,30 @@ public class NetworkTests : IDisposable
         TestGame.Wait(1);
         Assert.True(other.transform.position.x > from.x + 1f, from + " to " + other.transform.position);
 
-        // The host's zombies: A kills the first, walks through the door, kills the second.
-        Kill(Assert.Single(cc.Enemys));
+        // B's warrior walks to the host's zombie and strikes it: the hits count here, at its owner.
+        ActionController zombie = Assert.Single(cc.Enemys);
+        float hp = zombie.HitPoint;
+        Vector3 to = zombie.transform.position - other.transform.position;
+        b.Do(FormattableString.Invariant($"stick {to.x} {to.z}"), "wait 0.7", "stick 0 0", "press ButtonInput/_button0");
+        for (int i = 0; i < 10; i++) { b.Do("wait 0.5"); TestGame.Wait(0.5f); }
+        b.Do("release ButtonInput/_button0");
+        Assert.True(zombie.HitPoint < hp);
+
+        // A finishes the first zombie, walks through the door and kills the second.
+        Kill(zombie);
         TestGame.Wait(4);
         TestGame.Do("stick 0 1");
         for (int i = 0; i < 100 && cc.Enemys.Count == 0; i++) TestGame.Wait(0.1f);
         TestGame.Do("stick 0 0");
         Kill(Assert.Single(cc.Enemys));
-        // The host's victory ends B's level too: both show the two-player summary.
+        // The host's victory ends B's level too: both show the two-player summary, with each other's name.
         Assert.True(b.Shows("MultiSummaryUI/_tipsText: " + S("IDS_MULTI_WAIT_HOST")));
+        Assert.Contains("MultiSummaryUI/_nickName2: " + NetworkManager.Instance.GetPlayerNameFull(NetworkManager.Instance.NickName), b.Do("show"));
         TestGame.Wait(4);
-        Assert.True(MultiSummaryController.Instance.IsShowing);
-        Assert.Equal("1P", MultiSummaryController.Instance._idText.Text);
+        MultiSummaryController summary = MultiSummaryController.Instance;
+        Assert.True(summary.IsShowing);
+        Assert.Equal("1P", summary._idText.Text);
+        Assert.Equal(NetworkManager.Instance.GetPlayerNameFull(other._NickName), summary._nickName2.Text);
     }
 
     // Attack until the enemy is dead (B's frames run alongside), facing it first.
