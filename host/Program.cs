@@ -9,12 +9,17 @@
 //   key NAME       press a key for one frame (key Escape is back)
 //   wait SECONDS   let that much time pass
 //   show           print the visible texts and buttons
+//   menu NAME [ARGS]   the editor's context menu: the [ContextMenu("NAME")] method of an active
+//                  object, or its method NAME with ARGS (arrays as a,b,c), as GameManager's cheats
+//   pause / resume the app goes to the background and comes back (OnApplicationPause)
 //   quit           quit (also at the end of input)
 // Options: --data-dir DIR (save and preferences, env UNITY_DATA_PATH), --assets DIR (data/),
-// --scene NAME (after the boot, play that editor or debug scene).
+// --scene NAME (after the boot, play that editor or debug scene), --tapjoy-points N (earned on
+// the offer wall).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -31,6 +36,7 @@ public static class Program
             if (args[i] == "--data-dir") Environment.SetEnvironmentVariable("UNITY_DATA_PATH", args[++i]);
             else if (args[i] == "--assets") Assets.Dir = args[++i];
             else if (args[i] == "--scene") scene = args[++i];
+            else if (args[i] == "--tapjoy-points") AAds.Tapjoy.Points = int.Parse(args[++i]);
         }
         if (Assets.Dir == null) { Console.Error.WriteLine("no data/ folder found (use --assets DIR)"); return 1; }
         Environment.SetEnvironmentVariable("UNITY_APP_DATA", Assets.Dir);
@@ -63,7 +69,9 @@ public static class Program
         else if (w[0] == "wait" && w.Length > 1 && double.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out secs))
             Run((int)Math.Ceiling(secs / Step));
         else if (w[0] == "show") Show();
-        else Console.WriteLine("commands: tap NAME [N] | press NAME [N] | release NAME [N] | stick X Z | key NAME | wait SECONDS | show | quit");
+        else if (w[0] == "menu" && w.Length > 1) Menu(line.Trim().Substring(4).Trim(), w);
+        else if (w[0] == "pause" || w[0] == "resume") EngineLoop.ApplicationPause(w[0] == "pause");
+        else Console.WriteLine("commands: tap NAME [N] | press NAME [N] | release NAME [N] | stick X Z | key NAME | wait SECONDS | show | menu NAME [ARGS] | pause | resume | quit");
         Run(5);
         return true;
     }
@@ -114,6 +122,43 @@ public static class Program
             else found[n - 1].Tap();
         }
         catch (Exception e) { Console.Error.WriteLine("[Exception] " + e); }
+    }
+
+    // As the inspector's context menu runs a method: the first active behaviour with a
+    // parameterless [ContextMenu(name)] method, else one with a method of that name taking the
+    // words after it as its arguments.
+    static void Menu(string name, string[] w)
+    {
+        string[] args = new string[w.Length - 2];
+        Array.Copy(w, 2, args, 0, args.Length);
+        foreach (bool byItem in new[] { true, false })
+            foreach (MonoBehaviour b in Object.FindObjectsOfType<MonoBehaviour>())
+                foreach (MethodInfo m in b.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    ParameterInfo[] ps = m.GetParameters();
+                    bool match = byItem
+                        ? ps.Length == 0 && Array.Exists((ContextMenu[])m.GetCustomAttributes(typeof(ContextMenu), true), c => c.menuItem == name)
+                        : m.Name == w[1] && ps.Length == args.Length;
+                    if (!match) continue;
+                    try
+                    {
+                        object[] values = new object[ps.Length];
+                        for (int i = 0; i < ps.Length; i++) values[i] = Arg(args[i], ps[i].ParameterType);
+                        m.Invoke(b, values);
+                    }
+                    catch (Exception e) { Console.Error.WriteLine("[Exception] " + (e.InnerException ?? e)); }
+                    return;
+                }
+        Console.WriteLine("no menu " + name);
+    }
+
+    static object Arg(string s, Type t)
+    {
+        if (!t.IsArray) return Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
+        string[] parts = s.Split(',');
+        Array a = Array.CreateInstance(t.GetElementType(), parts.Length);
+        for (int i = 0; i < parts.Length; i++) a.SetValue(Arg(parts[i], t.GetElementType()), i);
+        return a;
     }
 
     // Every visible text: SpriteTexts and control labels on active objects, not hidden. A path

@@ -1,6 +1,7 @@
 // Stand-in for the Android ads plugin (Tapjoy, PlayHaven, ChartBoost, custom buttons and Amazon
 // banners): no ad network is here; each call is recorded in Calls and printed, nothing is shown.
-// Tapjoy points stay at what was earned: none, so no points callback is ever sent.
+// Tapjoy points earned on the offer wall are a setting (Tapjoy.Points, host option --tapjoy-points),
+// answered to the game a second after it asks, as from the offer server.
 using System.Collections.Generic;
 
 public static class AAds
@@ -13,11 +14,31 @@ public static class AAds
 
 	public static class Tapjoy
 	{
-		public static void Init(string gameObjectName, string bannerSize) { Record("Tapjoy.Init " + gameObjectName + " " + bannerSize); }
+		static string listener;
+
+		/// <summary>Points earned on the offer wall and not yet cleared; set by the host or a test.</summary>
+		public static int Points;
+
+		public static void Init(string gameObjectName, string bannerSize)
+		{
+			listener = gameObjectName;
+			Record("Tapjoy.Init " + gameObjectName + " " + bannerSize);
+		}
 		public static void SetPadding(int left, int top, int right, int bottom) { Record("Tapjoy.SetPadding " + left + "," + top + "," + right + "," + bottom); }
-		/// <summary>Asks for the points earned; none were, so no onTapjoyPointsReceived follows.</summary>
-		public static void GetPoints() { Record("Tapjoy.GetPoints"); }
-		public static void ClearPoints() { Record("Tapjoy.ClearPoints"); }
+		/// <summary>Asks for the points earned: when there are any, onTapjoyPointsReceived(points)
+		/// follows on the Init object a second later.</summary>
+		public static void GetPoints()
+		{
+			Record("Tapjoy.GetPoints");
+			string points = Points.ToString();
+			if (Points > 0) StandInQueue.After(1f, delegate { StandInQueue.SendLater(listener, "onTapjoyPointsReceived", points); });
+		}
+
+		public static void ClearPoints()
+		{
+			Points = 0;
+			Record("Tapjoy.ClearPoints");
+		}
 		public static void Launch(bool showOffers) { Record("Tapjoy.Launch " + showOffers); }
 		public static void ShowFullScreenAd() { Record("Tapjoy.ShowFullScreenAd"); }
 		public static void ActionComplete(string actionId) { Record("Tapjoy.ActionComplete " + actionId); }

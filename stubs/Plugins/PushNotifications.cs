@@ -1,6 +1,6 @@
-// Stand-in for the push notification plugin: no push service is here. Registering gives this
-// machine a plain local device token; tags, badge number and calls are kept and printed, and
-// nothing is ever delivered.
+// Stand-in for the push notification plugin: no push service is here. As on Android, where the
+// plugin registers the device by itself, this machine has a plain local device token from the
+// start; tags, badge number and calls are kept and printed, and nothing is ever delivered.
 using System.Collections.Generic;
 
 public class PushNotifications
@@ -10,20 +10,14 @@ public class PushNotifications
 	public readonly List<string> Calls = new List<string>();
 	public readonly List<string> Tags = new List<string>();
 	public int BadgeNumber;
-	string deviceToken;
 
 	public static PushNotifications GetInstance() { return instance; }
 
 	public void SetUrbanAirshipCredentials(string key, string secret) { StandInQueue.Record(Calls, "PushNotifications.SetCredentials " + key); }
 
-	public void RegisterForRemoteNotificationTypes(int types)
-	{
-		deviceToken = "local-device-token";
-		StandInQueue.Record(Calls, "PushNotifications.RegisterForRemoteNotificationTypes " + types);
-	}
+	public void RegisterForRemoteNotificationTypes(int types) { StandInQueue.Record(Calls, "PushNotifications.RegisterForRemoteNotificationTypes " + types); }
 
-	/// <summary>Null until the device registered for remote notifications.</summary>
-	public string GetDeviceToken() { return deviceToken; }
+	public string GetDeviceToken() { return "local-device-token"; }
 
 	public void ClearRemoteNotifications() { StandInQueue.Record(Calls, "PushNotifications.ClearRemoteNotifications"); }
 

@@ -24,6 +24,13 @@ internal sealed class StandInQueue : MonoBehaviour
 		pending.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
 	}
 
+	/// <summary>Runs the action once that many seconds have passed, as a server's answer comes.</summary>
+	internal static void After(float seconds, Action action)
+	{
+		float due = Time.realtimeSinceStartup + seconds;
+		Later(delegate { if (Time.realtimeSinceStartup >= due) action(); else After(due - Time.realtimeSinceStartup, action); });
+	}
+
 	// The runner must be a live object of the engine (EngineLoop.Reset forgets every object).
 	static bool Running()
 	{

@@ -70,7 +70,7 @@ public class BootTests
         Assert.True(p.MissionIsFinished("mission_kill_01"));
         Assert.False(SoundManager.Instance.EnableBGM);
 
-        GM.NewGame();
+        TestGame.Do("menu New Game");
         p = GM.PlayerProfile;
         Assert.Equal(500, p.CurrentSoftCurrency);
         Assert.Null(p.PlayerInventory.GetItemInventory(GM.ItemDatabase["sword_02"]));
@@ -129,19 +129,17 @@ public class BootTests
 
         PlayerInventory inventory = GM.PlayerProfile.PlayerInventory;
         int count = inventory.Inventory.Count;
-        string[] atts = { "PHYSICAL_DAMAGE", "FIRE_DAMAGE", "CRITICAL" };
-        GM.cheatAddItemToInventory("sword_02", atts, new float[] { 30f, 5f, 3f });
-        GM.cheatAddItemToInventory("no_such_item", atts, new float[] { 1f, 1f, 1f });
+        TestGame.Do("menu cheatAddItemToInventory sword_02 PHYSICAL_DAMAGE,FIRE_DAMAGE,CRITICAL 30,5,3");
+        TestGame.Do("menu cheatAddItemToInventory no_such_item PHYSICAL_DAMAGE,FIRE_DAMAGE,CRITICAL 1,1,1");
         Assert.Equal(count + 1, inventory.Inventory.Count);
         Assert.Equal(3, inventory.GetItemInventory(GM.ItemDatabase["sword_02"]).EquipAttList._equipAttributes.Length);
-        GM.CheatUnlockAllLevel();
+        TestGame.Do("menu CheatUnlockAllLevel");
         Assert.All(GM._levelDataBase._dataTable, l => Assert.True(GM.PlayerProfile.IsLevelUnLocked(l._levelId)));
         Assert.True(GM.SaveImmediately());
 
         string saved = System.IO.File.ReadAllText(file);
         GM.PlayerProfile.AddSoftCurrency(1000);
-        GM.CheatCrash();
-        TestGame.Wait(0.1f);
+        TestGame.Do("menu CheatCrash");
         Assert.Null(GameManager.Instance);
         Assert.Equal(saved, System.IO.File.ReadAllText(file));
     }
@@ -187,14 +185,19 @@ public class BootTests
     [Fact]
     public void DeviceTierComesFromTheCoresNotTheNameTable()
     {
-        TestGame.Boot();
-        DeviceLODSetting table = GM._lodSettings;
-        Assert.Equal(3, table.LODSettings.Length);
-        // No entry names this machine (its name is blank): the fixed default.
-        Assert.Equal(3, DeviceNameChecker.GetDeviceLevelFromSetting(table));
-        // Four cores: the top tier, which turns the blade effect on.
-        Assert.Equal(4, GM.GetDeviceLevel());
-        Assert.Equal("high_end", GM.DeviceLevel);
-        Assert.True(BladeSlide.isEffectOn);
+        try
+        {
+            SystemInfo.processorCount = 1;   // as under taskset -c 0
+            TestGame.Boot();
+            DeviceLODSetting table = GM._lodSettings;
+            Assert.Equal(3, table.LODSettings.Length);
+            // No entry names this machine (its name is blank): the fixed default.
+            Assert.Equal(3, DeviceNameChecker.GetDeviceLevelFromSetting(table));
+            // One core and an unlisted GPU: the lowest tier, with the blade effect off.
+            Assert.Equal(0, GM.GetDeviceLevel());
+            Assert.Equal("low_end", GM.DeviceLevel);
+            Assert.False(BladeSlide.isEffectOn);
+        }
+        finally { SystemInfo.processorCount = System.Environment.ProcessorCount; }
     }
 }

@@ -87,7 +87,8 @@ public class MetaTests
         public void Dispose() { http.Close(); }
     }
 
-    // The gift server's encoding of its JSON: base64, each character swapped along GiftManager's table.
+    // The gift server's encoding of its JSON (and the purchase record's): base64, each character
+    // swapped along GiftManager's table.
     static string EncodeGift(string json)
     {
         char[] s = Convert.ToBase64String(Encoding.UTF8.GetBytes(json)).ToCharArray();
@@ -326,11 +327,14 @@ public class MetaTests
     // ---------------- 26 plugins ----------------
 
     [Fact]
-    public void TapjoyPointsReceivedAreCreditedAndShown()
+    public void TapjoyPointsEarnedAreCreditedAndShownWhenTheGameComesBack()
     {
         Home();
         int hc = Profile.CurrentHardCurrency;
-        GameObject.Find("GameManager").SendMessage("onTapjoyPointsReceived", "25");   // the plugin's answer
+        AAds.Tapjoy.Points = 25;   // earned on the offer wall
+        TestGame.Do("pause");
+        TestGame.Do("resume");
+        TestGame.Wait(1);
         Assert.Equal(hc + 25, Profile.CurrentHardCurrency);
         Assert.Equal("25 gems awarded!", Text<GeneralPopupControl>(p => p._message));
         Assert.True(HomeUIController.Instance.isShowingAnyPopUp);
@@ -342,32 +346,52 @@ public class MetaTests
         try
         {
             Home();
-            EngineLoop.ApplicationPause(true);
+            TestGame.Do("pause");
             ANotificationManager.Notification n = Assert.Single(ANotificationManager.Scheduled);
             Assert.Equal("Your warriors are calling you!", n.message);
             Assert.Equal(20, DateTime.Now.AddSeconds(n.secondsFromNow + 1).Hour);
-            EngineLoop.ApplicationPause(false);
+            TestGame.Do("resume");
             Assert.Empty(ANotificationManager.Scheduled);
 
             PluginManager._localPushNotification = false;
-            EngineLoop.ApplicationPause(true);
+            TestGame.Do("pause");
             Assert.Empty(ANotificationManager.Scheduled);
         }
         finally { PluginManager._localPushNotification = true; }
     }
 
     [Fact]
-    public void DeviceIsRegisteredWithThePushServerOnceItHasAToken()
+    public void DeviceIsRegisteredWithThePushServerAtStart()
     {
         using (Server server = new Server(path => null))
         {
             Home(server.Here);
-            PushNotifications.GetInstance().RegisterForRemoteNotificationTypes(7);   // the push service answers
             for (int i = 0; i < 30 && !server.Got.Any(g => g.StartsWith("POST /push/register")); i++) TestGame.Wait(0.1f);
             string post = server.Got.First(g => g.StartsWith("POST /push/register"));
             Assert.Contains("\"token\":\"local-device-token\"", post);
             Assert.Contains("\"level\":" + Profile.CurrentLevel, post);
         }
+    }
+
+    // ---------------- the editor's context menu ----------------
+
+    [Fact]
+    public void MenuParseDataReadsThePurchaseRecordSoTheStoreOffersTheOneTimePack()
+    {
+        string dir = Home();
+        File.WriteAllText(Path.Combine(dir, "iapPurchasedData"), EncodeGift("{\"last_iap_id\": \"iap_hc_1\", \"last_iap_price\": 0.99, \"biggest_iap_id\": \"iap_hc_1\", \"biggest_iap_price\": 0.99}"));
+        TestGame.Do("menu Parse Data");
+        TestGame.Do("tap StoreButton");
+        TestGame.Wait(1);
+        Assert.Equal("Chest of Gems", TestGame.Find<IapOneTimeRecommendPopupController>()._packNameText.Text);
+    }
+
+    [Fact]
+    public void MenuInviteRequestShowsTheInvitePopup()
+    {
+        Home();
+        TestGame.Do("menu inviteRequestWasReceived");
+        Assert.Equal("You are invited to a match. Join?", Text<GeneralPopupControl>(p => p._message));
     }
 
     [Fact]
