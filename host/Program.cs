@@ -88,42 +88,6 @@ public static class Program
         return float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : 0f;
     }
 
-    // A thumb on the combat scene's on-screen stick.
-    static void Stick(float x, float z)
-    {
-        CombatController.JoyStick stick = Object.FindObjectOfType<CombatController.JoyStick>();
-        if (stick == null) { Console.WriteLine("no stick"); return; }
-        stick.Stick(x != 0f || z != 0f, new Vector3(x, 0f, z).normalized);
-    }
-
-    static void Key(string name)
-    {
-        KeyCode k;
-        if (!Enum.TryParse(name, true, out k)) { Console.WriteLine("no key " + name); return; }
-        Input.SetKeyDown(k);
-        EngineLoop.Frame(Step);
-        Input.SetKeyUp(k);
-    }
-
-    static void Tap(string name, int n, string how = "tap")
-    {
-        List<AutoSpriteControlBase> found = new List<AutoSpriteControlBase>();
-        foreach (AutoSpriteControlBase c in Object.FindObjectsOfType<AutoSpriteControlBase>())
-        {
-            string path = PathOf(c.transform);
-            if (path == name || path.EndsWith("/" + name)) found.Add(c);
-        }
-        if (found.Count < n && GUI.Shown.Contains("[" + name + "]")) { GUI.Press = name; return; }
-        if (found.Count < n) { Console.WriteLine("no active control " + name + (n > 1 ? " #" + n : "")); return; }
-        try
-        {
-            if (how == "press") found[n - 1].Press();
-            else if (how == "release") found[n - 1].Release();
-            else found[n - 1].Tap();
-        }
-        catch (Exception e) { Console.Error.WriteLine("[Exception] " + e); }
-    }
-
     // As the inspector's context menu runs a method: the first active behaviour with a
     // parameterless [ContextMenu(name)] method, else one with a method of that name taking the
     // words after it as its arguments.
@@ -159,6 +123,42 @@ public static class Program
         Array a = Array.CreateInstance(t.GetElementType(), parts.Length);
         for (int i = 0; i < parts.Length; i++) a.SetValue(Arg(parts[i], t.GetElementType()), i);
         return a;
+    }
+
+    // A thumb on the combat scene's on-screen stick.
+    static void Stick(float x, float z)
+    {
+        CombatController.JoyStick stick = Object.FindObjectOfType<CombatController.JoyStick>();
+        if (stick == null) { Console.WriteLine("no stick"); return; }
+        stick.Stick(x != 0f || z != 0f, new Vector3(x, 0f, z).normalized);
+    }
+
+    static void Key(string name)
+    {
+        KeyCode k;
+        if (!Enum.TryParse(name, true, out k)) { Console.WriteLine("no key " + name); return; }
+        Input.SetKeyDown(k);
+        EngineLoop.Frame(Step);
+        Input.SetKeyUp(k);
+    }
+
+    static void Tap(string name, int n, string how = "tap")
+    {
+        List<AutoSpriteControlBase> found = new List<AutoSpriteControlBase>();
+        foreach (AutoSpriteControlBase c in Object.FindObjectsOfType<AutoSpriteControlBase>())
+        {
+            string path = PathOf(c.transform);
+            if (path == name || path.EndsWith("/" + name)) found.Add(c);
+        }
+        if (found.Count < n && GUI.Shown.Contains("[" + name + "]")) { GUI.Press = name; return; }
+        if (found.Count < n) { Console.WriteLine("no active control " + name + (n > 1 ? " #" + n : "")); return; }
+        try
+        {
+            if (how == "press") found[n - 1].Press();
+            else if (how == "release") found[n - 1].Release();
+            else found[n - 1].Tap();
+        }
+        catch (Exception e) { Console.Error.WriteLine("[Exception] " + e); }
     }
 
     // Every visible text: SpriteTexts and control labels on active objects, not hidden. A path
