@@ -10,12 +10,17 @@
 //   wait SECONDS   let that much time pass
 //   show           print the visible texts and buttons
 //   invite         Game Center's own invite (outside the game) to the other games on the server
+//   menu NAME [ARGS]   the editor's context menu: the [ContextMenu("NAME")] method of an active
+//                  object, or its method NAME with ARGS (arrays as a,b,c), as GameManager's cheats
+//   pause / resume the app goes to the background and comes back (OnApplicationPause)
 //   quit           quit (also at the end of input)
 // Options: --data-dir DIR (save and preferences, env UNITY_DATA_PATH), --assets DIR (data/),
-// --scene NAME (after the boot, play that editor or debug scene).
+// --scene NAME (after the boot, play that editor or debug scene), --tapjoy-points N (earned on
+// the offer wall).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -32,6 +37,7 @@ public static class Program
             if (args[i] == "--data-dir") Environment.SetEnvironmentVariable("UNITY_DATA_PATH", args[++i]);
             else if (args[i] == "--assets") Assets.Dir = args[++i];
             else if (args[i] == "--scene") scene = args[++i];
+            else if (args[i] == "--tapjoy-points") AAds.Tapjoy.Points = int.Parse(args[++i]);
         }
         if (Assets.Dir == null) { Console.Error.WriteLine("no data/ folder found (use --assets DIR)"); return 1; }
         Environment.SetEnvironmentVariable("UNITY_APP_DATA", Assets.Dir);
@@ -65,7 +71,9 @@ public static class Program
             Run((int)Math.Ceiling(secs / Step));
         else if (w[0] == "show") Show();
         else if (w[0] == "invite") GameCenterApp.Invite();
-        else Console.WriteLine("commands: tap NAME [N] | press NAME [N] | release NAME [N] | stick X Z | key NAME | wait SECONDS | show | quit");
+        else if (w[0] == "menu" && w.Length > 1) Menu(line.Trim().Substring(4).Trim(), w);
+        else if (w[0] == "pause" || w[0] == "resume") EngineLoop.ApplicationPause(w[0] == "pause");
+        else Console.WriteLine("commands: tap NAME [N] | press NAME [N] | release NAME [N] | stick X Z | key NAME | wait SECONDS | show | invite | menu NAME [ARGS] | pause | resume | quit");
         Run(5);
         return true;
     }
@@ -80,6 +88,43 @@ public static class Program
     {
         float f;
         return float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : 0f;
+    }
+
+    // As the inspector's context menu runs a method: the first active behaviour with a
+    // parameterless [ContextMenu(name)] method, else one with a method of that name taking the
+    // words after it as its arguments.
+    static void Menu(string name, string[] w)
+    {
+        string[] args = new string[w.Length - 2];
+        Array.Copy(w, 2, args, 0, args.Length);
+        foreach (bool byItem in new[] { true, false })
+            foreach (MonoBehaviour b in Object.FindObjectsOfType<MonoBehaviour>())
+                foreach (MethodInfo m in b.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    ParameterInfo[] ps = m.GetParameters();
+                    bool match = byItem
+                        ? ps.Length == 0 && Array.Exists((ContextMenu[])m.GetCustomAttributes(typeof(ContextMenu), true), c => c.menuItem == name)
+                        : m.Name == w[1] && ps.Length == args.Length;
+                    if (!match) continue;
+                    try
+                    {
+                        object[] values = new object[ps.Length];
+                        for (int i = 0; i < ps.Length; i++) values[i] = Arg(args[i], ps[i].ParameterType);
+                        m.Invoke(b, values);
+                    }
+                    catch (Exception e) { Console.Error.WriteLine("[Exception] " + (e.InnerException ?? e)); }
+                    return;
+                }
+        Console.WriteLine("no menu " + name);
+    }
+
+    static object Arg(string s, Type t)
+    {
+        if (!t.IsArray) return Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
+        string[] parts = s.Split(',');
+        Array a = Array.CreateInstance(t.GetElementType(), parts.Length);
+        for (int i = 0; i < parts.Length; i++) a.SetValue(Arg(parts[i], t.GetElementType()), i);
+        return a;
     }
 
     // A thumb on the combat scene's on-screen stick.
