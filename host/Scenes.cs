@@ -185,7 +185,22 @@ public static class Scenes
         detail._equippedAttributeText = s.Many<SpriteText>(detail, "_equippedAttributeText", 4);
         s.Obj("EquipmentUpgradeUI", typeof(EquipmentUpgradeController));
         s.Obj("EquipmentUpgradeSuccessUI", typeof(EquipmentUpgradeSuccessUIController));
-        s.Obj("SkillUpgradeUI", typeof(SkillUpgradeController));
+        // The skill screen's controls, on its panel: a route's coin button is named after its
+        // upgrade key ("dash_damage"), its gem button KEY_gems, with its level and unlock texts.
+        SkillUpgradeController skills = s.Add<SkillUpgradeController>("SkillUpgradeUI");
+        skills._scButtons = new UIButton[9]; skills._hcButtons = new UIButton[9];
+        skills._levelTexts = new SpriteText[9]; skills._unlockTexts = new SpriteText[9];
+        string[] routes = { "dash_damage", "dash_rage", "dash_special", "defense_damage", "defense_rage", "defense_special", "charge_damage", "charge_rage", "charge_special" };
+        for (int i = 0; i < 9; i++)
+        {
+            string at = "HomeUI/SkillUpgradePanel/" + routes[i];
+            skills._scButtons[i] = s.Add<UIButton>(at);
+            skills._hcButtons[i] = s.Add<UIButton>(at + "_gems");
+            skills._levelTexts[i] = s.Add<SpriteText>(at + "/level");
+            skills._unlockTexts[i] = s.Add<SpriteText>(at + "/unlock");
+        }
+        skills._upgradeAllButton = s.Add<UIButton>("HomeUI/SkillUpgradePanel/UpgradeAll");
+        s.Button("HomeUI/SkillUpgradePanel/BackButton", skills, "BackButtonTapped");
         s.Obj("ItemPackDetailUI", typeof(ItemPackDetailController));
         s.Obj("IAPPackDetailUI", typeof(IAPPackDetailController));
         s.Obj("RecommendIAPPopup", typeof(RecommendIAPPopupController));

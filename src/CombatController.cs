@@ -1018,7 +1018,7 @@ public class CombatController : MonoBehaviour
             _enemys.Remove(controller);
             if (controller.ObjectType == EW_OBJECT_TYPE.OBJ_ENEMY && GameManager.Instance != null)
             {
-                GameManager.Instance.PlayerProfile.AddKill(controller._id);
+                GameManager.Instance.PlayerProfile.AddKill(GameManager.Instance.EnemyDataManager[controller._id]._type);
             }
         }
         List<int> groupIds = new List<int>(_groupEnemies.Keys);

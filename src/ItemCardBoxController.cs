@@ -2,7 +2,8 @@
  * One card of the inventory list. FillData shows an inventory item on it: its picture, its name,
  * how many the player holds for stacked items (potions, elements) or its score for equipment,
  * and whether it is equipped or new. Tapping the card selects its item, through the handler
- * FillData was given or else the inventory screen's; the selected card shows its frame.
+ * FillData was given or else the inventory screen's; the selected card shows its frame. A weapon
+ * or armour card's detail button opens the item detail, compared with the worn item.
  */
 using System;
 using UnityEngine;
@@ -21,6 +22,7 @@ public class ItemCardBoxController : MonoBehaviour
 	public SpriteBase _selectedFrame;
 	public Transform _itemIconAnchor;
 	public UIButton _button;
+	public UIButton _detailButton;
 
 	private CardMode _cardMode = CardMode.INVENTORY;
 	private ItemInventory _itemInventory = null;
@@ -77,6 +79,13 @@ public class ItemCardBoxController : MonoBehaviour
 			_button.scriptWithMethodToInvoke = this;
 			_button.methodToInvoke = "OnTap";
 		}
+		if (_detailButton != null)
+		{
+			ItemData.ItemType type = ItemData.GetItemType(data);
+			_detailButton.Hide(type != ItemData.ItemType.Weapon && type != ItemData.ItemType.Armor);
+			_detailButton.scriptWithMethodToInvoke = this;
+			_detailButton.methodToInvoke = "ShowDetail";
+		}
 
 		bool isSelected = (InventoryController.Instance != null && InventoryController.Instance.SelectItemInventory == item);
 		Selected = isSelected;
@@ -126,6 +135,19 @@ public class ItemCardBoxController : MonoBehaviour
 		{
 			InventoryController.Instance.OnItemSelected(this, _itemInventory);
 		}
+	}
+
+	/// <summary>
+	/// Not during the UI tutorial, as the store's detail button.
+	/// </summary>
+	public void ShowDetail()
+	{
+		if (_itemInventory == null || TutorialManager.Instance.IsTutorialUI)
+		{
+			return;
+		}
+		PluginManager.Instance.ShowAd(false);
+		ItemDetailController.Instance.ShowDetail(_itemInventory.ItemData, _itemInventory.ItemInfo, ItemDetailController.ItemDetailMode.MODE_INVENTORY);
 	}
 
 	/// <summary>

@@ -184,6 +184,30 @@ public class HomeTests
     }
 
     [Fact]
+    public void SkillScreenBuysDashDamageFromLevelTwoAndTheNextFightUsesIt()
+    {
+        Home();
+        TestGame.Do("tap SkillButton");
+        Assert.Equal("SkillUpgradePanel", Panel());
+        TestGame.Do("tap SkillUpgradePanel/dash_damage");   // unlocks at level 2
+        Assert.Equal(500, Profile.CurrentSoftCurrency);
+        Assert.Equal("Unlocks at level 2", TestGame.Find<NotificationControl>()._messageText.Text);
+        Profile.AddXP(100);
+        TestGame.Do("tap SkillUpgradePanel/dash_damage");
+        Assert.Equal(0, Profile.CurrentSoftCurrency);
+        Assert.Equal("Level 1", GameObject.Find("HomeUI/SkillUpgradePanel/dash_damage/level").GetComponent<SpriteText>().Text);
+        TestGame.Do("tap SkillUpgradePanel/dash_rage");   // 500 coins more
+        Assert.Equal("Not enough coins.", TestGame.Find<GeneralPopupControl>()._message.Text);
+        Assert.Equal(0, Profile.GetSkillUpgradLevel("dash_rage"));
+        TestGame.Do("tap SkillUpgradePanel/BackButton");
+        Assert.True(Profile.MissionIsFinished("mission_skill_01"));
+        Tower("tower_01");
+        TestGame.Do("tap _levelSelectButtons_0");
+        TestGame.Wait(3);
+        Assert.Equal(1.1f, TestGame.Find<SkillBase>().CurrentDamageScale);
+    }
+
+    [Fact]
     public void BossRushStagesCountTriesResetDailyAndTimeTheFight()
     {
         Home();

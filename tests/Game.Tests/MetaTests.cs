@@ -169,6 +169,23 @@ public class MetaTests
         Assert.False(card._btnGetReward.controlIsEnabled);
     }
 
+    [Fact]
+    public void TheTutorialsKillCountsOnTheKillQuestCard()
+    {
+        string dir = TestGame.Fresh();
+        Launch(dir);
+        TestGame.Do("press ButtonInput/_button0");
+        TestGame.Wait(20);
+        TestGame.Do("release ButtonInput/_button0");
+        TestGame.Wait(6);
+        TutorialManager.Instance.IsTutorialLevelFinish = true;
+        TutorialManager.Instance.IsTutorialUIFInish = true;
+        GameManager.Instance.SaveImmediately();
+        Launch(dir);
+        TestGame.Do("tap QuestButton");
+        Assert.Equal("1/10", MissionUIController.Instance.Cards[0]._countText.Text);
+    }
+
     // A signed-in player of the social platform, keeping what is reported.
     sealed class SignedIn : ISocialPlatform, ILocalUser
     {
@@ -203,8 +220,16 @@ public class MetaTests
                 Profile.SetMissionFinishedFlag(id, true);
                 Profile.SetMissionGetRewardFlag(id, true);
             }
-            Profile.LevelPlayerTimes["tower_01"] = 1;
-            TestGame.Do("tap _storeBack");
+            // Tower 1's last floor won.
+            GameManager.Instance.SelectedTowerId = "tower_01";
+            GameManager.Instance.SelectedStageId = "tower_01_level_03_normal";
+            GameManager.Instance.GotoState(GameManager.State.COMBAT);
+            TestGame.Wait(3);
+            CombatController.Instance.MissionFinished(true, true);
+            TestGame.Wait(4);
+            TestGame.Do("tap SummaryUI/_leftButton");
+            TestGame.Wait(3);
+            TestGame.Do("tap _inventoryBack");
             Social.Active = player;
             TestGame.Do("tap QuestButton");
             ItemMissionCardController card = MissionUIController.Instance.Cards[0];

@@ -155,6 +155,27 @@ public class ShopTests
     }
 
     [Fact]
+    public void InventoryCardOpensTheDetailAgainstTheWornItemAndBackClosesIt()
+    {
+        OpenStore();
+        TestGame.Do("tap " + Card + "_buyButton 2");     // Long Sword, 500 coins
+        TestGame.Do("tap HomeUI/_storeBack");
+        TestGame.Do("tap InventoryButton");
+        TestGame.Wait(1);
+        UIPageScrollList list = TestGame.Find<InventoryController>()._list;
+        for (int i = 0; i < list.Count; i++)
+            if (list.GetItem(i).gameObject.GetComponent<ItemCardBoxController>().ItemInventory.ItemData._nameId == "sword_02")
+                TestGame.Do("tap InventoryUI/_list/ItemCard(Clone)/_detailButton " + (i + 1));
+        ItemDetailController detail = TestGame.Find<ItemDetailController>();
+        Assert.Equal("Long Sword", detail._currentName.Text);
+        Assert.Equal("Short Sword", detail._equippedName.Text);
+        Assert.True(HomeUIController.Instance.isShowingCompre);
+        TestGame.Do("key Escape");
+        Assert.False(HomeUIController.Instance.isShowingCompre);
+        Assert.True(HomeUIController.Instance.isShowingInventory);
+    }
+
+    [Fact]
     public void PackDetailBuysEveryItemOfThePackWithGems()
     {
         OpenStore();
