@@ -326,7 +326,8 @@ public class MissionManager : MonoBehaviour {
         if (data.Type != MissionType.FinishTower) {
             return;
         }
-        // A tower mission needs only one play of that tower; TargetNumber is not used here.
+        // A tower mission needs one win of the level it names (MissionSuccess counts wins per
+        // level id, so the data names the tower's last floor); TargetNumber is not used here.
         if (GameManager.Instance.PlayerProfile.LevelPlayerTimes.ContainsKey(data.SubMissionType) && GameManager.Instance.PlayerProfile.LevelPlayerTimes[data.SubMissionType] >= 1) {
             GameManager.Instance.PlayerProfile.SetMissionFinishedFlag(data.Id, true);
         }
