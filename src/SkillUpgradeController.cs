@@ -94,6 +94,17 @@ public class SkillUpgradeController : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The route's next level when its skill is unlocked and the player's level reaches it, else
+	/// null: what "upgrade all" buys.
+	/// </summary>
+	private SkillUpgradeData Buyable(int route)
+	{
+		SkillUpgradeData next = NextUpgrade(UpgradeKey(route));
+		bool buyable = IsSkillUnlocked(route) && next != null && GameManager.Instance.PlayerProfile.CurrentLevel >= next._levelLock;
+		return buyable ? next : null;
+	}
+
+	/// <summary>
 	/// A route whose skill is still locked shows nothing; one at its last level shows "Max".
 	/// "Upgrade all" shows the gems of every next level the player's level has reached.
 	/// </summary>
@@ -114,7 +125,7 @@ public class SkillUpgradeController : MonoBehaviour
 			_hcButtons[i].controlIsEnabled = next != null;
 			_scButtons[i].Text = next != null ? "@ " + next._scCost : LanguageTextManager.GetString("IDS_MAX");
 			_hcButtons[i].Text = next != null ? "# " + next._hcCost : LanguageTextManager.GetString("IDS_MAX");
-			if (shown && next != null && profile.CurrentLevel >= next._levelLock)
+			if (Buyable(i) != null)
 			{
 				allCost += next._hcCost;
 			}
@@ -202,10 +213,9 @@ public class SkillUpgradeController : MonoBehaviour
 		Cost cost = new Cost();
 		for (int i = 0; i < _scButtons.Length; ++i)
 		{
-			SkillUpgradeData next = NextUpgrade(UpgradeKey(i));
-			if (IsSkillUnlocked(i) && next != null && profile.CurrentLevel >= next._levelLock)
+			if (Buyable(i) != null)
 			{
-				cost.HardCurrency += next._hcCost;
+				cost.HardCurrency += Buyable(i)._hcCost;
 			}
 		}
 		if (cost.HardCurrency == 0)
@@ -219,8 +229,8 @@ public class SkillUpgradeController : MonoBehaviour
 		}
 		for (int i = 0; i < _scButtons.Length; ++i)
 		{
-			SkillUpgradeData next = NextUpgrade(UpgradeKey(i));
-			if (IsSkillUnlocked(i) && next != null && profile.CurrentLevel >= next._levelLock)
+			SkillUpgradeData next = Buyable(i);
+			if (next != null)
 			{
 				profile.SetSkillUpgradeLevel(UpgradeKey(i), next._index);
 				profile.UpgradeSkillTimes++;
