@@ -111,6 +111,26 @@ public class CombatTests
     }
 
     [Fact]
+    public void TutorialIsWonAfterTheSkillKnocksTheZombieDown()
+    {
+        CombatController cc = Tutorial();
+        ActionController zombie = Assert.Single(cc.Enemys);
+        // Its one-swing combo ends: the zombie leaves its attack, to close in again.
+        for (int i = 0; i < 30 && zombie.CurrentState == (short)EW_STATE_LIST.STATE_ATTACK; i++) TestGame.Wait(0.1f);
+        Assert.NotEqual((short)EW_STATE_LIST.STATE_ATTACK, zombie.CurrentState);
+        // The whirl knocks the zombie down; it gets up (its stand clip) and fights on.
+        TestGame.Do("press ButtonInput/_button1");
+        TestGame.Wait(0.5f);
+        TestGame.Do("release ButtonInput/_button1");
+        for (int i = 0; i < 30 && zombie.CurrentState != (short)EW_STATE_LIST.STATE_STAND; i++) TestGame.Wait(0.1f);
+        Assert.Equal((short)EW_STATE_LIST.STATE_STAND, zombie.CurrentState);
+        Kill(zombie);
+        TestGame.Wait(5);
+        Assert.Empty(cc.Enemys);
+        Assert.False(string.IsNullOrEmpty(SummaryUIController.Instance._rankText.Text));
+    }
+
+    [Fact]
     public void ClearedGroupOpensItsDoorAndTheNextZoneSpawnsTheNext()
     {
         // Tower 1, floor 1 (data/scenes/Level_Tower01_01.json): a zone at the start with a
@@ -162,7 +182,7 @@ public class CombatTests
         Assert.Contains(player.CurrentDefenseSkill.DefenseStep, new[] { EW_DEFENCE_ACTION.PARRYATT, EW_DEFENCE_ACTION.RECOIL });
         Assert.Equal(hp, player.HitPoint);
         TestGame.Do("release ButtonInput/_button2");
-        for (int i = 0; i < 40 && Vector3.Distance(zombie.transform.position, player.transform.position) > 2f; i++) TestGame.Wait(0.1f);
+        for (int i = 0; i < 40 && (player.CurrentState == (short)EW_STATE_LIST.STATE_DEFENCE || Vector3.Distance(zombie.transform.position, player.transform.position) > 2f); i++) TestGame.Wait(0.1f);
 
         // The skill button whirls (the dash skill's first step, 10 rage) and hurts the zombie around.
         float rage = player.PowerPoint, zombieHp = zombie.HitPoint;
