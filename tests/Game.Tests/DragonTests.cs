@@ -2,7 +2,9 @@
 // its level; in the dragon's map (data/scenes/Level_Dragon_01.json) Boss_d4_dragon
 // (data/prefabs/Boss_d4_dragon.json) goes through its stages (data/EnemyAIStageOverrideData.json):
 // at 90% HP it flies and sends a wave, lands when the wave is dead, shields itself behind two
-// crystals (data/prefabs/Dragon_crystal_01.json) and tires once they are broken.
+// crystals (data/prefabs/Dragon_crystal_01.json) and tires once they are broken; beaten down to
+// 75% it wakes in a golden rage, at 60% flies again, and after its second crystals and tired
+// stage it is killed.
 using System;
 using UnityEngine;
 using Xunit;
@@ -32,18 +34,24 @@ public class DragonTests
         return CombatController.Instance;
     }
 
-    // Walks up to the unit, turns to it and swings at it until done, or some 100 s.
+    // Walks up to the unit, turns to it and swings at it until done, or some 200 s; drinks a
+    // potion when low and takes the revive when dead.
     static void Fight(ActionController target, Func<bool> done)
     {
-        Transform player = CombatController.Instance.Player.transform;
-        for (int i = 0; i < 120 && !done(); i++)
+        ActionController warrior = CombatController.Instance.PlayerController;
+        Transform player = warrior.transform;
+        for (int i = 0; i < 240 && !done(); i++)
         {
+            if (warrior.HitPoint < 0.4f * warrior.FullHpValue) TestGame.Do("tap ButtonInput/_button4");
+            if (!warrior.IsAlive) { TestGame.Wait(3); TestGame.Do("tap ResurgeWindow/_button2"); TestGame.Wait(1.5f); }
             Vector3 to = target.transform.position - player.position;
             bool far = to.magnitude > 2.2f;
             if (far || Vector3.Angle(player.forward, to) > 45f)
             {
                 TestGame.Do("stick " + to.x + " " + to.z);
                 TestGame.Wait(far ? 0.2f : 0.1f);
+                // A swing still going turns only once it is over.
+                for (int j = 0; j < 10 && !far && Vector3.Angle(player.forward, to) > 45f; j++) TestGame.Wait(0.1f);
                 TestGame.Do("stick 0 0");
             }
             if (far) continue;
@@ -58,7 +66,7 @@ public class DragonTests
     static bool ShieldUp(EnemyBossDragon d) { return d.MagicShield.transform.GetChild(0).gameObject.activeSelf; }
 
     [Fact]
-    public void DragonFliesLandsBehindCrystalsAndTiresWhenTheyBreak()
+    public void DragonFliesLandsBehindCrystalsTiresAndIsKilled()
     {
         CombatController cc = Enter();
         EnemyBossDragon dragon = (EnemyBossDragon)Assert.Single(cc.Enemys);
@@ -95,5 +103,24 @@ public class DragonTests
         Assert.Equal((short)EW_STATE_LIST.STATE_TIRED, dragon.CurrentState);
         Assert.False(ShieldUp(dragon));
         Fight(dragon, () => dragon.HitPoint < 0.9f * dragon.FullHpValue - 1f);
+
+        // At 75% a hurt ends the tired state and the golden rage fights; at 60% it flies again.
+        Fight(dragon, () => dragon.BossState == EW_ENEMY_STATE_STAGE.FLY_2);
+        Assert.Equal(0.6f * dragon.FullHpValue, dragon.HitPoint, 2);
+        TestGame.Wait(3);
+        Assert.Equal((short)EW_STATE_LIST.STATE_FLY, dragon.CurrentState);
+        zombie = cc.Enemys.Find(e => e._id == "zombie_01");
+        Fight(zombie, () => !zombie.IsAlive);
+        for (int i = 0; i < 20 && cc.Enemys.Count < 3; i++) TestGame.Wait(0.5f);
+        Assert.Equal(EW_ENEMY_STATE_STAGE.STAGE_5, dragon.BossState);
+        crystals = Array.FindAll(UnityEngine.Object.FindObjectsOfType<Crystal>(), c => c.IsAlive);
+        Assert.Equal(2, crystals.Length);
+        foreach (Crystal c in crystals) Fight(c, () => !c.IsAlive);
+
+        // Tired again, then its last stand; killed, the victory summary follows.
+        Fight(dragon, () => !dragon.IsAlive);
+        TestGame.Wait(8);
+        Assert.Empty(cc.Enemys);
+        Assert.False(string.IsNullOrEmpty(SummaryUIController.Instance._rankText.Text));
     }
 }
