@@ -3,14 +3,12 @@
  * the unit's own states do (a hurt locks yaw and movement and ends with the uncountable and
  * no-hurt bits cleared; "cannot be taunted" is the synced bit that makes the owner tell the other
  * peers; "cannot be knocked", which the flight and the crystal stage hold, is the bit on which a
- * unit takes no hit at all). The boss's other marks live in the spare bits: the golden rage's
- * super body is one, not the unit's super armour, since the rage is still hurt (the hurt that
- * ends the tired state, DragonAI's stage-4 god attack).
+ * unit takes no hit at all). The boss's other marks live in the spare bits.
  */
 public enum EW_ACTION_SWITCH
 {
     SWITCH_CANNOT_BE_KILLED = EW_ACTION_SWITCH_FLAG.IS_UNCOUNTABLE,
-    SWITCH_SUPER_BODY = 28,
+    SWITCH_SUPER_BODY = EW_ACTION_SWITCH_FLAG.IS_SUPER_ARMOR,
     SWITCH_IS_HURTING = EW_ACTION_SWITCH_FLAG.CANNOT_HURT,
     SWITCH_CANNOT_ATTACK = EW_ACTION_SWITCH_FLAG.CANNOT_MOVE,
     SWITCH_CANNOT_MOVE = EW_ACTION_SWITCH_FLAG.CAN_NOT_CHANGE_YAW,

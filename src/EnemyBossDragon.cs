@@ -4,7 +4,8 @@
  * ChangeState(_nextState), so states chain through SetNextState. Incoming damage passes through
  * ReduceHp, which scales it by the current stage and then calls DragonAI.UpdateBossStageState.
  * UpdateBossStage advances _bossState by one and chooses what follows: fly stages lead to
- * STATE_FLY, crystal stages to STATE_CUTSCENE and tired stages to STATE_TIRED. The
+ * STATE_FLY, crystal stages to STATE_CUTSCENE, tired stages to STATE_TIRED and the golden rage
+ * (STAGE_4) to STATE_PROVOCATE. The
  * _isBossStageChanging guard allows one advance per state entry, and the fly, tired, cutscene and
  * provocate states clear it when they start.
  */
@@ -514,6 +515,8 @@ public class EnemyBossDragon : ActionController
 		else if (_bossState == EW_ENEMY_STATE_STAGE.STAGE_4)
 		{
 			SetActionSwitchFlag((int)EW_ACTION_SWITCH.SWITCH_SUPER_BODY); 
+			// The golden rage gets up from the tired state with a roar, which re-arms the stage.
+			SetNextState(EW_STATE_LIST.STATE_PROVOCATE);
 		}
 		else if (_bossState == EW_ENEMY_STATE_STAGE.STAGE_3 || _bossState == EW_ENEMY_STATE_STAGE.STAGE_6)
 		{

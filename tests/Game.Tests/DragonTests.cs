@@ -104,7 +104,7 @@ public class DragonTests
         Assert.False(ShieldUp(dragon));
         Fight(dragon, () => dragon.HitPoint < 0.9f * dragon.FullHpValue - 1f);
 
-        // At 75% a hurt ends the tired state and the golden rage fights; at 60% it flies again.
+        // At 75% the golden rage gets up from the tired state with a roar; at 60% it flies again.
         Fight(dragon, () => dragon.BossState == EW_ENEMY_STATE_STAGE.FLY_2);
         Assert.Equal(0.6f * dragon.FullHpValue, dragon.HitPoint, 2);
         TestGame.Wait(3);
