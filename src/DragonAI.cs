@@ -314,11 +314,15 @@ public class DragonAI : AI
             {
                 EnemyBossDragon owner = (EnemyBossDragon)_owner;
 
-                // Hurt in stage 3 or 6 leads to TIRED, otherwise to RUN, unless the god attack
-                // below overrides it.
+                // Hurt in stage 3 or 6 leads to TIRED, in a fly stage (whose flight the hurt put
+                // off) to FLY, otherwise to RUN, unless the god attack below overrides it.
                 if (owner.BossState == EW_ENEMY_STATE_STAGE.STAGE_3 || owner.BossState == EW_ENEMY_STATE_STAGE.STAGE_6)
                 {
                     nextState = EW_STATE_LIST.STATE_TIRED;
+                }
+                else if (owner.BossState == EW_ENEMY_STATE_STAGE.FLY_1 || owner.BossState == EW_ENEMY_STATE_STAGE.FLY_2)
+                {
+                    nextState = EW_STATE_LIST.STATE_FLY;
                 }
                 else
                 {

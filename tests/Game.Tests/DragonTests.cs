@@ -123,4 +123,25 @@ public class DragonTests
         Assert.Empty(cc.Enemys);
         Assert.False(string.IsNullOrEmpty(SummaryUIController.Instance._rankText.Text));
     }
+
+    [Fact]
+    public void HurtByTheSkillAtNinetyPercentTheDragonStillFlies()
+    {
+        CombatController cc = Enter();
+        EnemyBossDragon dragon = (EnemyBossDragon)Assert.Single(cc.Enemys);
+        // Whirls and swings (rolls where the hit that takes it to 90% also hurts it, a hurt that
+        // outranks the flight): the hurt over, it takes off.
+        UnityEngine.Random.seed = 2;
+        for (int i = 0; i < 100 && dragon.BossState == EW_ENEMY_STATE_STAGE.STAGE_1; i++)
+        {
+            TestGame.Do("press ButtonInput/_button1");
+            TestGame.Wait(1);
+            TestGame.Do("release ButtonInput/_button1");
+            TestGame.Do("press ButtonInput/_button0");
+            TestGame.Wait(1.5f);
+            TestGame.Do("release ButtonInput/_button0");
+        }
+        TestGame.Wait(3);
+        Assert.Equal((short)EW_STATE_LIST.STATE_FLY, dragon.CurrentState);
+    }
 }
