@@ -11,7 +11,8 @@
 //   show           print the visible texts and buttons
 //   quit           quit (also at the end of input)
 // Options: --data-dir DIR (save and preferences, env UNITY_DATA_PATH), --assets DIR (data/),
-// --scene NAME (after the boot, play that editor or debug scene).
+// --scene NAME (after the boot, play that editor or debug scene), --seed N (the engine's random
+// seed, so that a fight plays the same each run).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -31,6 +32,7 @@ public static class Program
             if (args[i] == "--data-dir") Environment.SetEnvironmentVariable("UNITY_DATA_PATH", args[++i]);
             else if (args[i] == "--assets") Assets.Dir = args[++i];
             else if (args[i] == "--scene") scene = args[++i];
+            else if (args[i] == "--seed") UnityEngine.Random.seed = int.Parse(args[++i]);
         }
         if (Assets.Dir == null) { Console.Error.WriteLine("no data/ folder found (use --assets DIR)"); return 1; }
         Environment.SetEnvironmentVariable("UNITY_APP_DATA", Assets.Dir);
