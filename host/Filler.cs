@@ -2,9 +2,10 @@
 // a field of one of the game's behaviours finds that behaviour in the scene (a character is not
 // made up when there is none); any other object field gets a blank placeholder of its type (a
 // child object named after the field, carrying the component, or a Renderer for a GameObject as
-// the sprites and models such fields name have); tables come from data/; arrays,
-// lists, strings and plain serialized classes are empty rather than null, as Unity
-// deserializes them.
+// the sprites and models such fields name have; a screen's "_panel" is a panel on its own object,
+// so that it holds the screen's controls, dismissed until the code brings it in); tables come
+// from data/; arrays, lists, strings and plain serialized classes are empty rather than null, as
+// Unity deserializes them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -89,6 +90,12 @@ public static class Filler
             return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null
                 ? null : Resources.Load(name, t);
         if (t == typeof(Transform)) return Child(owner, name);
+        if (name == "_panel" && t.IsAssignableFrom(typeof(UIPanel)))
+        {
+            UIPanelBase panel = owner.GetComponent<UIPanelBase>() ?? owner.gameObject.AddComponent<UIPanel>();
+            panel.Dismiss();
+            return panel;
+        }
         if (t.Assembly == game)
         {
             Component found = scene == null ? null : scene.Find(x => t.IsInstanceOfType(x) && x != owner);

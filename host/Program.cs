@@ -103,7 +103,7 @@ public static class Program
         foreach (AutoSpriteControlBase c in Object.FindObjectsOfType<AutoSpriteControlBase>())
         {
             string path = PathOf(c.transform);
-            if (path == name || path.EndsWith("/" + name)) found.Add(c);
+            if ((path == name || path.EndsWith("/" + name)) && Seen(c.transform)) found.Add(c);
         }
         if (found.Count < n && GUI.Shown.Contains("[" + name + "]")) { GUI.Press = name; return; }
         if (found.Count < n) { Console.WriteLine("no active control " + name + (n > 1 ? " #" + n : "")); return; }
@@ -116,8 +116,8 @@ public static class Program
         catch (Exception e) { Console.Error.WriteLine("[Exception] " + e); }
     }
 
-    // Every visible text: SpriteTexts and control labels on active objects, not hidden. A path
-    // met again is numbered (#2, #3...) as "tap PATH N" counts it.
+    // Every visible text: SpriteTexts and control labels on active objects, not hidden, that the
+    // UI camera sees (Seen). A path met again is numbered (#2, #3...) as "tap PATH N" counts it.
     static void Show()
     {
         foreach (UIPanelManager m in Object.FindObjectsOfType<UIPanelManager>())
@@ -125,14 +125,29 @@ public static class Program
         foreach (string g in GUI.Shown) Console.WriteLine("[gui] " + g);
         Dictionary<string, int> seen = new Dictionary<string, int>();
         foreach (SpriteText t in Object.FindObjectsOfType<SpriteText>())
-            if (!t.IsHidden() && !string.IsNullOrEmpty(t.Text)) Console.WriteLine(Numbered(seen, t.transform) + ": " + t.Text);
+            if (!t.IsHidden() && !string.IsNullOrEmpty(t.Text) && Seen(t.transform)) Console.WriteLine(Numbered(seen, t.transform) + ": " + t.Text);
         seen.Clear();
         foreach (AutoSpriteControlBase b in Object.FindObjectsOfType<AutoSpriteControlBase>())
         {
+            if (!Seen(b.transform)) continue;
             string label = Numbered(seen, b.transform);
             if (!b.IsHidden() && (b.Text != "" || b.methodToInvoke != "" || b.Data != null))
                 Console.WriteLine("[button] " + label + (b.Text != "" ? ": " + b.Text : "") + (b.controlIsEnabled ? "" : " (disabled)"));
         }
+    }
+
+    // What the UI camera sees, as its ray meets it: not behind it (a window moved out) and in no
+    // dismissed panel.
+    static bool Seen(Transform t)
+    {
+        Camera ui = UIManager.mainCamera;
+        if (ui != null && ui.transform.InverseTransformPoint(t.position).z < 0f) return false;
+        for (; t != null; t = t.parent)
+        {
+            UIPanelBase panel = t.GetComponent<UIPanelBase>();
+            if (panel != null && !panel.IsShowing) return false;
+        }
+        return true;
     }
 
     static string Numbered(Dictionary<string, int> seen, Transform t)

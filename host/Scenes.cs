@@ -83,7 +83,7 @@ public static class Scenes
     static void Home(SceneBuild s)
     {
         s.Obj("MainCamera", typeof(Camera)).tag = "MainCamera";
-        s.Obj("UICamera", typeof(Camera), typeof(UIManager));
+        UICamera(s);
         s.Obj("Ground", typeof(CollisionTile));
         s.Obj("Managers", typeof(MaterialManager));
         s.Obj("CameraAnchors/towerSelection", typeof(TowerViewAnimation));
@@ -103,14 +103,16 @@ public static class Scenes
         // The home screen: a panel manager over its screens; the home panel's buttons are set
         // in the inspector to call HomeUIController.
         HomeUIController home = s.Add<HomeUIController>("HomeUI");
-        // Its panels wake with the scene, then all but the first one are dismissed.
+        // Its panels wake with the scene, then all but the first one are dismissed. Each screen's
+        // controls sit in the panel that shows them; the store and inventory tabs bring in theirs.
         UIPanelManager panels = s.Add<UIPanelManager>("HomeUI");
         foreach (string p in HomePanels) s.Obj("HomeUI/" + p, typeof(UIPanel));
-        s.After(delegate
-        {
-            foreach (string p in HomePanels) panels.transform.Find(p).gameObject.SetActive(false);
-            panels.BringIn("HomePanel");
-        });
+        panels.initialPanel = s.Add<UIPanel>("HomeUI/HomePanel");
+        (home._storeTab = s.Add<UIPanelTab>("HomeUI/_storeTab")).panel = s.Add<UIPanel>("HomeUI/StorePanel");
+        (home._inventoryTab = s.Add<UIPanelTab>("HomeUI/_inventoryTab")).panel = s.Add<UIPanel>("HomeUI/InventoryPanel");
+        home._inventoryBack = s.Add<UIButton>("HomeUI/InventoryPanel/_inventoryBack");
+        home._storeBack = s.Add<UIButton>("HomeUI/StorePanel/_storeBack");
+        home._upgradeBack = s.Add<UIButton>("HomeUI/EquipmentUpgradePanel/_upgradeBack");
         // The options screen holds the server picker panel (with its button list).
         s.Add<OptionsController>("HomeUI/Options")._itemCardPrefab = Prefab("AboutCard", null);
         GameObject serverButton = Prefab("ServerButton", "Button", typeof(UIStateToggleBtn));
@@ -127,9 +129,9 @@ public static class Scenes
         s.Button("HomeUI/HomePanel/SkillButton", home, "GoToSkillUpgrade");
         s.Button("HomeUI/HomePanel/QuestButton", home, "GoToQuest");
         s.Button("HomeUI/HomePanel/OptionsButton", home, "GoToOption");
-        s.Button("HomeUI/_inventoryBack", home, "GoToHome");
-        s.Button("HomeUI/_storeBack", home, "GoToHome");
-        s.Button("HomeUI/_upgradeBack", home, "GoToHome");
+        s.Button("HomeUI/InventoryPanel/_inventoryBack", home, "GoToHome");
+        s.Button("HomeUI/StorePanel/_storeBack", home, "GoToHome");
+        s.Button("HomeUI/EquipmentUpgradePanel/_upgradeBack", home, "GoToHome");
         // The main menu writes the home buttons' labels.
         MainMenuController menu = s.Add<MainMenuController>("HomeUI/HomePanel/MainMenu");
         menu._singlePlayerText = s.Add<SpriteText>("HomeUI/HomePanel/SinglePlayButton/label");
@@ -141,7 +143,7 @@ public static class Scenes
         menu._btnQuestExclamationYellow = s.Obj("HomeUI/HomePanel/QuestButton/exclamationYellow", typeof(PackedSprite));
 
         // Tower select: a button over each tower of the tower table.
-        StageSelectController stages = s.Add<StageSelectController>("StageSelectUI");
+        StageSelectController stages = s.Add<StageSelectController>("HomeUI/StageSelect/StageSelectUI");
         TowerDataBase towers = GameManager.Instance._towerDataBase;
         int count = towers == null ? 0 : towers._dataTable.Length;
         stages._towerSelectButtonControllers = new TowerSelectButtonController[count];
@@ -154,7 +156,8 @@ public static class Scenes
             stages._towerSelectButtonControllers[i] = b;
         }
 
-        LevelSelectController levels = s.Add<LevelSelectController>("LevelSelectUI");
+        LevelSelectController levels = s.Add<LevelSelectController>("HomeUI/LevelSelectPanel/LevelSelectUI");
+        levels._panel = s.Add<UIPanel>("HomeUI/LevelSelectPanel");
         levels._levelSelectButtons = s.Many<UIButton>(levels, "_levelSelectButtons", 10);
         levels._levelFinishedIcon = s.Many<PackedSprite>(levels, "_levelFinishedIcon", 10);
         levels._levelRankText = s.Many<SpriteText>(levels, "_levelRankText", 10);
@@ -171,20 +174,20 @@ public static class Scenes
 
         GameObject storeItem = Prefab("StoreItem", null, typeof(UIListItemContainer), typeof(StoreCardBoxController));
         storeItem.GetComponent<StoreCardBoxController>()._rareColors = RareColors;
-        s.Add<StoreUIController>("StoreUI")._storeItemPrefab = storeItem;
-        s.Add<StoreCategoryController>("StoreCategoryUI")._filterPrefab = Prefab("StoreFilter", null, typeof(StoreFilterHandler));
-        InventoryController inventory = s.Add<InventoryController>("InventoryUI");
+        s.Add<StoreUIController>("HomeUI/StorePanel/StoreUI")._storeItemPrefab = storeItem;
+        s.Add<StoreCategoryController>("HomeUI/StorePanel/StoreCategoryUI")._filterPrefab = Prefab("StoreFilter", null, typeof(StoreFilterHandler));
+        InventoryController inventory = s.Add<InventoryController>("HomeUI/InventoryPanel/InventoryUI");
         inventory._itemCardPrefab = Prefab("ItemCard", null, typeof(UIListItemContainer), typeof(ItemCardBoxController));
         inventory._rareColors = RareColors;
-        s.Button("InventoryUI/_buttonEquip", inventory, "Equip");
-        s.Button("InventoryUI/_buttonUpgrade", inventory, "UpGrade");
-        s.Button("InventoryUI/_buttonSell", inventory, "Sell");
-        s.Add<InventoryFilterController>("InventoryFilterUI")._filterButtonPrefab = Prefab("FilterButton", null, typeof(UIButton), typeof(FilterItemController));
+        s.Button("HomeUI/InventoryPanel/InventoryUI/_buttonEquip", inventory, "Equip");
+        s.Button("HomeUI/InventoryPanel/InventoryUI/_buttonUpgrade", inventory, "UpGrade");
+        s.Button("HomeUI/InventoryPanel/InventoryUI/_buttonSell", inventory, "Sell");
+        s.Add<InventoryFilterController>("HomeUI/InventoryPanel/InventoryFilterUI")._filterButtonPrefab = Prefab("FilterButton", null, typeof(UIButton), typeof(FilterItemController));
         ItemDetailController detail = s.Add<ItemDetailController>("ItemDetailUI");
         detail._currentAttributeText = s.Many<SpriteText>(detail, "_currentAttributeText", 4);
         detail._equippedAttributeText = s.Many<SpriteText>(detail, "_equippedAttributeText", 4);
-        s.Obj("EquipmentUpgradeUI", typeof(EquipmentUpgradeController));
-        s.Obj("EquipmentUpgradeSuccessUI", typeof(EquipmentUpgradeSuccessUIController));
+        s.Obj("HomeUI/EquipmentUpgradePanel/EquipmentUpgradeUI", typeof(EquipmentUpgradeController));
+        s.Obj("HomeUI/UpgradeSuccessPanel/EquipmentUpgradeSuccessUI", typeof(EquipmentUpgradeSuccessUIController));
         s.Obj("SkillUpgradeUI", typeof(SkillUpgradeController));
         s.Obj("ItemPackDetailUI", typeof(ItemPackDetailController));
         s.Obj("IAPPackDetailUI", typeof(IAPPackDetailController));
@@ -195,7 +198,7 @@ public static class Scenes
         GameObject bonusCard = Prefab("DailyBonusCard", null, typeof(UIListItemContainer), typeof(ItemDailyBonusCard));
         Prefab(bonusCard, "_highLight", typeof(Animation));
         s.Add<DailyBonusUIControler>("DailyBonusUI")._itemPrefab = bonusCard;
-        MissionUIController missions = s.Add<MissionUIController>("MissionUI");
+        MissionUIController missions = s.Add<MissionUIController>("HomeUI/MissionPanel/MissionUI");
         missions._missionCardPrefab = Prefab("MissionCard", null, typeof(UIListItemContainer), typeof(ItemMissionCardController));
         Prefab(missions._missionCardPrefab, "button/labelText", typeof(SpriteText));
         s.Obj("StatesBar", typeof(HomeStatesBarController));
@@ -204,31 +207,31 @@ public static class Scenes
 
         // The lobby: create and back buttons, and the paged room list whose cards' join buttons
         // call OnJoin.
-        LobbyController lobby = s.Add<LobbyController>("LobbyUI");
-        s.Button("LobbyUI/CreateButton", lobby, "GoToCreateRoom");
-        lobby._createButtonText = s.Add<SpriteText>("LobbyUI/CreateButton/label");
-        s.Button("LobbyUI/BackButton", lobby, "BackToMainMenu");
+        LobbyController lobby = s.Add<LobbyController>("HomeUI/LobbyPanel/LobbyUI");
+        s.Button("HomeUI/LobbyPanel/LobbyUI/CreateButton", lobby, "GoToCreateRoom");
+        lobby._createButtonText = s.Add<SpriteText>("HomeUI/LobbyPanel/LobbyUI/CreateButton/label");
+        s.Button("HomeUI/LobbyPanel/LobbyUI/BackButton", lobby, "BackToMainMenu");
         GameObject roomCard = Prefab("RoomCard", null, typeof(RoomCardBoxController));
         RoomCardBoxController card = roomCard.GetComponent<RoomCardBoxController>();
         card._joinButton.scriptWithMethodToInvoke = card;
         card._joinButton.methodToInvoke = "OnJoin";
         // (the list is kept out of the scene's parts that other screens' list fields pick from)
-        s.At("LobbyUI/RoomCardList").AddComponent<UIPageScrollList>();
-        s.Add<RoomCardListController>("LobbyUI/RoomCardList")._roomCardBoxPrefab = roomCard;
+        s.At("HomeUI/LobbyPanel/LobbyUI/RoomCardList").AddComponent<UIPageScrollList>();
+        s.Add<RoomCardListController>("HomeUI/LobbyPanel/LobbyUI/RoomCardList")._roomCardBoxPrefab = roomCard;
         // The room: start (shown to the host of a full room) and back buttons, two player cards.
-        RoomController room = s.Add<RoomController>("RoomUI");
-        s.Button("RoomUI/StartButton", room, "StartLevel");
-        room._startButton = s.Add<UIButton>("RoomUI/StartButton").gameObject;
-        room._startButtonText = s.Add<SpriteText>("RoomUI/StartButton/label");
-        s.Button("RoomUI/BackButton", room, "BackToLobby");
-        PlayerCardListController players = s.Add<PlayerCardListController>("RoomUI/PlayerCardList");
+        RoomController room = s.Add<RoomController>("HomeUI/RoomPanel/RoomUI");
+        s.Button("HomeUI/RoomPanel/RoomUI/StartButton", room, "StartLevel");
+        room._startButton = s.Add<UIButton>("HomeUI/RoomPanel/RoomUI/StartButton").gameObject;
+        room._startButtonText = s.Add<SpriteText>("HomeUI/RoomPanel/RoomUI/StartButton/label");
+        s.Button("HomeUI/RoomPanel/RoomUI/BackButton", room, "BackToLobby");
+        PlayerCardListController players = s.Add<PlayerCardListController>("HomeUI/RoomPanel/RoomUI/PlayerCardList");
         players._playerCardBoxPrefab = Prefab("PlayerCard", null, typeof(PlayerCardBoxController));
         players._playerlist = new System.Collections.Generic.List<GameObject>();
-        for (int i = 1; i <= 2; i++) players._playerlist.Add(s.Obj("RoomUI/PlayerCardList/Player" + i, typeof(PlayerCardBoxController)));
+        for (int i = 1; i <= 2; i++) players._playerlist.Add(s.Obj("HomeUI/RoomPanel/RoomUI/PlayerCardList/Player" + i, typeof(PlayerCardBoxController)));
         // The Game Center lobby: its photos are sprites.
-        GameCenterLobbyController gc = s.Add<GameCenterLobbyController>("GameCenterLobbyUI");
-        gc._hostPhoto = s.Obj("GameCenterLobbyUI/HostPhoto", typeof(Renderer), typeof(SimpleSprite));
-        gc._clientPhoto = s.Obj("GameCenterLobbyUI/ClientPhoto", typeof(Renderer), typeof(SimpleSprite));
+        GameCenterLobbyController gc = s.Add<GameCenterLobbyController>("HomeUI/GameCenterLobbyPanel/GameCenterLobbyUI");
+        gc._hostPhoto = s.Obj("HomeUI/GameCenterLobbyPanel/GameCenterLobbyUI/HostPhoto", typeof(Renderer), typeof(SimpleSprite));
+        gc._clientPhoto = s.Obj("HomeUI/GameCenterLobbyPanel/GameCenterLobbyUI/ClientPhoto", typeof(Renderer), typeof(SimpleSprite));
     }
 
     // ---------------- a level's map ----------------
@@ -270,7 +273,7 @@ public static class Scenes
         }
         Popups(s);
         CameraRig(s);
-        s.Obj("UICamera", typeof(Camera), typeof(UIManager));
+        UICamera(s);
         // The players' HUD heads wake before the HUD, which hides them in its Awake.
         HUD_PLAYER_INFO[] heads = new HUD_PLAYER_INFO[2];
         for (int i = 0; i < heads.Length; i++)
@@ -283,7 +286,7 @@ public static class Scenes
         // The player's dragon title text shown over the head.
         hud._titleText = Prefab("TitleText", null, typeof(SpriteText));
         s.Obj("ButtonInput", typeof(ButtonInput));
-        // The pause and revive windows sit in front of the UI camera (z > 0); moved out, behind it.
+        // The pause and revive windows sit in front of the UI camera (z 10); moved out, behind it.
         s.Obj("PauseWindow", typeof(PauseWindow)).transform.position = new Vector3(0f, 0f, 10f);
         ResurgeWindow resurge = s.Add<ResurgeWindow>("ResurgeWindow");
         resurge.transform.position = new Vector3(0f, 0f, 10f);
@@ -355,6 +358,13 @@ public static class Scenes
         cam.tag = "MainCamera";
         cam.GetComponent<Animation>().clip = Resources.Load<AnimationClip>("idle");
         return rig;
+    }
+
+    // The UI camera, 5 before the screens (whose parts stack a little toward it): what is moved
+    // out behind it (z below -5) is out of sight.
+    static void UICamera(SceneBuild s)
+    {
+        s.Obj("UICamera", typeof(Camera), typeof(UIManager)).transform.position = new Vector3(0f, 0f, -5f);
     }
 
     // A character prefab (a unit with its modules, model and nodes) from data/prefabs/NAME.json,

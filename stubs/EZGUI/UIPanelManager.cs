@@ -1,17 +1,31 @@
 // Stand-in for EZ GUI's UIPanelManager, no animation: shows one of its panels (the UIPanelBase
 // objects right under it) at a time. BringIn by name, index or panel dismisses the current one and
-// brings in the new one; Dismiss dismisses the current one. Panels keep the active state they were
-// built with until brought in or dismissed.
+// brings in the new one; Dismiss dismisses the current one. On Start every panel but the current
+// one (else initialPanel, which is then brought in) is dismissed.
 using System.Collections.Generic;
 using UnityEngine;
 
 public class UIPanelManager : MonoBehaviour
 {
+    public UIPanelBase initialPanel;
+
     UIPanelBase current;
 
     public UIPanelBase CurrentPanel
     {
         get { return current; }
+    }
+
+    void Start()
+    {
+        UIPanelBase shown = current != null ? current : initialPanel;
+        foreach (UIPanelBase panel in Panels())
+        {
+            if (panel != shown)
+                panel.Dismiss();
+        }
+        if (current == null && initialPanel != null)
+            BringIn(initialPanel);
     }
 
     List<UIPanelBase> Panels()

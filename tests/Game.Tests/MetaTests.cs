@@ -39,6 +39,13 @@ public class MetaTests
         return dir;
     }
 
+    // Into the store and back home: the home checks run.
+    static void BackHome()
+    {
+        TestGame.Do("tap StoreButton");
+        TestGame.Do("tap _storeBack");
+    }
+
     static string Text<T>(Func<T, SpriteText> field, Func<T, bool> which = null) where T : UnityEngine.Object
     {
         return UnityEngine.Object.FindObjectsOfType<T>().Where(which ?? (x => true)).Select(x => field(x).Text).FirstOrDefault();
@@ -108,7 +115,7 @@ public class MetaTests
         Profile.DailyBonusCombo = 3;
         Profile.LastDailyBonusTime = DateTime.UtcNow.AddHours(-25);
         int potions = Profile.PlayerInventory.GetDrugCount(0);
-        TestGame.Do("tap _storeBack");   // back home: the home checks run
+        BackHome();
 
         Assert.Equal(4, Profile.DailyBonusCombo);
         Assert.Equal(potions + 2, Profile.PlayerInventory.GetDrugCount(0));   // day 4: two health potions
@@ -126,20 +133,20 @@ public class MetaTests
         Home();
         Profile.DailyBonusCombo = 5;
         Profile.LastDailyBonusTime = DateTime.UtcNow.AddHours(-23);
-        TestGame.Do("tap _storeBack");
+        BackHome();
         Assert.Equal(5, Profile.DailyBonusCombo);
         Assert.False(HomeUIController.Instance.isShowingDailyBonus);
 
         int sc = Profile.CurrentSoftCurrency;
         Profile.LastDailyBonusTime = DateTime.UtcNow.AddHours(-50);
-        TestGame.Do("tap _storeBack");
+        BackHome();
         Assert.Equal(1, Profile.DailyBonusCombo);
         Assert.Equal(sc + 100, Profile.CurrentSoftCurrency);
 
         int hc = Profile.CurrentHardCurrency;
         Profile.DailyBonusCombo = 8;
         Profile.LastDailyBonusTime = DateTime.UtcNow.AddHours(-25);
-        TestGame.Do("tap _storeBack");
+        BackHome();
         Assert.Equal(hc + 10, Profile.CurrentHardCurrency);   // day 9 takes the table's last day
         Assert.Equal(10, UnityEngine.Object.FindObjectsOfType<ItemDailyBonusCard>().Length);
     }
@@ -151,7 +158,7 @@ public class MetaTests
     {
         Home();
         Profile.KillEnemy["normal"] = 12;
-        TestGame.Do("tap _storeBack");
+        BackHome();
         Assert.True(Profile.MissionIsFinished("mission_kill_01"));
         TestGame.Wait(0.5f);
         Assert.Equal("1 more quests to finish.", TestGame.Find<NotificationControl>()._messageText.Text);
@@ -204,7 +211,7 @@ public class MetaTests
                 Profile.SetMissionGetRewardFlag(id, true);
             }
             Profile.LevelPlayerTimes["tower_01"] = 1;
-            TestGame.Do("tap _storeBack");
+            BackHome();
             Social.Active = player;
             TestGame.Do("tap QuestButton");
             ItemMissionCardController card = MissionUIController.Instance.Cards[0];
@@ -273,13 +280,13 @@ public class MetaTests
         NotificationConfig.createNotification("second", 1f);
         TestGame.Wait(0.5f);
         Assert.Equal("first", n._messageText.Text);
-        Assert.True(n._panel.gameObject.activeSelf);
+        Assert.True(n._panel.IsShowing);
         TestGame.Wait(0.8f);   // shown its second, then the gap: still nothing new
-        Assert.False(n._panel.gameObject.activeSelf);
+        Assert.False(n._panel.IsShowing);
         Assert.Equal("first", n._messageText.Text);
         TestGame.Wait(0.5f);
         Assert.Equal("second", n._messageText.Text);
-        Assert.True(n._panel.gameObject.activeSelf);
+        Assert.True(n._panel.IsShowing);
         Assert.Null(NotificationConfig.next());
     }
 

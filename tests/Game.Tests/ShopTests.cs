@@ -99,7 +99,7 @@ public class ShopTests
     {
         OpenStore();
         TestGame.Do("tap " + Card + "_buyButton 5");     // Leather Armor, 150 coins
-        TestGame.Do("tap HomeUI/_storeBack");
+        TestGame.Do("tap StorePanel/_storeBack");
         TestGame.Do("tap InventoryButton");
         TestGame.Wait(1);
         InventoryController inv = TestGame.Find<InventoryController>();
@@ -127,7 +127,7 @@ public class ShopTests
     {
         OpenStore();
         TestGame.Do("tap " + Card + "_buyButton 2");     // Long Sword, from level 3
-        TestGame.Do("tap HomeUI/_storeBack");
+        TestGame.Do("tap StorePanel/_storeBack");
         TestGame.Do("tap InventoryButton");
         TestGame.Wait(1);
         ItemInventory sword = TapCard("sword_02", false);
@@ -201,7 +201,7 @@ public class ShopTests
     public void EquipmentUpgradeWithGemsAlwaysSucceedsAndShowsTheSuccessScreen()
     {
         OpenStore();
-        TestGame.Do("tap HomeUI/_storeBack");
+        TestGame.Do("tap StorePanel/_storeBack");
         TestGame.Do("tap InventoryButton");
         TestGame.Wait(1);
         ItemInventory sword = TapCard("sword_01", true);
