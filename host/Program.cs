@@ -121,7 +121,7 @@ public static class Program
     static void Show()
     {
         foreach (UIPanelManager m in Object.FindObjectsOfType<UIPanelManager>())
-            if (m.CurrentPanel != null) Console.WriteLine("[panel] " + PathOf(m.CurrentPanel.transform));
+            if (m.CurrentPanel != null && Seen(m.CurrentPanel.transform)) Console.WriteLine("[panel] " + PathOf(m.CurrentPanel.transform));
         foreach (string g in GUI.Shown) Console.WriteLine("[gui] " + g);
         Dictionary<string, int> seen = new Dictionary<string, int>();
         foreach (SpriteText t in Object.FindObjectsOfType<SpriteText>())

@@ -113,8 +113,17 @@ public static class Scenes
         home._inventoryBack = s.Add<UIButton>("HomeUI/InventoryPanel/_inventoryBack");
         home._storeBack = s.Add<UIButton>("HomeUI/StorePanel/_storeBack");
         home._upgradeBack = s.Add<UIButton>("HomeUI/EquipmentUpgradePanel/_upgradeBack");
-        // The options screen holds the server picker panel (with its button list).
-        s.Add<OptionsController>("HomeUI/Options")._itemCardPrefab = Prefab("AboutCard", null);
+        // The options screen: a panel manager over its Sound, Server (the server picker, with its
+        // button list) and About pages, each brought in by its tab.
+        OptionsController options = s.Add<OptionsController>("HomeUI/Options");
+        options._itemCardPrefab = Prefab("AboutCard", null);
+        s.Add<UIPanelManager>("HomeUI/Options").initialPanel = s.Add<UIPanel>("HomeUI/Options/SoundPanel");
+        (options._soundTab = s.Add<UIPanelTab>("HomeUI/Options/_soundTab")).panel = s.Add<UIPanel>("HomeUI/Options/SoundPanel");
+        (options._serverTab = s.Add<UIPanelTab>("HomeUI/Options/_serverTab")).panel = s.Add<UIPanel>("HomeUI/Options/ServerPanel");
+        (options._aboutTab = s.Add<UIPanelTab>("HomeUI/Options/_aboutTab")).panel = s.Add<UIPanel>("HomeUI/Options/AboutPanel");
+        In(s, options, "HomeUI/Options/SoundPanel", "_musicButton", "_soundButton", "_soundText1", "_soundText2",
+            "_notificationButton", "_notificationText", "_hideItemInStoreButton", "_hideItemInStoreText");
+        In(s, options, "HomeUI/Options/AboutPanel", "_aboutText", "_aboutList", "_privacyButton");
         GameObject serverButton = Prefab("ServerButton", "Button", typeof(UIStateToggleBtn));
         s.Add<UIPanel>("HomeUI/Options/ServerPanel");
         s.Add<ServerCfgController>("HomeUI/Options/ServerPanel")._serverBtnPrefab = serverButton;
@@ -201,7 +210,10 @@ public static class Scenes
         MissionUIController missions = s.Add<MissionUIController>("HomeUI/MissionPanel/MissionUI");
         missions._missionCardPrefab = Prefab("MissionCard", null, typeof(UIListItemContainer), typeof(ItemMissionCardController));
         Prefab(missions._missionCardPrefab, "button/labelText", typeof(SpriteText));
-        s.Obj("StatesBar", typeof(HomeStatesBarController));
+        // The currency bar: its texts and buy buttons are on the bar that it shows and hides.
+        HomeStatesBarController bar = s.Add<HomeStatesBarController>("StatesBar");
+        bar._bar = s.Obj("StatesBar/_bar");
+        In(s, bar, "StatesBar/_bar", "_scText", "_hcText", "_buyScButton", "_buyHcButton");
         s.Obj("DoubleCoinBuff", typeof(DoubleCoinBuffController));
         s.Obj("Notification", typeof(NotificationControl));
 
@@ -299,7 +311,9 @@ public static class Scenes
         s.Obj("MultiSummaryUI", typeof(MultiSummaryController));
         s.Obj("DragonPopup", typeof(DragonPopupController));
         s.Obj("CriticalBar", typeof(EZCriticalBar));
-        s.Obj("BossRushTimer", typeof(BossRushTimerController));
+        BossRushTimerController timer = s.Add<BossRushTimerController>("BossRushTimer");
+        timer._showZ = 10f;
+        timer._hideZ = -10f;
         // Two enemies may attack at once.
         s.Add<AiManager>("Managers")._maxTicketsCanHave = 2;
         // The enemies' arrows, the two players' indicators, blood bars (normal, elite, crystal, dragon) and elite names.
@@ -365,6 +379,16 @@ public static class Scenes
     static void UICamera(SceneBuild s)
     {
         s.Obj("UICamera", typeof(Camera), typeof(UIManager)).transform.position = new Vector3(0f, 0f, -5f);
+    }
+
+    // Fields of c given placeholders of their types at parent/FIELD, as a scene groups controls.
+    static void In(SceneBuild s, Component c, string parent, params string[] fields)
+    {
+        foreach (string f in fields)
+        {
+            System.Reflection.FieldInfo field = c.GetType().GetField(f);
+            field.SetValue(c, s.Obj(parent + "/" + f, field.FieldType).GetComponent(field.FieldType));
+        }
     }
 
     // A character prefab (a unit with its modules, model and nodes) from data/prefabs/NAME.json,

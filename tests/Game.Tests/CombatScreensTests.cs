@@ -90,6 +90,8 @@ public class CombatScreensTests
     {
         CombatController cc = Combat("tower_01", "tower_01_level_01_normal");
         ResurgeWindow window = TestGame.Find<ResurgeWindow>();
+        TestGame.Do("tap ResurgeWindow/_button1");   // give up, out of sight behind the UI camera
+        Assert.Null(TestGame.Find<GeneralPopupControl>());
         int hc = Profile.CurrentHardCurrency;
         cc.PlayerController.HitPoint = 1f;
         cc.PlayerDeadNotification(true, true);

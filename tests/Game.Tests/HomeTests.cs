@@ -45,6 +45,8 @@ public class HomeTests
         Home();
         MainMenuController menu = MainMenuController.Instance;
         Assert.Equal("HomePanel", Panel());
+        TestGame.Do("tap LobbyUI/CreateButton");   // the lobby isn't showing: out of reach
+        Assert.Equal("HomePanel", Panel());
         Assert.Equal(LanguageTextManager.GetString("IDS_BUTTON_SHOP"), menu._shopText.Text);
         // A new player's first mission is new: the green exclamation, not the yellow one.
         Assert.False(menu._btnQuestExclamationGreen.GetComponent<PackedSprite>().IsHidden());

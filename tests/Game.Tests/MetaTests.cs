@@ -256,6 +256,8 @@ public class MetaTests
 
             Assert.StartsWith("Version " + AJavaTools.GameInfo.GetVersionName(), o._aboutText.Text);
             TestGame.Do("tap _aboutTab");
+            TestGame.Do("tap _musicButton");   // on the Sound page, out of sight
+            Assert.False(SoundManager.Instance.EnableBGM);
             TestGame.Wait(2);
             float pos = o._aboutList.ScrollPosition;
             Assert.True(pos > 0.05f);
