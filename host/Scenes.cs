@@ -25,12 +25,15 @@ public static class Scenes
     {
         Application.SceneLoader = Load;
         // The Resources assets (the equipment pieces "Items/ID" and their drops "Items/ID_drop"):
-        // prefabs laid out in data/prefabs/PATH.json, built once a boot.
+        // prefabs laid out in data/prefabs/PATH.json, built once a boot; an item's art
+        // "Items/ID_pic" without one is a blank sprite.
         System.Collections.Generic.Dictionary<string, GameObject> assets = new System.Collections.Generic.Dictionary<string, GameObject>();
         Resources.Assets = delegate(string path, Type t)
         {
             GameObject p;
-            if (!assets.TryGetValue(path, out p)) assets[path] = p = Character(path, path.Substring(path.LastIndexOf('/') + 1));
+            string name = path.Substring(path.LastIndexOf('/') + 1);
+            if (!assets.TryGetValue(path, out p))
+                assets[path] = p = Character(path, name) ?? (path.EndsWith("_pic") ? Prefab(name, null, typeof(PackedSprite)) : null);
             return p == null || t == typeof(UnityEngine.Object) || t == typeof(GameObject) ? p : (UnityEngine.Object)p.GetComponent(t);
         };
         SceneBuild s = new SceneBuild();
@@ -46,7 +49,16 @@ public static class Scenes
         s.Add<TipManager>("GameManager")._loadingTips = new string[] { "IDS_LOADING_TIP_01", "IDS_LOADING_TIP_02", "IDS_LOADING_TIP_03" };
         s.Obj("GameManager/LoadingTip", typeof(LoadingTip));
         s.Obj("GameManager/AppManager", typeof(AppManager));
-        s.Obj("GameManager/PluginManager", typeof(PluginManager));
+        // The ads placements that the store, tutorial and offers show.
+        PluginManager plugins = s.Add<PluginManager>("GameManager/PluginManager");
+        plugins._PlayHavenPlacementMoregame = "more_games";
+        plugins._PlayHavenPlacementLaunchgame = "game_launch";
+        plugins._PlayHavenPlacementStoreLaunch = "store_launch";
+        plugins._PlayHavenPlacementTjclosed = "tapjoy_closed";
+        plugins._PlayHavenPlacementIapCancelledInStore = "iap_cancelled_in_store";
+        plugins._PlayHavenPlacementTutorialStart = "tutorial_start";
+        plugins._PlayHavenPlacementTutorialEnd = "tutorial_end";
+        plugins._PlayHavenPlacementLevelCompleted = "level_completed";
         s.Add<NetworkManager>("GameManager/NetworkManager")._networkSyncComponentPrefab = NetworkSyncComponent();
         s.Obj("GameManager/NetworkManager", typeof(PhotonView), typeof(NetworkView));
         s.Obj("GameManager/IAPManager", typeof(IAPManager));
@@ -272,6 +284,10 @@ public static class Scenes
         if (combat.PlayerPrefab == null) Debug.LogWarning("[host] no data/prefabs/PlayerWarrior.json: no player");
         combat._playerPrefabNames = new string[] { "PlayerWarriorDual", "PlayerWarrior" };
         combat._playerspawn = GameObject.Find("PlayerSpawn");
+        // The revive window's loot cards: a background a rarity (1...5) and the count text.
+        combat._combatBag._bgColorPrefabs = new GameObject[5];
+        for (int i = 0; i < 5; i++) combat._combatBag._bgColorPrefabs[i] = Prefab("BgColor" + (i + 1), null, typeof(PackedSprite));
+        combat._combatBag._textNumber = Prefab("TextNumber", null, typeof(SpriteText));
         EnemyManager enemies = s.Add<EnemyManager>("CombatController");
         EnemyDataBase table = GameManager.Instance._enemyDataList;
         enemies._enemies = new Enemy[table == null ? 0 : table._dataTable.Length];
@@ -298,6 +314,8 @@ public static class Scenes
         // The player's dragon title text shown over the head.
         hud._titleText = Prefab("TitleText", null, typeof(SpriteText));
         s.Obj("ButtonInput", typeof(ButtonInput));
+        // The combat message line ("The door is open!").
+        s.Obj("MessageController", typeof(MessageController));
         // The pause and revive windows sit in front of the UI camera (z 10); moved out, behind it.
         s.Obj("PauseWindow", typeof(PauseWindow)).transform.position = new Vector3(0f, 0f, 10f);
         ResurgeWindow resurge = s.Add<ResurgeWindow>("ResurgeWindow");

@@ -93,10 +93,12 @@ public class CombatScreensTests
         TestGame.Do("tap ResurgeWindow/_button1");   // give up, out of sight behind the UI camera
         Assert.Null(TestGame.Find<GeneralPopupControl>());
         int hc = Profile.CurrentHardCurrency;
+        Profile.TempInventory.AddItem(GameManager.Instance.ItemDatabase["potion_hp"], 2);   // loot, shown in the window
         cc.PlayerController.HitPoint = 1f;
         cc.PlayerDeadNotification(true, true);
         TestGame.Wait(2.5f);
         Assert.True(window.IsShowing());
+        Assert.Equal(2, window._scollList.transform.childCount);   // the box and the potions
         Assert.False(window._hcFree.IsHidden());
         TestGame.Do("tap ResurgeWindow/_button2");
         Assert.False(window.IsShowing());

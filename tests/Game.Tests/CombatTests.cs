@@ -119,6 +119,8 @@ public class CombatTests
         Collider door = TestGame.Find<MechanismSimple>()._normalModel.transform.Find("doorMesh").collider;
         Assert.True(door.enabled);
         Kill(Assert.Single(cc.Enemys));
+        for (int i = 0; i < 40 && door.enabled; i++) TestGame.Wait(0.1f);
+        Assert.Equal("The door is open!", TestGame.Find<MessageController>()._messageText.Text);
         TestGame.Wait(4);
         Assert.False(door.enabled);
         Assert.True(string.IsNullOrEmpty(SummaryUIController.Instance._rankText.Text));
