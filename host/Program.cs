@@ -8,10 +8,11 @@
 //   stick X Z      hold the combat stick toward (X, Z) on the ground (stick 0 0 lets it go)
 //   key NAME       press a key for one frame (key Escape is back)
 //   wait SECONDS   let that much time pass
-//   show           print the visible texts and buttons
+//   show           print what a player sees: texts, buttons, the HUD's bars, the camera
 //   quit           quit (also at the end of input)
 // Options: --data-dir DIR (save and preferences, env UNITY_DATA_PATH), --assets DIR (data/),
-// --scene NAME (after the boot, play that editor or debug scene).
+// --scene NAME [MOVE] (after the boot, play that editor or debug scene; MOVE is the move that
+// SkillCameraEditorScene previews, an entry of data/SkillCameraList.json).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -30,7 +31,11 @@ public static class Program
         {
             if (args[i] == "--data-dir") Environment.SetEnvironmentVariable("UNITY_DATA_PATH", args[++i]);
             else if (args[i] == "--assets") Assets.Dir = args[++i];
-            else if (args[i] == "--scene") scene = args[++i];
+            else if (args[i] == "--scene")
+            {
+                scene = args[++i];
+                if (i + 1 < args.Length && !args[i + 1].StartsWith("--")) Scenes.Preview = args[++i];
+            }
         }
         if (Assets.Dir == null) { Console.Error.WriteLine("no data/ folder found (use --assets DIR)"); return 1; }
         Environment.SetEnvironmentVariable("UNITY_APP_DATA", Assets.Dir);
@@ -38,7 +43,8 @@ public static class Program
 
         Scenes.BuildBoot();
         Run(60);
-        // An editor or debug scene (SkillCameraEditorScene, TestGetUserInfoLib) played on its own.
+        // An editor or debug scene (SkillCameraEditorScene, TestGetUserInfoLib) played on its own;
+        // a word after its name is the move the skill camera previews.
         if (scene != null) { Application.LoadLevel(scene); Run(5); }
         string line;
         while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null && Do(line)) { }
@@ -118,6 +124,8 @@ public static class Program
 
     // Every visible text: SpriteTexts and control labels on active objects, not hidden, that the
     // UI camera sees (Seen). A path met again is numbered (#2, #3...) as "tap PATH N" counts it.
+    // Then the fill of the HUD's health and energy bars (one unit wide when full) and, with a
+    // camera rig, where the camera is and its field of view.
     static void Show()
     {
         foreach (UIPanelManager m in Object.FindObjectsOfType<UIPanelManager>())
@@ -134,6 +142,14 @@ public static class Program
             if (!b.IsHidden() && (b.Text != "" || b.methodToInvoke != "" || b.Data != null))
                 Console.WriteLine("[button] " + label + (b.Text != "" ? ": " + b.Text : "") + (b.controlIsEnabled ? "" : " (disabled)"));
         }
+        foreach (HUD_PLAYER_INFO h in Object.FindObjectsOfType<HUD_PLAYER_INFO>())
+            if (Seen(h.transform))
+                Console.WriteLine("[bar] " + PathOf(h.transform) + ": health " + Math.Round(h._hpBarUp.width * 100f)
+                    + "%, energy " + Math.Round(h._energyBarUp.width * 100f) + "%");
+        CameraController rig = Object.FindObjectOfType<CameraController>();
+        if (rig != null && rig.MainCamera != null)
+            Console.WriteLine("[camera] position " + rig.MainCamera.transform.position + ", rotation " + rig.MainCamera.transform.eulerAngles
+                + ", field of view " + rig.MainCamera.fov.ToString("0.#", CultureInfo.InvariantCulture));
     }
 
     // What the UI camera sees, as its ray meets it: not behind it (a window moved out) and in no

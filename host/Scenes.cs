@@ -308,6 +308,11 @@ public static class Scenes
         {
             heads[i] = s.Add<HUD_PLAYER_INFO>("HUDPlayerInfo" + i);
             s.Obj("HUDPlayerInfo" + i + "/energyBar");
+            // its bars are one unit wide when full, so "show" reads their fill off their width
+            heads[i]._hpBarCenter = Bar(s, "HUDPlayerInfo" + i + "/_hpBarCenter");
+            heads[i]._hpBarUp = Bar(s, "HUDPlayerInfo" + i + "/_hpBarUp");
+            heads[i]._energyBarCenter = Bar(s, "HUDPlayerInfo" + i + "/_energyBarCenter");
+            heads[i]._energyBarUp = Bar(s, "HUDPlayerInfo" + i + "/_energyBarUp");
         }
         HUD hud = s.Add<HUD>("HUD");
         hud.playersHudInfo = heads;
@@ -355,19 +360,17 @@ public static class Scenes
         s.Obj("Managers", G("ComboCounter"), G("DotManager"), G("ParticleManager"), G("MaterialManager"));
     }
 
+    /// <summary>The move the skill camera preview plays (its inspector value), named at the start.</summary>
+    public static string Preview = "whirlwind";
+
     // The skill camera preview (an editor scene): the camera rig and the previewer.
     static void SkillCameraEditor(SceneBuild s)
     {
         CameraController rig = CameraRig(s);
-        // The default camera 8 back and 6 up from the previewed target; the move previewed is
-        // one of data/SkillCameraList.json. The combat hub is there for the rig (whose Start
-        // reads its player spawn), bare: no player, screens or placeholders.
-        FeatureCamera view = s.Add<FeatureCamera>("CameraRig/DefaultCamera");
-        view.Translation = new Vector3(0f, 6f, -8f);
-        view.FieldOfView = 45f;
-        view.ClipPlanes = new Vector2(0.3f, 200f);
-        view.Target = s.Obj("PreviewTarget").transform;
-        rig.DefaultCamera = view;
+        // The default camera looks at the previewed target; the move previewed is one of
+        // data/SkillCameraList.json. The combat hub is there for the rig (whose Start reads its
+        // player spawn), bare: no player, screens or placeholders.
+        rig.DefaultCamera.Target = s.Obj("PreviewTarget").transform;
         CombatController combat = s.Add<CombatController>("CombatController");
         s.Then(delegate
         {
@@ -375,16 +378,20 @@ public static class Scenes
         });
         SkillCameraEditorScene preview = s.Add<SkillCameraEditorScene>("SkillCameraEditor");
         preview.Controller = rig;
-        preview.PrevewSkill = "whirlwind";
+        preview.PrevewSkill = Preview;
     }
 
     // ---------------- helpers ----------------
 
     // The camera rig: CameraController shakes its "cameraeffect" child and the camera, whose
-    // Animation's default clip is the idle one.
+    // Animation's default clip is the idle one; its default view is 8 back and 6 up from its target.
     static CameraController CameraRig(SceneBuild s)
     {
         CameraController rig = s.Add<CameraController>("CameraRig");
+        FeatureCamera view = rig.DefaultCamera = s.Add<FeatureCamera>("CameraRig/DefaultCamera");
+        view.Translation = new Vector3(0f, 6f, -8f);
+        view.FieldOfView = 45f;
+        view.ClipPlanes = new Vector2(0.3f, 200f);
         s.Obj("CameraRig/cameraeffect", typeof(Animation));
         GameObject cam = s.Obj("CameraRig/cameraeffect/MainCamera", typeof(Camera), typeof(Animation));
         cam.tag = "MainCamera";
@@ -397,6 +404,13 @@ public static class Scenes
     static void UICamera(SceneBuild s)
     {
         s.Obj("UICamera", typeof(Camera), typeof(UIManager)).transform.position = new Vector3(0f, 0f, -5f);
+    }
+
+    static PackedSprite Bar(SceneBuild s, string path)
+    {
+        PackedSprite bar = s.Add<PackedSprite>(path);
+        bar.width = 1f;
+        return bar;
     }
 
     // Fields of c given placeholders of their types at parent/FIELD, as a scene groups controls.

@@ -205,6 +205,21 @@ public class CombatScreensTests
     }
 
     [Fact]
+    public void SkillCameraPreviewPlaysTheMoveNamedAtTheStart()
+    {
+        TestGame.Boot();
+        Scenes.Preview = "dash";   // as "--scene SkillCameraEditorScene dash" names it
+        Application.LoadLevel("SkillCameraEditorScene");
+        Scenes.Preview = "whirlwind";
+        // "dash": 0.2 s in, 0.3 s held; 10 down, 3 nearer, 40 fov (no shake)
+        TestGame.Wait(0.3f);
+        CameraController rig = CameraController.Inst();
+        Assert.True(rig.MainCamera.fov < 45f);
+        Assert.True(Vector3.Distance(new Vector3(0f, 6f, -8f), rig.transform.position) > 1f);
+        Assert.False(rig.MainCamera.animation.IsPlaying("shake2"));
+    }
+
+    [Fact]
     public void MultiplayerVictoryShowsTheTwoPlayerSummary()
     {
         CombatController cc = Combat("tower_01", "tower_01_level_03_normal");

@@ -45,6 +45,7 @@ public class CombatTests
         // Hurt by the zombie's claws, the warrior drinks a health potion (the save holds three).
         for (int i = 0; i < 10 && player.HitPoint >= player.FullHpValue; i++) TestGame.Wait(0.5f);
         float hurt = player.HitPoint;
+        Assert.InRange(TestGame.Find<HUD>().playersHudInfo[0]._hpBarUp.width, 0.3f, 0.99f);   // the bar's fill shows the wound
         TestGame.Do("tap ButtonInput/_button4");
         Assert.True(player.HitPoint > hurt);
         Assert.Equal(2, Profile.PlayerInventory.GetDrugCount(0));
