@@ -112,6 +112,7 @@ public static class Filler
     {
         GameObject go = new GameObject(name);
         go.transform.parent = owner.transform;
+        go.transform.localPosition = Vector3.zero;   // where its owner is
         return go.transform;
     }
 

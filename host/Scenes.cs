@@ -337,6 +337,7 @@ public static class Scenes
         BossRushTimerController timer = s.Add<BossRushTimerController>("BossRushTimer");
         timer._showZ = 10f;
         timer._hideZ = -10f;
+        timer.transform.position = new Vector3(0f, 0f, timer._hideZ);
         // Two enemies may attack at once.
         s.Add<AiManager>("Managers")._maxTicketsCanHave = 2;
         // The enemies' arrows, the two players' indicators, blood bars (normal, elite, crystal, dragon) and elite names.
