@@ -196,7 +196,11 @@ public static class Scenes
         GameObject storeItem = Prefab("StoreItem", null, typeof(UIListItemContainer), typeof(StoreCardBoxController));
         storeItem.GetComponent<StoreCardBoxController>()._rareColors = RareColors;
         s.Add<StoreUIController>("HomeUI/StorePanel/StoreUI")._storeItemPrefab = storeItem;
-        s.Add<StoreCategoryController>("HomeUI/StorePanel/StoreCategoryUI")._filterPrefab = Prefab("StoreFilter", null, typeof(StoreFilterHandler));
+        // The store's category filters are made in the filter panel that its filter button opens.
+        StoreCategoryController category = s.Add<StoreCategoryController>("HomeUI/StorePanel/StoreCategoryUI");
+        category._filterPrefab = Prefab("StoreFilter", null, typeof(StoreFilterHandler));
+        category._filterPanel = s.Add<UIPanel>("HomeUI/StorePanel/StoreCategoryUI/_filterPanel");
+        category._filterBaseAnchor = s.Obj("HomeUI/StorePanel/StoreCategoryUI/_filterPanel/_filterBaseAnchor").transform;
         InventoryController inventory = s.Add<InventoryController>("HomeUI/InventoryPanel/InventoryUI");
         inventory._itemCardPrefab = Prefab("ItemCard", null, typeof(UIListItemContainer), typeof(ItemCardBoxController));
         inventory._rareColors = RareColors;

@@ -65,7 +65,7 @@ public class ShopTests
         OpenStore();
         Assert.Contains("PlayHaven.Show store_launch", AAds.Calls);   // the store's ads placement
         TestGame.Do("tap StoreCategoryUI/_filterButton");
-        TestGame.Do("tap StoreCategoryUI/_filterBaseAnchor/StoreFilter(Clone)/_filterButton 4");   // Potions
+        TestGame.Do("tap _filterBaseAnchor/StoreFilter(Clone)/_filterButton 4");   // Potions
         Assert.Equal(5, TestGame.Find<StoreUIController>()._scrollList.ScrollIndex);
     }
 
