@@ -8,15 +8,17 @@
 //   stick X Z      hold the combat stick toward (X, Z) on the ground (stick 0 0 lets it go)
 //   key NAME       press a key for one frame (key Escape is back)
 //   wait SECONDS   let that much time pass
-//   show           print the visible texts and buttons
+//   show           print what a player sees: texts, buttons, the HUD's bars, the camera
 //   invite         Game Center's own invite (outside the game) to the other games on the server
 //   menu NAME [ARGS]   the editor's context menu: the [ContextMenu("NAME")] method of an active
 //                  object, or its method NAME with ARGS (arrays as a,b,c), as GameManager's cheats
 //   pause / resume the app goes to the background and comes back (OnApplicationPause)
 //   quit           quit (also at the end of input)
 // Options: --data-dir DIR (save and preferences, env UNITY_DATA_PATH), --assets DIR (data/),
-// --scene NAME (after the boot, play that editor or debug scene), --tapjoy-points N (earned on
-// the offer wall), --seed N (the engine's random seed, so that a fight plays the same each run).
+// --scene NAME [MOVE] (after the boot, play that editor or debug scene; MOVE is the move that
+// SkillCameraEditorScene previews, an entry of data/SkillCameraList.json), --tapjoy-points N
+// (earned on the offer wall), --seed N (the engine's random seed, so that a fight plays the same
+// each run).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -36,7 +38,11 @@ public static class Program
         {
             if (args[i] == "--data-dir") Environment.SetEnvironmentVariable("UNITY_DATA_PATH", args[++i]);
             else if (args[i] == "--assets") Assets.Dir = args[++i];
-            else if (args[i] == "--scene") scene = args[++i];
+            else if (args[i] == "--scene")
+            {
+                scene = args[++i];
+                if (i + 1 < args.Length && !args[i + 1].StartsWith("--")) Scenes.Preview = args[++i];
+            }
             else if (args[i] == "--tapjoy-points") AAds.Tapjoy.Points = int.Parse(args[++i]);
             else if (args[i] == "--seed") UnityEngine.Random.seed = int.Parse(args[++i]);
         }
@@ -46,7 +52,8 @@ public static class Program
 
         Scenes.BuildBoot();
         Run(60);
-        // An editor or debug scene (SkillCameraEditorScene, TestGetUserInfoLib) played on its own.
+        // An editor or debug scene (SkillCameraEditorScene, TestGetUserInfoLib) played on its own;
+        // a word after its name is the move the skill camera previews.
         if (scene != null) { Application.LoadLevel(scene); Run(5); }
         string line;
         while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null && Do(line)) { }
@@ -151,7 +158,7 @@ public static class Program
         foreach (AutoSpriteControlBase c in Object.FindObjectsOfType<AutoSpriteControlBase>())
         {
             string path = PathOf(c.transform);
-            if (path == name || path.EndsWith("/" + name)) found.Add(c);
+            if ((path == name || path.EndsWith("/" + name)) && Seen(c.transform)) found.Add(c);
         }
         if (found.Count < n && GUI.Shown.Contains("[" + name + "]")) { GUI.Press = name; return; }
         if (found.Count < n) { Console.WriteLine("no active control " + name + (n > 1 ? " #" + n : "")); return; }
@@ -164,23 +171,48 @@ public static class Program
         catch (Exception e) { Console.Error.WriteLine("[Exception] " + e); }
     }
 
-    // Every visible text: SpriteTexts and control labels on active objects, not hidden. A path
-    // met again is numbered (#2, #3...) as "tap PATH N" counts it.
+    // Every visible text: SpriteTexts and control labels on active objects, not hidden, that the
+    // UI camera sees (Seen). A path met again is numbered (#2, #3...) as "tap PATH N" counts it.
+    // Then the fill of the HUD's health and energy bars (one unit wide when full) and, with a
+    // camera rig, where the camera is and its field of view.
     static void Show()
     {
         foreach (UIPanelManager m in Object.FindObjectsOfType<UIPanelManager>())
-            if (m.CurrentPanel != null) Console.WriteLine("[panel] " + PathOf(m.CurrentPanel.transform));
+            if (m.CurrentPanel != null && Seen(m.CurrentPanel.transform)) Console.WriteLine("[panel] " + PathOf(m.CurrentPanel.transform));
         foreach (string g in GUI.Shown) Console.WriteLine("[gui] " + g);
         Dictionary<string, int> seen = new Dictionary<string, int>();
         foreach (SpriteText t in Object.FindObjectsOfType<SpriteText>())
-            if (!t.IsHidden() && !string.IsNullOrEmpty(t.Text)) Console.WriteLine(Numbered(seen, t.transform) + ": " + t.Text);
+            if (!t.IsHidden() && !string.IsNullOrEmpty(t.Text) && Seen(t.transform)) Console.WriteLine(Numbered(seen, t.transform) + ": " + t.Text);
         seen.Clear();
         foreach (AutoSpriteControlBase b in Object.FindObjectsOfType<AutoSpriteControlBase>())
         {
+            if (!Seen(b.transform)) continue;
             string label = Numbered(seen, b.transform);
             if (!b.IsHidden() && (b.Text != "" || b.methodToInvoke != "" || b.Data != null))
                 Console.WriteLine("[button] " + label + (b.Text != "" ? ": " + b.Text : "") + (b.controlIsEnabled ? "" : " (disabled)"));
         }
+        foreach (HUD_PLAYER_INFO h in Object.FindObjectsOfType<HUD_PLAYER_INFO>())
+            if (Seen(h.transform))
+                Console.WriteLine("[bar] " + PathOf(h.transform) + ": health " + Math.Round(h._hpBarUp.width * 100f)
+                    + "%, energy " + Math.Round(h._energyBarUp.width * 100f) + "%");
+        CameraController rig = Object.FindObjectOfType<CameraController>();
+        if (rig != null && rig.MainCamera != null)
+            Console.WriteLine("[camera] position " + rig.MainCamera.transform.position + ", rotation " + rig.MainCamera.transform.eulerAngles
+                + ", field of view " + rig.MainCamera.fov.ToString("0.#", CultureInfo.InvariantCulture));
+    }
+
+    // What the UI camera sees, as its ray meets it: not behind it (a window moved out) and in no
+    // dismissed panel.
+    static bool Seen(Transform t)
+    {
+        Camera ui = UIManager.mainCamera;
+        if (ui != null && ui.transform.InverseTransformPoint(t.position).z < 0f) return false;
+        for (; t != null; t = t.parent)
+        {
+            UIPanelBase panel = t.GetComponent<UIPanelBase>();
+            if (panel != null && !panel.IsShowing) return false;
+        }
+        return true;
     }
 
     static string Numbered(Dictionary<string, int> seen, Transform t)

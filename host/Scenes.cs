@@ -25,12 +25,15 @@ public static class Scenes
     {
         Application.SceneLoader = Load;
         // The Resources assets (the equipment pieces "Items/ID" and their drops "Items/ID_drop"):
-        // prefabs laid out in data/prefabs/PATH.json, built once a boot.
+        // prefabs laid out in data/prefabs/PATH.json, built once a boot; an item's art
+        // "Items/ID_pic" without one is a blank sprite.
         System.Collections.Generic.Dictionary<string, GameObject> assets = new System.Collections.Generic.Dictionary<string, GameObject>();
         Resources.Assets = delegate(string path, Type t)
         {
             GameObject p;
-            if (!assets.TryGetValue(path, out p)) assets[path] = p = Character(path, path.Substring(path.LastIndexOf('/') + 1));
+            string name = path.Substring(path.LastIndexOf('/') + 1);
+            if (!assets.TryGetValue(path, out p))
+                assets[path] = p = Character(path, name) ?? (path.EndsWith("_pic") ? Prefab(name, null, typeof(PackedSprite)) : null);
             return p == null || t == typeof(UnityEngine.Object) || t == typeof(GameObject) ? p : (UnityEngine.Object)p.GetComponent(t);
         };
         SceneBuild s = new SceneBuild();
@@ -46,7 +49,16 @@ public static class Scenes
         s.Add<TipManager>("GameManager")._loadingTips = new string[] { "IDS_LOADING_TIP_01", "IDS_LOADING_TIP_02", "IDS_LOADING_TIP_03" };
         s.Obj("GameManager/LoadingTip", typeof(LoadingTip));
         s.Obj("GameManager/AppManager", typeof(AppManager));
-        s.Obj("GameManager/PluginManager", typeof(PluginManager));
+        // The ads placements that the store, tutorial and offers show.
+        PluginManager plugins = s.Add<PluginManager>("GameManager/PluginManager");
+        plugins._PlayHavenPlacementMoregame = "more_games";
+        plugins._PlayHavenPlacementLaunchgame = "game_launch";
+        plugins._PlayHavenPlacementStoreLaunch = "store_launch";
+        plugins._PlayHavenPlacementTjclosed = "tapjoy_closed";
+        plugins._PlayHavenPlacementIapCancelledInStore = "iap_cancelled_in_store";
+        plugins._PlayHavenPlacementTutorialStart = "tutorial_start";
+        plugins._PlayHavenPlacementTutorialEnd = "tutorial_end";
+        plugins._PlayHavenPlacementLevelCompleted = "level_completed";
         s.Add<NetworkManager>("GameManager/NetworkManager")._networkSyncComponentPrefab = NetworkSyncComponent();
         s.Obj("GameManager/NetworkManager", typeof(PhotonView), typeof(NetworkView));
         // A player hosts a Game Center match unless he accepts an invite (the inspector's value).
@@ -87,7 +99,7 @@ public static class Scenes
     static void Home(SceneBuild s)
     {
         s.Obj("MainCamera", typeof(Camera)).tag = "MainCamera";
-        s.Obj("UICamera", typeof(Camera), typeof(UIManager));
+        UICamera(s);
         s.Obj("Ground", typeof(CollisionTile));
         s.Obj("Managers", typeof(MaterialManager));
         s.Obj("CameraAnchors/towerSelection", typeof(TowerViewAnimation));
@@ -107,16 +119,27 @@ public static class Scenes
         // The home screen: a panel manager over its screens; the home panel's buttons are set
         // in the inspector to call HomeUIController.
         HomeUIController home = s.Add<HomeUIController>("HomeUI");
-        // Its panels wake with the scene, then all but the first one are dismissed.
+        // Its panels wake with the scene, then all but the first one are dismissed. Each screen's
+        // controls sit in the panel that shows them; the store and inventory tabs bring in theirs.
         UIPanelManager panels = s.Add<UIPanelManager>("HomeUI");
         foreach (string p in HomePanels) s.Obj("HomeUI/" + p, typeof(UIPanel));
-        s.After(delegate
-        {
-            foreach (string p in HomePanels) panels.transform.Find(p).gameObject.SetActive(false);
-            panels.BringIn("HomePanel");
-        });
-        // The options screen holds the server picker panel (with its button list).
-        s.Add<OptionsController>("HomeUI/Options")._itemCardPrefab = Prefab("AboutCard", null);
+        panels.initialPanel = s.Add<UIPanel>("HomeUI/HomePanel");
+        (home._storeTab = s.Add<UIPanelTab>("HomeUI/_storeTab")).panel = s.Add<UIPanel>("HomeUI/StorePanel");
+        (home._inventoryTab = s.Add<UIPanelTab>("HomeUI/_inventoryTab")).panel = s.Add<UIPanel>("HomeUI/InventoryPanel");
+        home._inventoryBack = s.Add<UIButton>("HomeUI/InventoryPanel/_inventoryBack");
+        home._storeBack = s.Add<UIButton>("HomeUI/StorePanel/_storeBack");
+        home._upgradeBack = s.Add<UIButton>("HomeUI/EquipmentUpgradePanel/_upgradeBack");
+        // The options screen: a panel manager over its Sound, Server (the server picker, with its
+        // button list) and About pages, each brought in by its tab.
+        OptionsController options = s.Add<OptionsController>("HomeUI/Options");
+        options._itemCardPrefab = Prefab("AboutCard", null);
+        s.Add<UIPanelManager>("HomeUI/Options").initialPanel = s.Add<UIPanel>("HomeUI/Options/SoundPanel");
+        (options._soundTab = s.Add<UIPanelTab>("HomeUI/Options/_soundTab")).panel = s.Add<UIPanel>("HomeUI/Options/SoundPanel");
+        (options._serverTab = s.Add<UIPanelTab>("HomeUI/Options/_serverTab")).panel = s.Add<UIPanel>("HomeUI/Options/ServerPanel");
+        (options._aboutTab = s.Add<UIPanelTab>("HomeUI/Options/_aboutTab")).panel = s.Add<UIPanel>("HomeUI/Options/AboutPanel");
+        In(s, options, "HomeUI/Options/SoundPanel", "_musicButton", "_soundButton", "_soundText1", "_soundText2",
+            "_notificationButton", "_notificationText", "_hideItemInStoreButton", "_hideItemInStoreText");
+        In(s, options, "HomeUI/Options/AboutPanel", "_aboutText", "_aboutList", "_privacyButton");
         GameObject serverButton = Prefab("ServerButton", "Button", typeof(UIStateToggleBtn));
         s.Add<UIPanel>("HomeUI/Options/ServerPanel");
         s.Add<ServerCfgController>("HomeUI/Options/ServerPanel")._serverBtnPrefab = serverButton;
@@ -131,9 +154,6 @@ public static class Scenes
         s.Button("HomeUI/HomePanel/SkillButton", home, "GoToSkillUpgrade");
         s.Button("HomeUI/HomePanel/QuestButton", home, "GoToQuest");
         s.Button("HomeUI/HomePanel/OptionsButton", home, "GoToOption");
-        s.Button("HomeUI/_inventoryBack", home, "GoToHome");
-        s.Button("HomeUI/_storeBack", home, "GoToHome");
-        s.Button("HomeUI/_upgradeBack", home, "GoToHome");
         // The main menu writes the home buttons' labels.
         MainMenuController menu = s.Add<MainMenuController>("HomeUI/HomePanel/MainMenu");
         menu._singlePlayerText = s.Add<SpriteText>("HomeUI/HomePanel/SinglePlayButton/label");
@@ -145,7 +165,7 @@ public static class Scenes
         menu._btnQuestExclamationYellow = s.Obj("HomeUI/HomePanel/QuestButton/exclamationYellow", typeof(PackedSprite));
 
         // Tower select: a button over each tower of the tower table.
-        StageSelectController stages = s.Add<StageSelectController>("StageSelectUI");
+        StageSelectController stages = s.Add<StageSelectController>("HomeUI/StageSelect/StageSelectUI");
         TowerDataBase towers = GameManager.Instance._towerDataBase;
         int count = towers == null ? 0 : towers._dataTable.Length;
         stages._towerSelectButtonControllers = new TowerSelectButtonController[count];
@@ -158,7 +178,8 @@ public static class Scenes
             stages._towerSelectButtonControllers[i] = b;
         }
 
-        LevelSelectController levels = s.Add<LevelSelectController>("LevelSelectUI");
+        LevelSelectController levels = s.Add<LevelSelectController>("HomeUI/LevelSelectPanel/LevelSelectUI");
+        levels._panel = s.Add<UIPanel>("HomeUI/LevelSelectPanel");
         levels._levelSelectButtons = s.Many<UIButton>(levels, "_levelSelectButtons", 10);
         levels._levelFinishedIcon = s.Many<PackedSprite>(levels, "_levelFinishedIcon", 10);
         levels._levelRankText = s.Many<SpriteText>(levels, "_levelRankText", 10);
@@ -175,20 +196,28 @@ public static class Scenes
 
         GameObject storeItem = Prefab("StoreItem", null, typeof(UIListItemContainer), typeof(StoreCardBoxController));
         storeItem.GetComponent<StoreCardBoxController>()._rareColors = RareColors;
-        s.Add<StoreUIController>("StoreUI")._storeItemPrefab = storeItem;
-        s.Add<StoreCategoryController>("StoreCategoryUI")._filterPrefab = Prefab("StoreFilter", null, typeof(StoreFilterHandler));
-        InventoryController inventory = s.Add<InventoryController>("InventoryUI");
+        StoreUIController store = s.Add<StoreUIController>("HomeUI/StorePanel/StoreUI");
+        store._storeItemPrefab = storeItem;
+        // The screens' back buttons are the ones HomeUIController locks during the UI tutorial.
+        store._buttonBack = home._storeBack;
+        // The store's category filters are made in the filter panel that its filter button opens.
+        StoreCategoryController category = s.Add<StoreCategoryController>("HomeUI/StorePanel/StoreCategoryUI");
+        category._filterPrefab = Prefab("StoreFilter", null, typeof(StoreFilterHandler));
+        category._filterPanel = s.Add<UIPanel>("HomeUI/StorePanel/StoreCategoryUI/_filterPanel");
+        category._filterBaseAnchor = s.Obj("HomeUI/StorePanel/StoreCategoryUI/_filterPanel/_filterBaseAnchor").transform;
+        InventoryController inventory = s.Add<InventoryController>("HomeUI/InventoryPanel/InventoryUI");
         inventory._itemCardPrefab = Prefab("ItemCard", null, typeof(UIListItemContainer), typeof(ItemCardBoxController));
         inventory._rareColors = RareColors;
-        s.Button("InventoryUI/_buttonEquip", inventory, "Equip");
-        s.Button("InventoryUI/_buttonUpgrade", inventory, "UpGrade");
-        s.Button("InventoryUI/_buttonSell", inventory, "Sell");
-        s.Add<InventoryFilterController>("InventoryFilterUI")._filterButtonPrefab = Prefab("FilterButton", null, typeof(UIButton), typeof(FilterItemController));
+        inventory._buttonBack = home._inventoryBack;
+        s.Button("HomeUI/InventoryPanel/InventoryUI/_buttonEquip", inventory, "Equip");
+        s.Button("HomeUI/InventoryPanel/InventoryUI/_buttonUpgrade", inventory, "UpGrade");
+        s.Button("HomeUI/InventoryPanel/InventoryUI/_buttonSell", inventory, "Sell");
+        s.Add<InventoryFilterController>("HomeUI/InventoryPanel/InventoryFilterUI")._filterButtonPrefab = Prefab("FilterButton", null, typeof(UIButton), typeof(FilterItemController));
         ItemDetailController detail = s.Add<ItemDetailController>("ItemDetailUI");
         detail._currentAttributeText = s.Many<SpriteText>(detail, "_currentAttributeText", 4);
         detail._equippedAttributeText = s.Many<SpriteText>(detail, "_equippedAttributeText", 4);
-        s.Obj("EquipmentUpgradeUI", typeof(EquipmentUpgradeController));
-        s.Obj("EquipmentUpgradeSuccessUI", typeof(EquipmentUpgradeSuccessUIController));
+        s.Add<EquipmentUpgradeController>("HomeUI/EquipmentUpgradePanel/EquipmentUpgradeUI")._backButton = home._upgradeBack;
+        s.Obj("HomeUI/UpgradeSuccessPanel/EquipmentUpgradeSuccessUI", typeof(EquipmentUpgradeSuccessUIController));
         // The skill screen's controls, on its panel: a route's coin button is named after its
         // upgrade key ("dash_damage"), its gem button KEY_gems, with its level and unlock texts.
         SkillUpgradeController skills = s.Add<SkillUpgradeController>("SkillUpgradeUI");
@@ -214,40 +243,43 @@ public static class Scenes
         GameObject bonusCard = Prefab("DailyBonusCard", null, typeof(UIListItemContainer), typeof(ItemDailyBonusCard));
         Prefab(bonusCard, "_highLight", typeof(Animation));
         s.Add<DailyBonusUIControler>("DailyBonusUI")._itemPrefab = bonusCard;
-        MissionUIController missions = s.Add<MissionUIController>("MissionUI");
+        MissionUIController missions = s.Add<MissionUIController>("HomeUI/MissionPanel/MissionUI");
         missions._missionCardPrefab = Prefab("MissionCard", null, typeof(UIListItemContainer), typeof(ItemMissionCardController));
         Prefab(missions._missionCardPrefab, "button/labelText", typeof(SpriteText));
-        s.Obj("StatesBar", typeof(HomeStatesBarController));
+        // The currency bar: its texts and buy buttons are on the bar that it shows and hides.
+        HomeStatesBarController bar = s.Add<HomeStatesBarController>("StatesBar");
+        bar._bar = s.Obj("StatesBar/_bar");
+        In(s, bar, "StatesBar/_bar", "_scText", "_hcText", "_buyScButton", "_buyHcButton");
         s.Obj("DoubleCoinBuff", typeof(DoubleCoinBuffController));
         s.Obj("Notification", typeof(NotificationControl));
 
         // The lobby: create and back buttons, and the paged room list whose cards' join buttons
         // call OnJoin.
-        LobbyController lobby = s.Add<LobbyController>("LobbyUI");
-        s.Button("LobbyUI/CreateButton", lobby, "GoToCreateRoom");
-        lobby._createButtonText = s.Add<SpriteText>("LobbyUI/CreateButton/label");
-        s.Button("LobbyUI/BackButton", lobby, "BackToMainMenu");
+        LobbyController lobby = s.Add<LobbyController>("HomeUI/LobbyPanel/LobbyUI");
+        s.Button("HomeUI/LobbyPanel/LobbyUI/CreateButton", lobby, "GoToCreateRoom");
+        lobby._createButtonText = s.Add<SpriteText>("HomeUI/LobbyPanel/LobbyUI/CreateButton/label");
+        s.Button("HomeUI/LobbyPanel/LobbyUI/BackButton", lobby, "BackToMainMenu");
         GameObject roomCard = Prefab("RoomCard", null, typeof(RoomCardBoxController));
         RoomCardBoxController card = roomCard.GetComponent<RoomCardBoxController>();
         card._joinButton.scriptWithMethodToInvoke = card;
         card._joinButton.methodToInvoke = "OnJoin";
         // (the list is kept out of the scene's parts that other screens' list fields pick from)
-        s.At("LobbyUI/RoomCardList").AddComponent<UIPageScrollList>();
-        s.Add<RoomCardListController>("LobbyUI/RoomCardList")._roomCardBoxPrefab = roomCard;
+        s.At("HomeUI/LobbyPanel/LobbyUI/RoomCardList").AddComponent<UIPageScrollList>();
+        s.Add<RoomCardListController>("HomeUI/LobbyPanel/LobbyUI/RoomCardList")._roomCardBoxPrefab = roomCard;
         // The room: start (shown to the host of a full room) and back buttons, two player cards.
-        RoomController room = s.Add<RoomController>("RoomUI");
-        s.Button("RoomUI/StartButton", room, "StartLevel");
-        room._startButton = s.Add<UIButton>("RoomUI/StartButton").gameObject;
-        room._startButtonText = s.Add<SpriteText>("RoomUI/StartButton/label");
-        s.Button("RoomUI/BackButton", room, "BackToLobby");
-        PlayerCardListController players = s.Add<PlayerCardListController>("RoomUI/PlayerCardList");
+        RoomController room = s.Add<RoomController>("HomeUI/RoomPanel/RoomUI");
+        s.Button("HomeUI/RoomPanel/RoomUI/StartButton", room, "StartLevel");
+        room._startButton = s.Add<UIButton>("HomeUI/RoomPanel/RoomUI/StartButton").gameObject;
+        room._startButtonText = s.Add<SpriteText>("HomeUI/RoomPanel/RoomUI/StartButton/label");
+        s.Button("HomeUI/RoomPanel/RoomUI/BackButton", room, "BackToLobby");
+        PlayerCardListController players = s.Add<PlayerCardListController>("HomeUI/RoomPanel/RoomUI/PlayerCardList");
         players._playerCardBoxPrefab = Prefab("PlayerCard", null, typeof(PlayerCardBoxController));
         players._playerlist = new System.Collections.Generic.List<GameObject>();
-        for (int i = 1; i <= 2; i++) players._playerlist.Add(s.Obj("RoomUI/PlayerCardList/Player" + i, typeof(PlayerCardBoxController)));
+        for (int i = 1; i <= 2; i++) players._playerlist.Add(s.Obj("HomeUI/RoomPanel/RoomUI/PlayerCardList/Player" + i, typeof(PlayerCardBoxController)));
         // The Game Center lobby: its photos are sprites.
-        GameCenterLobbyController gc = s.Add<GameCenterLobbyController>("GameCenterLobbyUI");
-        gc._hostPhoto = s.Obj("GameCenterLobbyUI/HostPhoto", typeof(Renderer), typeof(SimpleSprite));
-        gc._clientPhoto = s.Obj("GameCenterLobbyUI/ClientPhoto", typeof(Renderer), typeof(SimpleSprite));
+        GameCenterLobbyController gc = s.Add<GameCenterLobbyController>("HomeUI/GameCenterLobbyPanel/GameCenterLobbyUI");
+        gc._hostPhoto = s.Obj("HomeUI/GameCenterLobbyPanel/GameCenterLobbyUI/HostPhoto", typeof(Renderer), typeof(SimpleSprite));
+        gc._clientPhoto = s.Obj("HomeUI/GameCenterLobbyPanel/GameCenterLobbyUI/ClientPhoto", typeof(Renderer), typeof(SimpleSprite));
     }
 
     // ---------------- a level's map ----------------
@@ -279,6 +311,10 @@ public static class Scenes
         combat._playerspawn = GameObject.Find("PlayerSpawn");
         // Its view for the match's RPCs (a scene view: the same number in every game).
         s.Add<PhotonView>("CombatController").viewID = new PhotonViewID(2, null);
+        // The revive window's loot cards: a background a rarity (1...5) and the count text.
+        combat._combatBag._bgColorPrefabs = new GameObject[5];
+        for (int i = 0; i < 5; i++) combat._combatBag._bgColorPrefabs[i] = Prefab("BgColor" + (i + 1), null, typeof(PackedSprite));
+        combat._combatBag._textNumber = Prefab("TextNumber", null, typeof(SpriteText));
         EnemyManager enemies = s.Add<EnemyManager>("CombatController");
         EnemyDataBase table = GameManager.Instance._enemyDataList;
         enemies._enemies = new Enemy[table == null ? 0 : table._dataTable.Length];
@@ -292,20 +328,27 @@ public static class Scenes
         }
         Popups(s);
         CameraRig(s);
-        s.Obj("UICamera", typeof(Camera), typeof(UIManager));
+        UICamera(s);
         // The players' HUD heads wake before the HUD, which hides them in its Awake.
         HUD_PLAYER_INFO[] heads = new HUD_PLAYER_INFO[2];
         for (int i = 0; i < heads.Length; i++)
         {
             heads[i] = s.Add<HUD_PLAYER_INFO>("HUDPlayerInfo" + i);
             s.Obj("HUDPlayerInfo" + i + "/energyBar");
+            // its bars are one unit wide when full, so "show" reads their fill off their width
+            heads[i]._hpBarCenter = Bar(s, "HUDPlayerInfo" + i + "/_hpBarCenter");
+            heads[i]._hpBarUp = Bar(s, "HUDPlayerInfo" + i + "/_hpBarUp");
+            heads[i]._energyBarCenter = Bar(s, "HUDPlayerInfo" + i + "/_energyBarCenter");
+            heads[i]._energyBarUp = Bar(s, "HUDPlayerInfo" + i + "/_energyBarUp");
         }
         HUD hud = s.Add<HUD>("HUD");
         hud.playersHudInfo = heads;
         // The player's dragon title text shown over the head.
         hud._titleText = Prefab("TitleText", null, typeof(SpriteText));
         s.Obj("ButtonInput", typeof(ButtonInput));
-        // The pause and revive windows sit in front of the UI camera (z > 0); moved out, behind it.
+        // The combat message line ("The door is open!").
+        s.Obj("MessageController", typeof(MessageController));
+        // The pause and revive windows sit in front of the UI camera (z 10); moved out, behind it.
         s.Obj("PauseWindow", typeof(PauseWindow)).transform.position = new Vector3(0f, 0f, 10f);
         ResurgeWindow resurge = s.Add<ResurgeWindow>("ResurgeWindow");
         resurge.transform.position = new Vector3(0f, 0f, 10f);
@@ -318,7 +361,10 @@ public static class Scenes
         s.Obj("MultiSummaryUI", typeof(MultiSummaryController));
         s.Obj("DragonPopup", typeof(DragonPopupController));
         s.Obj("CriticalBar", typeof(EZCriticalBar));
-        s.Obj("BossRushTimer", typeof(BossRushTimerController));
+        BossRushTimerController timer = s.Add<BossRushTimerController>("BossRushTimer");
+        timer._showZ = 10f;
+        timer._hideZ = -10f;
+        timer.transform.position = new Vector3(0f, 0f, timer._hideZ);
         // Two enemies may attack at once.
         s.Add<AiManager>("Managers")._maxTicketsCanHave = 2;
         // The enemies' arrows, the two players' indicators, blood bars (normal, elite, crystal, dragon) and elite names.
@@ -342,19 +388,17 @@ public static class Scenes
         s.Obj("Managers", G("ComboCounter"), G("DotManager"), G("ParticleManager"), G("MaterialManager"));
     }
 
+    /// <summary>The move the skill camera preview plays (its inspector value), named at the start.</summary>
+    public static string Preview = "whirlwind";
+
     // The skill camera preview (an editor scene): the camera rig and the previewer.
     static void SkillCameraEditor(SceneBuild s)
     {
         CameraController rig = CameraRig(s);
-        // The default camera 8 back and 6 up from the previewed target; the move previewed is
-        // one of data/SkillCameraList.json. The combat hub is there for the rig (whose Start
-        // reads its player spawn), bare: no player, screens or placeholders.
-        FeatureCamera view = s.Add<FeatureCamera>("CameraRig/DefaultCamera");
-        view.Translation = new Vector3(0f, 6f, -8f);
-        view.FieldOfView = 45f;
-        view.ClipPlanes = new Vector2(0.3f, 200f);
-        view.Target = s.Obj("PreviewTarget").transform;
-        rig.DefaultCamera = view;
+        // The default camera looks at the previewed target; the move previewed is one of
+        // data/SkillCameraList.json. The combat hub is there for the rig (whose Start reads its
+        // player spawn), bare: no player, screens or placeholders.
+        rig.DefaultCamera.Target = s.Obj("PreviewTarget").transform;
         CombatController combat = s.Add<CombatController>("CombatController");
         s.Then(delegate
         {
@@ -362,21 +406,49 @@ public static class Scenes
         });
         SkillCameraEditorScene preview = s.Add<SkillCameraEditorScene>("SkillCameraEditor");
         preview.Controller = rig;
-        preview.PrevewSkill = "whirlwind";
+        preview.PrevewSkill = Preview;
     }
 
     // ---------------- helpers ----------------
 
     // The camera rig: CameraController shakes its "cameraeffect" child and the camera, whose
-    // Animation's default clip is the idle one.
+    // Animation's default clip is the idle one; its default view is 8 back and 6 up from its target.
     static CameraController CameraRig(SceneBuild s)
     {
         CameraController rig = s.Add<CameraController>("CameraRig");
+        FeatureCamera view = rig.DefaultCamera = s.Add<FeatureCamera>("CameraRig/DefaultCamera");
+        view.Translation = new Vector3(0f, 6f, -8f);
+        view.FieldOfView = 45f;
+        view.ClipPlanes = new Vector2(0.3f, 200f);
         s.Obj("CameraRig/cameraeffect", typeof(Animation));
         GameObject cam = s.Obj("CameraRig/cameraeffect/MainCamera", typeof(Camera), typeof(Animation));
         cam.tag = "MainCamera";
         cam.GetComponent<Animation>().clip = Resources.Load<AnimationClip>("idle");
         return rig;
+    }
+
+    // The UI camera, 5 before the screens (whose parts stack a little toward it): what is moved
+    // out behind it (z below -5) is out of sight.
+    static void UICamera(SceneBuild s)
+    {
+        s.Obj("UICamera", typeof(Camera), typeof(UIManager)).transform.position = new Vector3(0f, 0f, -5f);
+    }
+
+    static PackedSprite Bar(SceneBuild s, string path)
+    {
+        PackedSprite bar = s.Add<PackedSprite>(path);
+        bar.width = 1f;
+        return bar;
+    }
+
+    // Fields of c given placeholders of their types at parent/FIELD, as a scene groups controls.
+    static void In(SceneBuild s, Component c, string parent, params string[] fields)
+    {
+        foreach (string f in fields)
+        {
+            System.Reflection.FieldInfo field = c.GetType().GetField(f);
+            field.SetValue(c, s.Obj(parent + "/" + f, field.FieldType).GetComponent(field.FieldType));
+        }
     }
 
     // A character prefab (a unit with its modules, model and nodes) from data/prefabs/NAME.json,

@@ -90,11 +90,15 @@ public class CombatScreensTests
     {
         CombatController cc = Combat("tower_01", "tower_01_level_01_normal");
         ResurgeWindow window = TestGame.Find<ResurgeWindow>();
+        TestGame.Do("tap ResurgeWindow/_button1");   // give up, out of sight behind the UI camera
+        Assert.Null(TestGame.Find<GeneralPopupControl>());
         int hc = Profile.CurrentHardCurrency;
+        Profile.TempInventory.AddItem(GameManager.Instance.ItemDatabase["potion_hp"], 2);   // loot, shown in the window
         cc.PlayerController.HitPoint = 1f;
         cc.PlayerDeadNotification(true, true);
         TestGame.Wait(2.5f);
         Assert.True(window.IsShowing());
+        Assert.Equal(2, window._scollList.transform.childCount);   // the box and the potions
         Assert.False(window._hcFree.IsHidden());
         TestGame.Do("tap ResurgeWindow/_button2");
         Assert.False(window.IsShowing());
@@ -198,6 +202,21 @@ public class CombatScreensTests
         Assert.False(rig.MainCamera.animation.IsPlaying("shake2"));
         TestGame.Wait(1.5f);
         Assert.True(Vector3.Distance(new Vector3(0f, 6f, -8f), rig.transform.position) < 0.01f);
+    }
+
+    [Fact]
+    public void SkillCameraPreviewPlaysTheMoveNamedAtTheStart()
+    {
+        TestGame.Boot();
+        Scenes.Preview = "dash";   // as "--scene SkillCameraEditorScene dash" names it
+        Application.LoadLevel("SkillCameraEditorScene");
+        Scenes.Preview = "whirlwind";
+        // "dash": 0.2 s in, 0.3 s held; 10 down, 3 nearer, 40 fov (no shake)
+        TestGame.Wait(0.3f);
+        CameraController rig = CameraController.Inst();
+        Assert.True(rig.MainCamera.fov < 45f);
+        Assert.True(Vector3.Distance(new Vector3(0f, 6f, -8f), rig.transform.position) > 1f);
+        Assert.False(rig.MainCamera.animation.IsPlaying("shake2"));
     }
 
     [Fact]

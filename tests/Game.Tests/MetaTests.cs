@@ -39,6 +39,13 @@ public class MetaTests
         return dir;
     }
 
+    // Into the store and back home: the home checks run.
+    static void BackHome()
+    {
+        TestGame.Do("tap StoreButton");
+        TestGame.Do("tap _storeBack");
+    }
+
     static string Text<T>(Func<T, SpriteText> field, Func<T, bool> which = null) where T : UnityEngine.Object
     {
         return UnityEngine.Object.FindObjectsOfType<T>().Where(which ?? (x => true)).Select(x => field(x).Text).FirstOrDefault();
@@ -109,7 +116,7 @@ public class MetaTests
         Profile.DailyBonusCombo = 3;
         Profile.LastDailyBonusTime = DateTime.UtcNow.AddHours(-25);
         int potions = Profile.PlayerInventory.GetDrugCount(0);
-        TestGame.Do("tap _storeBack");   // back home: the home checks run
+        BackHome();
 
         Assert.Equal(4, Profile.DailyBonusCombo);
         Assert.Equal(potions + 2, Profile.PlayerInventory.GetDrugCount(0));   // day 4: two health potions
@@ -127,20 +134,20 @@ public class MetaTests
         Home();
         Profile.DailyBonusCombo = 5;
         Profile.LastDailyBonusTime = DateTime.UtcNow.AddHours(-23);
-        TestGame.Do("tap _storeBack");
+        BackHome();
         Assert.Equal(5, Profile.DailyBonusCombo);
         Assert.False(HomeUIController.Instance.isShowingDailyBonus);
 
         int sc = Profile.CurrentSoftCurrency;
         Profile.LastDailyBonusTime = DateTime.UtcNow.AddHours(-50);
-        TestGame.Do("tap _storeBack");
+        BackHome();
         Assert.Equal(1, Profile.DailyBonusCombo);
         Assert.Equal(sc + 100, Profile.CurrentSoftCurrency);
 
         int hc = Profile.CurrentHardCurrency;
         Profile.DailyBonusCombo = 8;
         Profile.LastDailyBonusTime = DateTime.UtcNow.AddHours(-25);
-        TestGame.Do("tap _storeBack");
+        BackHome();
         Assert.Equal(hc + 10, Profile.CurrentHardCurrency);   // day 9 takes the table's last day
         Assert.Equal(10, UnityEngine.Object.FindObjectsOfType<ItemDailyBonusCard>().Length);
     }
@@ -152,7 +159,7 @@ public class MetaTests
     {
         Home();
         Profile.KillEnemy["normal"] = 12;
-        TestGame.Do("tap _storeBack");
+        BackHome();
         Assert.True(Profile.MissionIsFinished("mission_kill_01"));
         TestGame.Wait(0.5f);
         Assert.Equal("1 more quests to finish.", TestGame.Find<NotificationControl>()._messageText.Text);
@@ -230,7 +237,10 @@ public class MetaTests
             TestGame.Wait(4);
             TestGame.Do("tap SummaryUI/_leftButton");
             TestGame.Wait(3);
+            // Back from the inventory goes to the level select, then the tower select, then home.
             TestGame.Do("tap _inventoryBack");
+            TestGame.Do("key Escape");
+            TestGame.Do("key Escape");
             Social.Active = player;
             TestGame.Do("tap QuestButton");
             ItemMissionCardController card = MissionUIController.Instance.Cards[0];
@@ -275,6 +285,8 @@ public class MetaTests
 
             Assert.StartsWith("Version " + AJavaTools.GameInfo.GetVersionName(), o._aboutText.Text);
             TestGame.Do("tap _aboutTab");
+            TestGame.Do("tap _musicButton");   // on the Sound page, out of sight
+            Assert.False(SoundManager.Instance.EnableBGM);
             TestGame.Wait(2);
             float pos = o._aboutList.ScrollPosition;
             Assert.True(pos > 0.05f);
@@ -299,13 +311,13 @@ public class MetaTests
         NotificationConfig.createNotification("second", 1f);
         TestGame.Wait(0.5f);
         Assert.Equal("first", n._messageText.Text);
-        Assert.True(n._panel.gameObject.activeSelf);
+        Assert.True(n._panel.IsShowing);
         TestGame.Wait(0.8f);   // shown its second, then the gap: still nothing new
-        Assert.False(n._panel.gameObject.activeSelf);
+        Assert.False(n._panel.IsShowing);
         Assert.Equal("first", n._messageText.Text);
         TestGame.Wait(0.5f);
         Assert.Equal("second", n._messageText.Text);
-        Assert.True(n._panel.gameObject.activeSelf);
+        Assert.True(n._panel.IsShowing);
         Assert.Null(NotificationConfig.next());
     }
 

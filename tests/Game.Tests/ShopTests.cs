@@ -63,8 +63,9 @@ public class ShopTests
     public void StoreCategoryFilterJumpsToItsFirstOffer()
     {
         OpenStore();
+        Assert.Contains("PlayHaven.Show store_launch", AAds.Calls);   // the store's ads placement
         TestGame.Do("tap StoreCategoryUI/_filterButton");
-        TestGame.Do("tap StoreCategoryUI/_filterBaseAnchor/StoreFilter(Clone)/_filterButton 4");   // Potions
+        TestGame.Do("tap _filterBaseAnchor/StoreFilter(Clone)/_filterButton 4");   // Potions
         Assert.Equal(5, TestGame.Find<StoreUIController>()._scrollList.ScrollIndex);
     }
 
@@ -99,7 +100,7 @@ public class ShopTests
     {
         OpenStore();
         TestGame.Do("tap " + Card + "_buyButton 5");     // Leather Armor, 150 coins
-        TestGame.Do("tap HomeUI/_storeBack");
+        TestGame.Do("tap StorePanel/_storeBack");
         TestGame.Do("tap InventoryButton");
         TestGame.Wait(1);
         InventoryController inv = TestGame.Find<InventoryController>();
@@ -127,7 +128,7 @@ public class ShopTests
     {
         OpenStore();
         TestGame.Do("tap " + Card + "_buyButton 2");     // Long Sword, from level 3
-        TestGame.Do("tap HomeUI/_storeBack");
+        TestGame.Do("tap StorePanel/_storeBack");
         TestGame.Do("tap InventoryButton");
         TestGame.Wait(1);
         ItemInventory sword = TapCard("sword_02", false);
@@ -159,7 +160,7 @@ public class ShopTests
     {
         OpenStore();
         TestGame.Do("tap " + Card + "_buyButton 2");     // Long Sword, 500 coins
-        TestGame.Do("tap HomeUI/_storeBack");
+        TestGame.Do("tap StorePanel/_storeBack");
         TestGame.Do("tap InventoryButton");
         TestGame.Wait(1);
         UIPageScrollList list = TestGame.Find<InventoryController>()._list;
@@ -222,7 +223,7 @@ public class ShopTests
     public void EquipmentUpgradeWithGemsAlwaysSucceedsAndShowsTheSuccessScreen()
     {
         OpenStore();
-        TestGame.Do("tap HomeUI/_storeBack");
+        TestGame.Do("tap StorePanel/_storeBack");
         TestGame.Do("tap InventoryButton");
         TestGame.Wait(1);
         ItemInventory sword = TapCard("sword_01", true);
