@@ -693,10 +693,11 @@ public class EquipmentUpgradeController : MonoBehaviour {
 	
 	/// <summary>
 	/// Invoked by the back button by name. It also ends a pending upgrade-fail tutorial step before
-	/// leaving.
+	/// leaving, and clears the showing flag, as the back key does.
 	/// </summary>
 	private void BackToInventory()
 	{
+		HomeUIController.Instance.isShowingEquipmentUpgrade = false;
 		FinishTutorialUpgradeFail();
 		HomeUIController.Instance.DoGoToInventory();
 		

@@ -293,8 +293,8 @@ public class ItemMissionCardController : MonoBehaviour {
 	
 	/// <summary>
 	/// Description is a localized format string whose placeholders are filled per type. KillEnemy
-	/// gets the localized enemy name as {0} and the target as {1}, FinishTower gets the tower name
-	/// from GameManager, CollectCoins gets the target formatted by
+	/// gets the localized enemy name as {0} and the target as {1}, FinishTower gets the name of the
+	/// tower of the level it names, CollectCoins gets the target formatted by
 	/// StringUtils.GetSplitNumberString, and the rest get the target number.
 	/// </summary>
 	private string GetDescriptionText(MissionData data) {
@@ -316,7 +316,7 @@ public class ItemMissionCardController : MonoBehaviour {
 			description = string.Format(des, subType, numberString);
             break;
         case MissionType.FinishTower:
-			subType = GameManager.Instance.GetTowerName(data.SubMissionType);
+			subType = GameManager.Instance.GetTowerName(GameManager.Instance.LevelManager[data.SubMissionType]._towerId);
 			des = LanguageTextManager.GetString(data.Description);
 			description = string.Format(des, subType);
             break;

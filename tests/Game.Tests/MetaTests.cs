@@ -244,6 +244,7 @@ public class MetaTests
             Social.Active = player;
             TestGame.Do("tap QuestButton");
             ItemMissionCardController card = MissionUIController.Instance.Cards[0];
+            Assert.Equal("Conquer Tower of Dawn", card._desText.Text);
             Assert.True(card._btnGetReward.controlIsEnabled);
             TestGame.Do("tap _btnGetReward");
             Assert.Equal(new[] { "ach_tower_01 100" }, player.Reported.ToArray());

@@ -163,6 +163,9 @@ public class ShopTests
         TestGame.Do("tap StorePanel/_storeBack");
         TestGame.Do("tap InventoryButton");
         TestGame.Wait(1);
+        TapCard("sword_01", true);                      // the upgrade screen and its back button first
+        TestGame.Do("tap InventoryUI/_buttonUpgrade");
+        TestGame.Do("tap _upgradeBack");
         UIPageScrollList list = TestGame.Find<InventoryController>()._list;
         for (int i = 0; i < list.Count; i++)
             if (list.GetItem(i).gameObject.GetComponent<ItemCardBoxController>().ItemInventory.ItemData._nameId == "sword_02")
@@ -173,6 +176,7 @@ public class ShopTests
         Assert.True(HomeUIController.Instance.isShowingCompre);
         TestGame.Do("key Escape");
         Assert.False(HomeUIController.Instance.isShowingCompre);
+        Assert.False(detail._panel.IsShowing);
         Assert.True(HomeUIController.Instance.isShowingInventory);
     }
 
