@@ -36,6 +36,17 @@ public class BootTests
         Assert.True(TutorialManager.Instance.IsTutorialLevelFinish);
         Assert.False(TutorialManager.Instance.IsTutorialLevel);
         Assert.True(TutorialManager.Instance.IsTutorialUI);
+
+        // The UI tutorial: upgrade the sword, then buy a potion in the store and leave it. Its end
+        // is kept: the next start opens home, whose store button opens the store.
+        foreach (string line in new[] { "wait 1", "tap InventoryUI/_buttonUpgrade", "wait 1", "tap EquipmentUpgradeUI/_upgradeButton",
+            "wait 4", "tap _okButton", "wait 1", "tap _storeTab", "wait 1", "tap StoreItem(Clone)/_buyButton 6", "tap _storeBack", "wait 1" })
+            TestGame.Do(line);
+        Program.Quit();
+        TestGame.Boot(dir);
+        Assert.True(TutorialManager.Instance.IsTutorialUIFInish);
+        TestGame.Do("tap StoreButton");
+        Assert.True(HomeUIController.Instance.isShowingStore);
     }
 
     [Fact]
