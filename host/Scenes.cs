@@ -246,6 +246,8 @@ public static class Scenes
         MissionUIController missions = s.Add<MissionUIController>("HomeUI/MissionPanel/MissionUI");
         missions._missionCardPrefab = Prefab("MissionCard", null, typeof(UIListItemContainer), typeof(ItemMissionCardController));
         Prefab(missions._missionCardPrefab, "button/labelText", typeof(SpriteText));
+        // (the reward label that the card names and hides with its button is that label)
+        missions._missionCardPrefab.GetComponent<ItemMissionCardController>()._buttonText = missions._missionCardPrefab.transform.Find("button/labelText").GetComponent<SpriteText>();
         // The currency bar: its texts and buy buttons are on the bar that it shows and hides.
         HomeStatesBarController bar = s.Add<HomeStatesBarController>("StatesBar");
         bar._bar = s.Obj("StatesBar/_bar");
