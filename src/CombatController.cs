@@ -104,6 +104,11 @@ public class CombatController : MonoBehaviour
 
         public void Stick(bool isPress, Vector3 dir)
         {
+            // As ButtonInput.ButtonAction: without input (dead, finished) only a let-go passes.
+            if (isPress && !CombatController.Instance.PlayerAcceptInput)
+            {
+                return;
+            }
             if (StickPressAction != null)
             {
                 StickPressAction(isPress, dir);

@@ -1,0 +1,84 @@
+// Levels played to their end: tower 2's first floor (data/scenes/Level_Tower02_01.json), the
+// boss-rush arena (Level_Arena_01.json) from its stage button back to it, and a lost level.
+using System;
+using UnityEngine;
+using Xunit;
+
+public class LevelsTests
+{
+    static PlayerProfile Profile { get { return GameManager.Instance.PlayerProfile; } }
+
+    // Holds attack (the warrior turns to the enemy at each swing) until the level is won and its
+    // summary ranks it.
+    static void FightToTheSummary()
+    {
+        TestGame.Do("press ButtonInput/_button0");
+        for (int i = 0; i < 120 && string.IsNullOrEmpty(SummaryUIController.Instance._rankText.Text); i++) TestGame.Wait(0.5f);
+        TestGame.Do("release ButtonInput/_button0");
+        Assert.False(string.IsNullOrEmpty(SummaryUIController.Instance._rankText.Text));
+    }
+
+    [Fact]
+    public void Tower2Floor1IsWon()
+    {
+        TestGame.Returning();
+        GameManager.Instance.SelectedTowerId = "tower_02";
+        GameManager.Instance.SelectedStageId = "tower_02_level_01_normal";
+        GameManager.Instance.GotoState(GameManager.State.COMBAT);
+        TestGame.Wait(2);
+        CombatController cc = CombatController.Instance;
+        Assert.Equal("zombie_01", Assert.Single(cc.Enemys)._id);
+        FightToTheSummary();
+        Assert.Equal(3, cc.KillCount);
+        Assert.NotEqual(string.Empty, Profile.GetLevelRank("tower_02_level_01_normal"));
+    }
+
+    [Fact]
+    public void BossRushStage1IsWonUsesATryAndItsButtonShowsTheRank()
+    {
+        TestGame.Returning();
+        TestGame.Do("tap SinglePlayButton");
+        TestGame.Do("tap Tower_dungeon_05/_selectButton");
+        TestGame.Do("tap _bossRushButtonControllers_0/_button");
+        TestGame.Wait(2);
+        CombatController cc = CombatController.Instance;
+        Assert.Equal("zombie_boss_01", Assert.Single(cc.Enemys)._id);
+        FightToTheSummary();
+        Assert.Equal(2, BossRushManager.Instance.getRemainTimes(0));
+        TestGame.Do("tap SummaryUI/_rightButton");
+        TestGame.Wait(3);
+        BossRushSelectButtonController first = LevelSelectController.Instance._bossRushButtonControllers[0];
+        Assert.Equal("2", first._numberText.Text);
+        Assert.False(first._rankText.IsHidden());
+        Assert.Equal(Profile.GetLevelRank("dungeon_05_map_01_normal"), first._rankText.Text);
+        Assert.False(first._icon.IsHidden());
+        Assert.True(first._disableIcon.IsHidden());
+    }
+
+    [Fact]
+    public void ADeadWarriorStaysAndTheLostLevelRecommendsInTheStore()
+    {
+        TestGame.Returning();
+        GameManager.Instance.SelectedTowerId = "tower_01";
+        GameManager.Instance.SelectedStageId = "tower_01_level_01_normal";
+        GameManager.Instance.GotoState(GameManager.State.COMBAT);
+        TestGame.Wait(2);
+        CombatController cc = CombatController.Instance;
+        PlayerWarrior player = cc.PlayerController;
+        player.HitPoint = 1f;
+        for (int i = 0; i < 40 && player.IsAlive; i++) TestGame.Wait(0.5f);
+        Assert.False(player.IsAlive);
+        Vector3 at = player.transform.position;
+        TestGame.Do("stick 0 1");
+        TestGame.Wait(1);
+        TestGame.Do("stick 0 0");
+        Assert.Equal(at, player.transform.position);
+
+        TestGame.Wait(2);
+        TestGame.Do("tap ResurgeWindow/_button1");
+        TestGame.Do("tap GeneralPopup(Clone)/_leftButton");
+        TestGame.Wait(3);
+        Assert.Equal("StorePanel", HomeUIController.Instance.GetComponent<UIPanelManager>().CurrentPanel.name);
+        Assert.Equal("BuyAndEquipLevelRecommendArmor", TestGame.Find<LevelRecommendPopupController>()._rightButton.methodToInvoke);
+    }
+}
