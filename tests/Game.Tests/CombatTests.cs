@@ -128,6 +128,9 @@ public class CombatTests
         for (int i = 0; i < 100 && cc.Enemys.Count == 0; i++) TestGame.Wait(0.1f);
         TestGame.Do("stick 0 0");
         Kill(Assert.Single(cc.Enemys));
+        // Both groups cleared: its death (clip, then 2 s fading), then the summary after its delay.
+        for (int i = 0; i < 100 && string.IsNullOrEmpty(SummaryUIController.Instance._rankText.Text); i++) TestGame.Wait(0.1f);
+        Assert.False(string.IsNullOrEmpty(SummaryUIController.Instance._rankText.Text));
     }
 
     [Fact]
