@@ -92,7 +92,7 @@ public class CombatTests
 
     // Presses attack again and again (held half a second each) until the enemy is dead, or 20 s;
     // an enemy that walked past the warrior (units don't collide) is faced with the stick first.
-    internal static void Kill(ActionController enemy)
+    static void Kill(ActionController enemy)
     {
         Transform player = CombatController.Instance.Player.transform;
         for (int i = 0; i < 40 && enemy.IsAlive; i++)
