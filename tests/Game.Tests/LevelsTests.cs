@@ -1,6 +1,5 @@
 // Levels played to their end: tower 2's first floor (data/scenes/Level_Tower02_01.json), the
 // boss-rush arena (Level_Arena_01.json) from its stage button back to it, and a lost level.
-using System;
 using UnityEngine;
 using Xunit;
 
