@@ -8,7 +8,7 @@
 //   stick X Z      hold the combat stick toward (X, Z) on the ground (stick 0 0 lets it go)
 //   key NAME       press a key for one frame (key Escape is back)
 //   wait SECONDS   let that much time pass
-//   show           print what a player sees: texts, buttons, the HUD's bars, the camera
+//   show           print what a player sees: texts, buttons, the HUD's bars, the units, the camera
 //   invite         Game Center's own invite (outside the game) to the other games on the server
 //   menu NAME [ARGS]   the editor's context menu: the [ContextMenu("NAME")] method of an active
 //                  object, or its method NAME with ARGS (arrays as a,b,c), as GameManager's cheats
@@ -195,6 +195,10 @@ public static class Program
             if (Seen(h.transform))
                 Console.WriteLine("[bar] " + PathOf(h.transform) + ": health " + Math.Round(h._hpBarUp.width * 100f)
                     + "%, energy " + Math.Round(h._energyBarUp.width * 100f) + "%");
+        // The warriors and enemies in the level: where each stands and its hit points.
+        foreach (ActionController u in Object.FindObjectsOfType<ActionController>())
+            Console.WriteLine("[unit] " + PathOf(u.transform) + (u is PlayerWarrior ? " " + ((PlayerWarrior)u)._NickName : "")
+                + ": position " + u.transform.position + ", hit points " + Math.Round(u.HitPoint));
         CameraController rig = Object.FindObjectOfType<CameraController>();
         if (rig != null && rig.MainCamera != null)
             Console.WriteLine("[camera] position " + rig.MainCamera.transform.position + ", rotation " + rig.MainCamera.transform.eulerAngles

@@ -207,7 +207,6 @@ public class NetworkSync_Reliable : NetworkSyncController
 				}	
 			}
 
-			this._isSyncUpdateEnabled = true;
 			
 			
         }

@@ -6,11 +6,13 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -175,13 +177,14 @@ public class NetworkTests : IDisposable
         Assert.True(b.Shows("ButtonInput/_hpCount"));
         TestGame.Wait(1);
 
-        // B's warrior, made here by its spawn RPC, moves as B moves it.
+        // B's warrior, made here by its spawn RPC, moves as B moves it, to where B has it.
         CombatController cc = CombatController.Instance;
         PlayerWarrior other = UnityEngine.Object.FindObjectsOfType<PlayerWarrior>().Single(p => !p.IsMine);
         Vector3 from = other.transform.position;
         b.Do("stick 1 0", "wait 1", "stick 0 0");
         TestGame.Wait(1);
         Assert.True(other.transform.position.x > from.x + 1f, from + " to " + other.transform.position);
+        Assert.Equal(Unit(b.Do("show"), "PlayerWarrior(Clone) " + other._NickName)[0], other.transform.position.x, 0.2f);
 
         // B's warrior walks to the host's zombie and strikes it: the hits count here, at its owner.
         ActionController zombie = Assert.Single(cc.Enemys);
@@ -192,8 +195,11 @@ public class NetworkTests : IDisposable
         b.Do("release ButtonInput/_button0");
         Assert.True(zombie.HitPoint < hp);
 
-        // A finishes the first zombie, walks through the door and kills the second.
+        // A finishes the first zombie, which B's game sees die with the same hit points; A walks
+        // through the door and kills the second.
         Kill(zombie);
+        TestGame.Wait(0.5f);
+        Assert.Equal((float)Math.Round(zombie.HitPoint), Unit(b.Do("wait 0.5", "show"), "zombie_01(Clone)")[3]);
         TestGame.Wait(4);
         TestGame.Do("stick 0 1");
         for (int i = 0; i < 100 && cc.Enemys.Count == 0; i++) TestGame.Wait(0.1f);
@@ -207,6 +213,13 @@ public class NetworkTests : IDisposable
         Assert.True(summary.IsShowing);
         Assert.Equal("1P", summary._idText.Text);
         Assert.Equal(NetworkManager.Instance.GetPlayerNameFull(other._NickName), summary._nickName2.Text);
+    }
+
+    // A unit's position (x, y, z) and hit points in a game's "show".
+    static float[] Unit(string show, string name)
+    {
+        string line = show.Split('\n').First(l => l.StartsWith("[unit] ") && l.Contains(name + ": position"));
+        return Regex.Matches(line.Substring(line.IndexOf(": position")), @"-?[\d.]+").Select(m => float.Parse(m.Value, CultureInfo.InvariantCulture)).ToArray();
     }
 
     // Attack until the enemy is dead (B's frames run alongside), facing it first.
