@@ -1195,6 +1195,12 @@ public class CombatController : MonoBehaviour
         _isFinished = true;
         _isWaveTimerOn = false;
         PlayerAcceptInput = false;
+        // A level ended while this player lay dead (a match's host won) takes the revive window away.
+        if (isShowingResurgeWindow)
+        {
+            isShowingResurgeWindow = false;
+            _resurgeWindow.MoveOut();
+        }
         if (isSync)
         {
             SendRPCToOthers("OnRPCMissionFinished", isWin);
