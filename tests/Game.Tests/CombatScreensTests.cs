@@ -131,6 +131,7 @@ public class CombatScreensTests
         CombatController cc = Combat("dungeon_05", "dungeon_05_map_01_normal");
         ResurgeWindow window = TestGame.Find<ResurgeWindow>();
         int hc = Profile.CurrentHardCurrency;
+        TestGame.Do("stick 0 -1");   // the warrior keeps out of the boss's reach
         TestGame.Wait(61);   // the stage's first boss time step is 60 s
         Assert.True(window.IsShowing());
         Assert.Equal("OnAddTime", window._button2.methodToInvoke);
