@@ -3093,6 +3093,8 @@ public class ActionController : IObjectEW
         AniViewer.DisconnectFuntion(ref AniViewer.AnimationOver, AttackAniOver);
         AniViewer.DisconnectFuntion(ref AniViewer.AttackIsOver, AttackOver);
         AniViewer.DisconnectFuntion(ref AniViewer.FireRangeDamage, FireRangeDamage);
+        // A press buffered in this attack ends with it (as when the stick breaks it into a run).
+        _attackPressCache = false;
 
         if (_AI)
         {

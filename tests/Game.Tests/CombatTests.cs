@@ -132,6 +132,32 @@ public class CombatTests
     }
 
     [Fact]
+    public void AnAttackTappedBeforeARunIsNotSwungLater()
+    {
+        PlayerWarrior player = Tutorial().PlayerController;
+        TestGame.Wait(1);
+        // Three taps, the last one in the second swing, which the stick then breaks into a run.
+        for (int i = 0; i < 3; i++)
+        {
+            TestGame.Do("press ButtonInput/_button0");
+            TestGame.Do("release ButtonInput/_button0");
+        }
+        TestGame.Do("stick 0 1");
+        TestGame.Wait(0.5f);
+        TestGame.Do("stick 0 0");
+        TestGame.Wait(1);
+        // A later tap swings once, not once more for the tap the run cut off.
+        TestGame.Do("press ButtonInput/_button0");
+        string swing = player.AniViewer.ClipInfo.name;
+        TestGame.Do("release ButtonInput/_button0");
+        for (int i = 0; i < 30 && player.CurrentState == (short)EW_STATE_LIST.STATE_ATTACK; i++)
+        {
+            Assert.Equal(swing, player.AniViewer.ClipInfo.name);
+            TestGame.Wait(0.05f);
+        }
+    }
+
+    [Fact]
     public void ClearedGroupOpensItsDoorAndTheNextZoneSpawnsTheNext()
     {
         // Tower 1, floor 1 (data/scenes/Level_Tower01_01.json): a zone at the start with a
