@@ -149,6 +149,7 @@ public class CombatTests
         // A later tap swings once, not once more for the tap the run cut off.
         TestGame.Do("press ButtonInput/_button0");
         string swing = player.AniViewer.ClipInfo.name;
+        Assert.StartsWith("attack_", swing);
         TestGame.Do("release ButtonInput/_button0");
         for (int i = 0; i < 30 && player.CurrentState == (short)EW_STATE_LIST.STATE_ATTACK; i++)
         {
