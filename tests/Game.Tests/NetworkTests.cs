@@ -82,7 +82,7 @@ public class NetworkTests : IDisposable
         {
             for (int i = 0; i < 10; i++)
             {
-                TestGame.Wait(0.5f);
+                Wait(0.5f);
                 if (Do("wait 0.5", "show").Contains(text)) return true;
             }
             return false;
@@ -92,6 +92,17 @@ public class NetworkTests : IDisposable
         {
             p.StandardInput.WriteLine("quit");
             if (!p.WaitForExit(20000)) p.Kill();
+        }
+    }
+
+    // Lets that many seconds of frames pass here, each frame a few milliseconds of real time, so
+    // that what the other game sent comes in over the socket as it would between two players.
+    static void Wait(float seconds)
+    {
+        for (int i = 0; i < Math.Ceiling(seconds * 30); i++)
+        {
+            System.Threading.Thread.Sleep(5);
+            Program.Run(1);
         }
     }
 
@@ -108,9 +119,9 @@ public class NetworkTests : IDisposable
     {
         TestGame.Do("tap " + create);
         TestGame.Do("tap Tower_tower_01/_selectButton");
-        TestGame.Wait(2);
+        Wait(2);
         TestGame.Do("tap _levelSelectButtons_0");
-        TestGame.Wait(1);
+        Wait(1);
     }
 
     // B starts on a returning player's save; A is a returning player in this process.
@@ -144,7 +155,7 @@ public class NetworkTests : IDisposable
 
         b.Do("tap RoomCard(Clone)/_joinButton");
         Assert.True(b.Shows("[panel] HomeUI/RoomPanel"));
-        TestGame.Wait(0.5f);
+        Wait(0.5f);
         Assert.Equal(2, PhotonNetwork.room.playerCount);
         Assert.NotEqual(S("IDS_WAITING"), Seat(1)._playerName.Text);
         Assert.True(RoomController.Instance._startButton.activeSelf);
@@ -152,13 +163,13 @@ public class NetworkTests : IDisposable
         // B goes back to the lobby: A's room shows the seat free, and B's Quick Join takes it again.
         b.Do("tap RoomUI/BackButton");
         Assert.True(b.Shows("[panel] HomeUI/LobbyPanel"));
-        TestGame.Wait(0.5f);
+        Wait(0.5f);
         Assert.Equal(S("IDS_WAITING"), Seat(1)._playerName.Text);
         Assert.False(RoomController.Instance._startButton.activeSelf);
         Assert.True(b.Shows("RoomCard(Clone)/_membersInfo: 1/2"));
         b.Do("tap LobbyUI/_quickJoinButton");
         Assert.True(b.Shows("[panel] HomeUI/RoomPanel"));
-        TestGame.Wait(0.5f);
+        Wait(0.5f);
         Assert.Equal(2, PhotonNetwork.room.playerCount);
     }
 
@@ -172,54 +183,55 @@ public class NetworkTests : IDisposable
         Assert.True(b.Shows("RoomCard(Clone)/_membersInfo: 1/2"));
         b.Do("tap RoomCard(Clone)/_joinButton");
         Assert.True(b.Shows("[panel] HomeUI/RoomPanel"));
-        TestGame.Wait(0.5f);
+        Wait(0.5f);
         TestGame.Do("tap RoomUI/StartButton");
         Assert.True(b.Shows("ButtonInput/_hpCount"));
-        TestGame.Wait(1);
+        Wait(1);
 
         // B's warrior, made here by its spawn RPC, moves as B moves it, to where B has it.
         CombatController cc = CombatController.Instance;
         PlayerWarrior other = UnityEngine.Object.FindObjectsOfType<PlayerWarrior>().Single(p => !p.IsMine);
         Vector3 from = other.transform.position;
         b.Do("stick 1 0", "wait 1", "stick 0 0");
-        TestGame.Wait(1);
+        Wait(1);
         Assert.True(other.transform.position.x > from.x + 1f, from + " to " + other.transform.position);
-        Assert.Equal(Unit(b.Do("show"), "PlayerWarrior(Clone) " + other._NickName)[0], other.transform.position.x, 0.2f);
+        // B shows a warrior where this game has it (the random names may be alike in both games).
+        Assert.Contains(Units(b.Do("show"), "PlayerWarrior(Clone)"), u => Math.Abs(u[0] - other.transform.position.x) < 0.2f);
 
         // B's warrior walks to the host's zombie and strikes it: the hits count here, at its owner.
         ActionController zombie = Assert.Single(cc.Enemys);
         float hp = zombie.HitPoint;
         Vector3 to = zombie.transform.position - other.transform.position;
         b.Do(FormattableString.Invariant($"stick {to.x} {to.z}"), "wait 0.7", "stick 0 0", "press ButtonInput/_button0");
-        for (int i = 0; i < 10; i++) { b.Do("wait 0.5"); TestGame.Wait(0.5f); }
+        for (int i = 0; i < 10; i++) { b.Do("wait 0.5"); Wait(0.5f); }
         b.Do("release ButtonInput/_button0");
         Assert.True(zombie.HitPoint < hp);
 
         // A finishes the first zombie, which B's game sees die with the same hit points; A walks
         // through the door and kills the second.
         Kill(zombie);
-        TestGame.Wait(0.5f);
-        Assert.Equal((float)Math.Round(zombie.HitPoint), Unit(b.Do("wait 0.5", "show"), "zombie_01(Clone)")[3]);
-        TestGame.Wait(4);
+        Wait(0.5f);
+        Assert.Equal((float)Math.Round(zombie.HitPoint), Units(b.Do("wait 0.5", "show"), "zombie_01(Clone)").First()[3]);
+        Wait(4);
         TestGame.Do("stick 0 1");
-        for (int i = 0; i < 100 && cc.Enemys.Count == 0; i++) TestGame.Wait(0.1f);
+        for (int i = 0; i < 100 && cc.Enemys.Count == 0; i++) Wait(0.1f);
         TestGame.Do("stick 0 0");
         Kill(Assert.Single(cc.Enemys));
         // The host's victory ends B's level too: both show the two-player summary, with each other's name.
         Assert.True(b.Shows("MultiSummaryUI/_tipsText: " + S("IDS_MULTI_WAIT_HOST")));
         Assert.Contains("MultiSummaryUI/_nickName2: " + NetworkManager.Instance.GetPlayerNameFull(NetworkManager.Instance.NickName), b.Do("show"));
-        TestGame.Wait(4);
+        Wait(4);
         MultiSummaryController summary = MultiSummaryController.Instance;
         Assert.True(summary.IsShowing);
         Assert.Equal("1P", summary._idText.Text);
         Assert.Equal(NetworkManager.Instance.GetPlayerNameFull(other._NickName), summary._nickName2.Text);
     }
 
-    // A unit's position (x, y, z) and hit points in a game's "show".
-    static float[] Unit(string show, string name)
+    // The position (x, y, z) and hit points of each unit of that name in a game's "show".
+    static float[][] Units(string show, string name)
     {
-        string line = show.Split('\n').First(l => l.StartsWith("[unit] ") && l.Contains(name + ": position"));
-        return Regex.Matches(line.Substring(line.IndexOf(": position")), @"-?[\d.]+").Select(m => float.Parse(m.Value, CultureInfo.InvariantCulture)).ToArray();
+        return show.Split('\n').Where(l => l.StartsWith("[unit] " + name) && l.Contains(": position")).Select(l =>
+            Regex.Matches(l.Substring(l.IndexOf(": position")), @"-?[\d.]+").Select(m => float.Parse(m.Value, CultureInfo.InvariantCulture)).ToArray()).ToArray();
     }
 
     // Attack until the enemy is dead (B's frames run alongside), facing it first.
@@ -235,7 +247,7 @@ public class NetworkTests : IDisposable
                 TestGame.Do(FormattableString.Invariant($"stick {to.x} {to.z}"));
                 TestGame.Do("stick 0 0");
             }
-            TestGame.Wait(0.5f);
+            Wait(0.5f);
             b.Do("wait 0.5");
         }
         TestGame.Do("release ButtonInput/_button0");
@@ -254,7 +266,7 @@ public class NetworkTests : IDisposable
         b.Do("tap GeneralPopup(Clone)/_leftButton");
         // The match connects; the peers' mode messages open both invite lobbies, A hosting.
         Assert.True(b.Shows("GameCenterLobbyUI/_message: " + S("IDS_GAMECENTER_GUEST_MASSAGE")));
-        TestGame.Wait(1);
+        Wait(1);
         Assert.Equal("GameCenterLobbyPanel", Panel());
         Assert.True(NetworkManager.Instance._isGCHost && GameCenterMultiplayerManager.IsConnneted);
         Assert.False(GameCenterLobbyController.Instance._createButton.IsHidden());
@@ -263,7 +275,7 @@ public class NetworkTests : IDisposable
         CreateRoom("GameCenterLobbyUI/_createButton");
         Assert.False(PhotonNetwork.room.visible);
         Assert.True(b.Shows("[panel] HomeUI/RoomPanel"));
-        TestGame.Wait(0.5f);
+        Wait(0.5f);
         Assert.Equal(2, PhotonNetwork.room.playerCount);
         Assert.True(RoomController.Instance._startButton.activeSelf);
     }
@@ -275,11 +287,11 @@ public class NetworkTests : IDisposable
         Lobby(TestGame.Do);
         GameManager.Instance.SelectedStageId = "tower_02_level_01_normal";
         NetworkManager.Instance.LaunchServer();
-        TestGame.Wait(0.5f);
+        Wait(0.5f);
         Assert.Equal("tower_02_level_01_normal", PhotonNetwork.room.customProperties["LevelID"]);
         RoomCardListController list = LobbyController.Instance._roomCardListController;
         list.StartUpdateRoomList();
-        TestGame.Wait(0.5f);
+        Wait(0.5f);
         Assert.Empty(list.RoomsInfo);
         Assert.Equal(S("IDS_MASSAGE_NO_ROOM_LIST"), LobbyController.Instance._message.Text);
     }
