@@ -13,10 +13,7 @@ public class CombatScreensTests
 
     static CombatController Combat(string tower, string stage)
     {
-        dir = TestGame.Returning();
-        GameManager.Instance.SelectedTowerId = tower;
-        GameManager.Instance.SelectedStageId = stage;
-        GameManager.Instance.GotoState(GameManager.State.COMBAT);
+        dir = TestGame.Level(tower, stage);
         TestGame.Wait(3);
         return CombatController.Instance;
     }

@@ -18,9 +18,7 @@ public class CombatTests
     // A returning player (the tutorial done) sent into a level of a tower.
     static CombatController Level(string stageId)
     {
-        TestGame.Returning();
-        GameManager.Instance.SelectedStageId = stageId;
-        GameManager.Instance.GotoState(GameManager.State.COMBAT);
+        TestGame.Level("tower_01", stageId);
         TestGame.Wait(1);
         return CombatController.Instance;
     }

@@ -20,10 +20,7 @@ public class LevelsTests
     [Fact]
     public void Tower2Floor1IsWon()
     {
-        TestGame.Returning();
-        GameManager.Instance.SelectedTowerId = "tower_02";
-        GameManager.Instance.SelectedStageId = "tower_02_level_01_normal";
-        GameManager.Instance.GotoState(GameManager.State.COMBAT);
+        TestGame.Level("tower_02", "tower_02_level_01_normal");
         TestGame.Wait(2);
         CombatController cc = CombatController.Instance;
         Assert.Equal("zombie_01", Assert.Single(cc.Enemys)._id);
@@ -57,10 +54,7 @@ public class LevelsTests
     [Fact]
     public void ADeadWarriorStaysAndTheLostLevelRecommendsInTheStore()
     {
-        TestGame.Returning();
-        GameManager.Instance.SelectedTowerId = "tower_01";
-        GameManager.Instance.SelectedStageId = "tower_01_level_01_normal";
-        GameManager.Instance.GotoState(GameManager.State.COMBAT);
+        TestGame.Level("tower_01", "tower_01_level_01_normal");
         TestGame.Wait(2);
         CombatController cc = CombatController.Instance;
         PlayerWarrior player = cc.PlayerController;

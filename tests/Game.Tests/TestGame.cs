@@ -52,6 +52,17 @@ public static class TestGame
         return dir;
     }
 
+    /// <summary>A returning player sent into a level of a tower, as LevelSelectController.DoGoToCombat
+    /// does. Gives the save folder.</summary>
+    public static string Level(string tower, string stage)
+    {
+        string dir = Returning();
+        GameManager.Instance.SelectedTowerId = tower;
+        GameManager.Instance.SelectedStageId = stage;
+        GameManager.Instance.GotoState(GameManager.State.COMBAT);
+        return dir;
+    }
+
     /// <summary>Lets that many seconds of frames pass.</summary>
     public static void Wait(float seconds) { Program.Run((int)Math.Ceiling(seconds * 30)); }
 
