@@ -94,14 +94,30 @@ public class SkillUpgradeController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The route's next level when its skill is unlocked and the player's level reaches it, else
-	/// null: what "upgrade all" buys.
+	/// The route's next level when its skill is unlocked and the player's level reaches it
+	/// (GameManager.GetSkillNextUnlockLevel), else null: what "upgrade all" buys.
 	/// </summary>
 	private SkillUpgradeData Buyable(int route)
 	{
-		SkillUpgradeData next = NextUpgrade(UpgradeKey(route));
-		bool buyable = IsSkillUnlocked(route) && next != null && GameManager.Instance.PlayerProfile.CurrentLevel >= next._levelLock;
-		return buyable ? next : null;
+		string key = UpgradeKey(route);
+		return IsSkillUnlocked(route) && GameManager.Instance.GetSkillNextUnlockLevel(key) ? NextUpgrade(key) : null;
+	}
+
+	/// <summary>
+	/// The gems of every next level that "upgrade all" buys.
+	/// </summary>
+	private int UpgradeAllCost()
+	{
+		int cost = 0;
+		for (int i = 0; i < _scButtons.Length; ++i)
+		{
+			SkillUpgradeData next = Buyable(i);
+			if (next != null)
+			{
+				cost += next._hcCost;
+			}
+		}
+		return cost;
 	}
 
 	/// <summary>
@@ -111,7 +127,6 @@ public class SkillUpgradeController : MonoBehaviour
 	public void Refresh()
 	{
 		PlayerProfile profile = GameManager.Instance.PlayerProfile;
-		int allCost = 0;
 		for (int i = 0; i < _scButtons.Length; ++i)
 		{
 			string key = UpgradeKey(i);
@@ -125,11 +140,8 @@ public class SkillUpgradeController : MonoBehaviour
 			_hcButtons[i].controlIsEnabled = next != null;
 			_scButtons[i].Text = next != null ? "@ " + next._scCost : LanguageTextManager.GetString("IDS_MAX");
 			_hcButtons[i].Text = next != null ? "# " + next._hcCost : LanguageTextManager.GetString("IDS_MAX");
-			if (Buyable(i) != null)
-			{
-				allCost += next._hcCost;
-			}
 		}
+		int allCost = UpgradeAllCost();
 		_upgradeAllButton.Text = "# " + allCost;
 		_upgradeAllButton.controlIsEnabled = allCost > 0;
 	}
@@ -211,13 +223,7 @@ public class SkillUpgradeController : MonoBehaviour
 	{
 		PlayerProfile profile = GameManager.Instance.PlayerProfile;
 		Cost cost = new Cost();
-		for (int i = 0; i < _scButtons.Length; ++i)
-		{
-			if (Buyable(i) != null)
-			{
-				cost.HardCurrency += Buyable(i)._hcCost;
-			}
-		}
+		cost.HardCurrency = UpgradeAllCost();
 		if (cost.HardCurrency == 0)
 		{
 			return;
