@@ -211,6 +211,7 @@ public class ItemPackDetailController : MonoBehaviour
     public void ClosePackDetail() 
 	{
 		_showing = false;
+		HomeUIController.Instance.isShowingPackDetails = false;
 		_panel.Dismiss();
     }
 

@@ -40,7 +40,7 @@ public class BootTests
         // The UI tutorial: upgrade the sword, then buy a potion in the store and leave it. Its end
         // is kept: the next start opens home, whose store button opens the store.
         foreach (string line in new[] { "wait 1", "tap InventoryUI/_buttonUpgrade", "wait 1", "tap EquipmentUpgradeUI/_upgradeButton",
-            "wait 4", "tap _okButton", "wait 1", "tap _storeTab", "wait 1", "tap StoreItem(Clone)/_buyButton 6", "tap _storeBack", "wait 1" })
+            "wait 4", "tap _okButton", "wait 1", "tap _storeTab", "wait 1", "tap StoreItem(Clone)/_buyButton 9", "tap _storeBack", "wait 1" })
             TestGame.Do(line);
         Program.Quit();
         TestGame.Boot(dir);

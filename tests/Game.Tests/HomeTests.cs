@@ -178,11 +178,15 @@ public class HomeTests
         Assert.Equal("StorePanel", Panel());
         LevelRecommendPopupController popup = TestGame.Find<LevelRecommendPopupController>();
         Assert.Equal("BuyAndEquipLevelRecommendArmor", popup._rightButton.methodToInvoke);
+        int score = GameManager.Instance.GetLevelRecommendData("tower_01_level_02_normal")._armorScore;
+        EW_EQUIP_TYPE slot = Profile.GetArmorTypeNeedImproveMost(score);
         int sc = Profile.CurrentSoftCurrency, gear = Profile.PlayerInventory.GetWeaponAndArmorCount();
         TestGame.Do("tap LevelRecommendPopup(Clone)/_rightButton");
         Assert.True(Profile.CurrentSoftCurrency < sc);
         Assert.Equal(gear + 1, Profile.PlayerInventory.GetWeaponAndArmorCount());
         Assert.Equal(LanguageTextManager.GetString("IDS_IAP_PURCHASE_HUGE_SUCCESSFUL"), Popup._message.Text);
+        // The piece bought is the weakest slot's, so the next loss recommends another slot.
+        Assert.NotEqual(slot, Profile.GetArmorTypeNeedImproveMost(score));
     }
 
     [Fact]
@@ -201,6 +205,8 @@ public class HomeTests
         TestGame.Do("tap SkillUpgradePanel/dash_rage");   // 500 coins more
         Assert.Equal("Not enough coins.", TestGame.Find<GeneralPopupControl>()._message.Text);
         Assert.Equal(0, Profile.GetSkillUpgradLevel("dash_rage"));
+        TestGame.Do("tap SkillUpgradePanel/defense_damage_gems");   // a new player has the defense route
+        Assert.Equal(1, Profile.GetSkillUpgradLevel("defense_damage"));
         TestGame.Do("tap SkillUpgradePanel/BackButton");
         Assert.True(Profile.MissionIsFinished("mission_skill_01"));
         Tower("tower_01");

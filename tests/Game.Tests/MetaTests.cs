@@ -123,7 +123,7 @@ public class MetaTests
         Assert.True(HomeUIController.Instance.isShowingDailyBonus);
         Assert.Equal(7, UnityEngine.Object.FindObjectsOfType<ItemDailyBonusCard>().Length);
         Assert.Equal("x2", Text<ItemDailyBonusCard>(c => c._amount, c => c._dayText.Text == "Today"));
-        Assert.Equal("x10", Text<ItemDailyBonusCard>(c => c._amount, c => c._dayText.Text == "Day 6+"));
+        Assert.Equal("x10", Text<ItemDailyBonusCard>(c => c._amount, c => c._dayText.Text == "After Day 6"));
         TestGame.Do("tap DailyBonusUI/_btnOK");
         Assert.False(HomeUIController.Instance.isShowingDailyBonus);
     }
@@ -162,7 +162,7 @@ public class MetaTests
         BackHome();
         Assert.True(Profile.MissionIsFinished("mission_kill_01"));
         TestGame.Wait(0.5f);
-        Assert.Equal("1 more quests to finish.", TestGame.Find<NotificationControl>()._messageText.Text);
+        Assert.Equal("Quests finished: 1", TestGame.Find<NotificationControl>()._messageText.Text);
 
         TestGame.Do("tap QuestButton");
         ItemMissionCardController card = MissionUIController.Instance.Cards[0];

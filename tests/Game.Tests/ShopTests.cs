@@ -66,14 +66,14 @@ public class ShopTests
         Assert.Contains("PlayHaven.Show store_launch", AAds.Calls);   // the store's ads placement
         TestGame.Do("tap StoreCategoryUI/_filterButton");
         TestGame.Do("tap _filterBaseAnchor/StoreFilter(Clone)/_filterButton 4");   // Potions
-        Assert.Equal(5, TestGame.Find<StoreUIController>()._scrollList.ScrollIndex);
+        Assert.Equal(8, TestGame.Find<StoreUIController>()._scrollList.ScrollIndex);
     }
 
     [Fact]
     public void InAppPurchaseIsUnpaidSoItFailsAndCreditsNothing()
     {
         OpenStore();
-        TestGame.Do("tap " + Card + "_buyButton 9");     // Pouch of Gems, iap_hc_1
+        TestGame.Do("tap " + Card + "_buyButton 12");    // Pouch of Gems, iap_hc_1
         TestGame.Wait(1);
         Assert.Equal("The purchase failed.", Popup());
         Assert.Equal(20, Profile.CurrentHardCurrency);
@@ -190,13 +190,17 @@ public class ShopTests
         Assert.True(Profile.PlayerInventory.HasItemWithId("sword_02"));
         Assert.True(Profile.PlayerInventory.HasItemWithId("helm_02"));
         Assert.Equal(6, Profile.PlayerInventory.GetDrugCount(0));
+        // OK closes the detail, and one back key then leaves the store.
+        TestGame.Do("tap GeneralPopup(Clone)/_actionButton");
+        TestGame.Do("key Escape");
+        Assert.False(HomeUIController.Instance.isShowingStore);
     }
 
     [Fact]
     public void IapPackDetailShowsTheGiftAndCloses()
     {
         OpenStore();
-        TestGame.Do("tap " + Card + "_iapGiftButton 10"); // Chest of Gems, with a War Axe
+        TestGame.Do("tap " + Card + "_iapGiftButton 13"); // Chest of Gems, with a War Axe
         IAPPackDetailController pack = TestGame.Find<IAPPackDetailController>();
         Assert.Equal("Chest of Gems", pack._titleText.Text);
         Assert.Equal("550 Gems", pack._iapCurrencyCount.Text);
@@ -244,7 +248,7 @@ public class ShopTests
     public void StoreStopsHealthPotionsAtTheCap()
     {
         OpenStore();
-        for (int i = 0; i < 3; i++) TestGame.Do("tap " + Card + "_buyButton 6");   // Health Potion; 3 held, cap 5
+        for (int i = 0; i < 3; i++) TestGame.Do("tap " + Card + "_buyButton 9");   // Health Potion; 3 held, cap 5
         Assert.Equal(5, Profile.PlayerInventory.GetDrugCount(0));
         Assert.Equal("You can hold at most 5 of these.", Popup());
     }
