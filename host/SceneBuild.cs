@@ -186,7 +186,7 @@ public class SceneBuild
             if (t == null)
             {
                 t = new GameObject(names[i]).transform;
-                t.parent = go.transform;
+                t.SetParent(go.transform, false);
             }
             go = t.gameObject;
         }

@@ -131,6 +131,7 @@ public class Attacker : EquipBase
         if (_hitCollider == null)
         {
             _hitCollider = _hitObject.AddComponent<BoxCollider>();
+            _hitCollider.isTrigger = true;
         }
     }
 

@@ -1,8 +1,8 @@
 /*
  * The mover CharController gives a character that carries the engine's character controller.
- * There is no physics engine behind it: a move goes straight to the world position, kept on the
- * walkable ground by the current CollisionTile when the map has one, and the actual displacement
- * is kept in _motion for CharController's pushes.
+ * A move, kept on the walkable ground by the current CollisionTile when the map has one, goes
+ * through that controller, which stops it at a collider, and the actual displacement is kept in
+ * _motion for CharController's pushes.
  */
 using UnityEngine;
 
@@ -35,8 +35,8 @@ public class SysCharController : CharController
                 pos.y = 0f;
             }
         }
-        this._motion = pos - oldPos;
-        this._thisTransform.position = pos;
+        GetComponent<CharacterController>().Move(pos - oldPos);
+        this._motion = this._thisTransform.position - oldPos;
     }
 
     public override bool isGrounded()

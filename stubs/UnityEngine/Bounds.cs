@@ -11,5 +11,18 @@ namespace UnityEngine
         public Vector3 extents { get { return size * 0.5f; } set { size = value * 2f; } }
         public Vector3 min { get { return center - extents; } }
         public Vector3 max { get { return center + extents; } }
+
+        public bool Intersects(Bounds b)
+        {
+            return min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y && min.z <= b.max.z && max.z >= b.min.z;
+        }
+
+        // The squared distance from a point to the box; 0 inside it.
+        public float SqrDistance(Vector3 point)
+        {
+            Vector3 d = new Vector3(Mathf.Max(0f, Mathf.Max(min.x - point.x, point.x - max.x)),
+                Mathf.Max(0f, Mathf.Max(min.y - point.y, point.y - max.y)), Mathf.Max(0f, Mathf.Max(min.z - point.z, point.z - max.z)));
+            return d.sqrMagnitude;
+        }
     }
 }

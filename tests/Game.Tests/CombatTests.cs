@@ -164,6 +164,11 @@ public class CombatTests
         CombatController cc = Level("tower_01_level_01_normal");
         Collider door = TestGame.Find<MechanismSimple>()._normalModel.transform.Find("doorMesh").collider;
         Assert.True(door.enabled);
+        // While the group lives, the closed door holds the warrior back.
+        TestGame.Do("stick 0 1");
+        TestGame.Wait(2);
+        TestGame.Do("stick 0 0");
+        Assert.InRange(cc.PlayerController.transform.position.z, 4f, 5.5f);
         Kill(Assert.Single(cc.Enemys));
         for (int i = 0; i < 40 && door.enabled; i++) TestGame.Wait(0.1f);
         Assert.Equal("The door is open!", TestGame.Find<MessageController>()._messageText.Text);
