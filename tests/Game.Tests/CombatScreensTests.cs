@@ -145,18 +145,19 @@ public class CombatScreensTests
         CombatController cc = Combat("tower_01", "tower_01_level_03_normal");
         SummaryUIController summary = SummaryUIController.Instance;
         int sc = Profile.CurrentSoftCurrency;
-        // Two potions picked up in the fight (LootObject.PickUp), and 100 s played: time 800 +
-        // reward 500 of a best 2200 is 59 %, rank A.
+        // Two potions picked up in the fight (LootObject.PickUp), and 60 s played with a combo of
+        // 50: time 1200 + combo 500 + reward 500 is the best 2200, the top rank S.
         int potions = Profile.PlayerInventory.GetDrugCount(0);
         Profile.TempInventory.AddItem(GameManager.Instance.ItemDatabase["potion_hp"], 2);
-        GameManager.Instance.LevelPlayTime = 100f;
+        GameManager.Instance.LevelPlayTime = 60f;
+        GameManager.Instance.MaxComboHit = 50;
         cc.MissionFinished(true, true);
         TestGame.Wait(4);
         Assert.Equal(potions + 2, Profile.PlayerInventory.GetDrugCount(0));
         Assert.False(summary._newItemAlertIcon.IsHidden());
-        Assert.Equal("A", summary._rankText.Text);
-        Assert.Equal(sc + 200, Profile.CurrentSoftCurrency);   // SUMMARY_AWARD_MONEY_RANK_A
-        Assert.Equal("A", Profile.GetLevelRank("tower_01_level_03_normal"));
+        Assert.Equal("S", summary._rankText.Text);
+        Assert.Equal(sc + 300, Profile.CurrentSoftCurrency);   // SUMMARY_AWARD_MONEY_RANK_S
+        Assert.Equal("S", Profile.GetLevelRank("tower_01_level_03_normal"));
         Assert.True(summary._rightButton.controlIsEnabled);
         // Experience from the fight's kills: 150 takes level 1 (100) to 2, and the HUD follows.
         cc.EnemyDeadAddXp(150);
@@ -228,8 +229,8 @@ public class CombatScreensTests
         MultiSummaryController multi = MultiSummaryController.Instance;
         Assert.True(multi.IsShowing);
         Assert.Equal("1P", multi._idText.Text);
-        Assert.Equal("A", multi._rankText.Text);
-        Assert.Equal("Bonus200", multi._moneyCount.Text);
+        Assert.Equal("C", multi._rankText.Text);
+        Assert.Equal("Bonus100", multi._moneyCount.Text);
         Assert.Equal("Waiting for the host...", multi._tipsText.Text);   // not the room's host
         TestGame.Do("tap MultiSummaryUI/_leftButton");
         TestGame.Wait(3);

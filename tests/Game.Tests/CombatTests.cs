@@ -61,7 +61,7 @@ public class CombatTests
         TestGame.Wait(5);
         Assert.Empty(cc.Enemys);
         Assert.Equal(1, cc.KillCount);
-        Assert.Equal("SSS", SummaryUIController.Instance._rankText.Text);
+        Assert.Equal("S", SummaryUIController.Instance._rankText.Text);
         Assert.True(Profile.MaxCombo >= 10);
     }
 
