@@ -216,6 +216,8 @@ public static class Scenes
         ItemDetailController detail = s.Add<ItemDetailController>("ItemDetailUI");
         detail._currentAttributeText = s.Many<SpriteText>(detail, "_currentAttributeText", 4);
         detail._equippedAttributeText = s.Many<SpriteText>(detail, "_equippedAttributeText", 4);
+        // The compare view's "Tap to exit" (_infoText): a tap on the view closes it.
+        s.Button("ItemDetailUI/TapToExit", detail, "Hide");
         s.Add<EquipmentUpgradeController>("HomeUI/EquipmentUpgradePanel/EquipmentUpgradeUI")._backButton = home._upgradeBack;
         s.Obj("HomeUI/UpgradeSuccessPanel/EquipmentUpgradeSuccessUI", typeof(EquipmentUpgradeSuccessUIController));
         // The skill screen's controls, on its panel: a route's coin button is named after its

@@ -156,7 +156,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void InventoryCardOpensTheDetailAgainstTheWornItemAndBackClosesIt()
+    public void InventoryCardOpensTheDetailAgainstTheWornItemAndBackOrATapClosesIt()
     {
         OpenStore();
         TestGame.Do("tap " + Card + "_buyButton 2");     // Long Sword, 500 coins
@@ -178,6 +178,11 @@ public class ShopTests
         Assert.False(HomeUIController.Instance.isShowingCompre);
         Assert.False(detail._panel.IsShowing);
         Assert.True(HomeUIController.Instance.isShowingInventory);
+        // Its "Tap to exit": a tap on the view closes it too.
+        TestGame.Do("tap InventoryUI/_list/ItemCard(Clone)/_detailButton 1");
+        Assert.True(detail._panel.IsShowing);
+        TestGame.Do("tap ItemDetailUI/TapToExit");
+        Assert.False(detail._panel.IsShowing);
     }
 
     [Fact]
