@@ -173,8 +173,9 @@ public static class Program
 
     // Every visible text: SpriteTexts and control labels on active objects, not hidden, that the
     // UI camera sees (Seen). A path met again is numbered (#2, #3...) as "tap PATH N" counts it.
-    // Then the fill of the HUD's health and energy bars (one unit wide when full) and, with a
-    // camera rig, where the camera is and its field of view.
+    // Then the sprites that the code shows and hides, the fill of the HUD's health and energy
+    // bars (one unit wide when full) and, with a camera rig, where the camera is and its field of
+    // view.
     static void Show()
     {
         foreach (UIPanelManager m in Object.FindObjectsOfType<UIPanelManager>())
@@ -191,6 +192,11 @@ public static class Program
             if (!b.IsHidden() && (b.Text != "" || b.methodToInvoke != "" || b.Data != null))
                 Console.WriteLine("[button] " + label + (b.Text != "" ? ": " + b.Text : "") + (b.controlIsEnabled ? "" : " (disabled)"));
         }
+        // The sprites that the code shows and hides (Hide), such as alert icons, while shown.
+        seen.Clear();
+        foreach (SpriteRoot sp in Object.FindObjectsOfType<SpriteRoot>())
+            if (sp.HideCalled && !sp.IsHidden() && !(sp is AutoSpriteControlBase) && Seen(sp.transform))
+                Console.WriteLine("[sprite] " + Numbered(seen, sp.transform));
         foreach (HUD_PLAYER_INFO h in Object.FindObjectsOfType<HUD_PLAYER_INFO>())
             if (Seen(h.transform))
                 Console.WriteLine("[bar] " + PathOf(h.transform) + ": health " + Math.Round(h._hpBarUp.width * 100f)

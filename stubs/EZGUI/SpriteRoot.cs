@@ -1,5 +1,6 @@
 // Stand-in for EZ GUI's SpriteRoot, the base of its sprites, no drawing: keeps colour, size and
-// the hidden state (Hide also switches the renderer, added on Awake or when first asked for).
+// the hidden state (Hide also switches the renderer, added on Awake or when first asked for), and
+// whether Hide was ever called on it (a sprite that the code shows and hides).
 using UnityEngine;
 
 public class SpriteRoot : MonoBehaviour
@@ -9,6 +10,8 @@ public class SpriteRoot : MonoBehaviour
     public float height;
 
     bool hidden;
+
+    public bool HideCalled { get; private set; }
 
     public Color Color
     {
@@ -46,6 +49,7 @@ public class SpriteRoot : MonoBehaviour
     public virtual void Hide(bool tf)
     {
         hidden = tf;
+        HideCalled = true;
         renderer.enabled = !tf;
     }
 

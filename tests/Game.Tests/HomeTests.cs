@@ -25,6 +25,17 @@ public class HomeTests
 
     static string Panel() { return TestGame.Find<HomeUIController>().GetComponent<UIPanelManager>().CurrentPanel.name; }
 
+    // What the host's "show" prints.
+    static string Show()
+    {
+        System.IO.TextWriter console = Console.Out;
+        System.IO.StringWriter shown = new System.IO.StringWriter();
+        Console.SetOut(shown);
+        try { TestGame.Do("show"); }
+        finally { Console.SetOut(console); }
+        return shown.ToString();
+    }
+
     static PlayerProfile Profile { get { return GameManager.Instance.PlayerProfile; } }
 
     static LevelSelectController Levels { get { return LevelSelectController.Instance; } }
@@ -48,8 +59,9 @@ public class HomeTests
         TestGame.Do("tap LobbyUI/CreateButton");   // the lobby isn't showing: out of reach
         Assert.Equal("HomePanel", Panel());
         Assert.Equal(LanguageTextManager.GetString("IDS_BUTTON_SHOP"), menu._shopText.Text);
-        // A new player's first mission is new: the green exclamation, not the yellow one.
-        Assert.False(menu._btnQuestExclamationGreen.GetComponent<PackedSprite>().IsHidden());
+        // A new player's first mission is new: the green exclamation, not the yellow one; it is
+        // gone once the quest panel was seen.
+        Assert.Contains("[sprite] HomeUI/HomePanel/QuestButton/exclamationGreen", Show());
         Assert.True(menu._btnQuestExclamationYellow.GetComponent<PackedSprite>().IsHidden());
         foreach (string[] b in new[] { new[] { "StoreButton", "StorePanel" }, new[] { "InventoryButton", "InventoryPanel" },
             new[] { "SkillButton", "SkillUpgradePanel" }, new[] { "QuestButton", "MissionPanel" }, new[] { "OptionsButton", "Options" },
@@ -60,6 +72,7 @@ public class HomeTests
             TestGame.Do("key Escape");
             Assert.Equal("HomePanel", Panel());
         }
+        Assert.DoesNotContain("exclamationGreen", Show());
         // Nothing left to close: the exit prompt; back closes it, Yes quits.
         TestGame.Do("key Escape");
         Assert.Equal(LanguageTextManager.GetString("IDS_EXIT_PROMPT"), Popup._message.Text);
