@@ -142,7 +142,15 @@ public static class Scenes
         In(s, options, "HomeUI/Options/AboutPanel", "_aboutText", "_aboutList", "_privacyButton");
         GameObject serverButton = Prefab("ServerButton", "Button", typeof(UIStateToggleBtn));
         s.Add<UIPanel>("HomeUI/Options/ServerPanel");
-        s.Add<ServerCfgController>("HomeUI/Options/ServerPanel")._serverBtnPrefab = serverButton;
+        ServerCfgController optionsServer = s.Add<ServerCfgController>("HomeUI/Options/ServerPanel");
+        optionsServer._serverBtnPrefab = serverButton;
+        // This page has no OK (ServerCfgController.Awake wires one only where there is one): a
+        // tapped server is kept at once, and the player stays in the options.
+        s.Then(delegate
+        {
+            UnityEngine.Object.DestroyImmediate(optionsServer._okButton.gameObject);
+            optionsServer._okButton = null;
+        });
         s.Obj("HomeUI/Options/ServerPanel/ServerList", typeof(UIScrollList));
         // The server picker asked before the first lobby: a home panel of its own, with OK.
         home._serverCfg = s.Add<UIPanel>("HomeUI/ServerPanel");

@@ -5163,10 +5163,15 @@ public class ActionController : IObjectEW
     /// <summary>
     /// Applies a computed melee hit. A ready defence may block it, and a failed block still deals
     /// damage but skips the hurt reaction, while an unblockable hit goes through full hurt handling
-    /// and hit effects.
+    /// and hit effects. An unspawned unit (an enemy a peer's hit reaches before its bind) takes none,
+    /// as CountDamage refuses it.
     /// </summary>
     public void OnHurt(Attacker attacker, Vector3 pos, EW_HIT_TYPE eht, bool canBlock, bool isBlock, bool isCriticalHit, float damage, EW_HIT_DAMAGE_TYPE damageType)
     {
+        if (!_isSpawned)
+        {
+            return;
+        }
         if (_defenseBase != null && _defenseBase.CanBlock())
         {
             canBlock = true;

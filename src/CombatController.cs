@@ -187,7 +187,7 @@ public class CombatController : MonoBehaviour
     private GameObject _doorArrow;
 
     private Trigger[] _triggers = new Trigger[0];
-    private List<Trigger> _triggersInside = new List<Trigger>();
+    private List<KeyValuePair<Trigger, Collider>> _triggersInside = new List<KeyValuePair<Trigger, Collider>>();
 
     public static CombatController Instance
     {
@@ -1140,16 +1140,20 @@ public class CombatController : MonoBehaviour
     }
 
     /// <summary>
-    /// Walks the local player through the trigger zones, as the physics engine would: a zone's
-    /// box that the player enters gets OnTriggerEnter, and one it leaves OnTriggerExit.
+    /// Walks each player in the level (a match's other warrior too) through the trigger zones, as
+    /// the physics engine would: a zone's box that a player enters gets OnTriggerEnter, and one it
+    /// leaves OnTriggerExit.
     /// </summary>
     private void CheckTriggers()
     {
-        GameObject player = Player;
-        if (player == null)
+        foreach (GameObject player in _players)
         {
-            return;
+            CheckTriggers(player);
         }
+    }
+
+    private void CheckTriggers(GameObject player)
+    {
         Collider playerCollider = player.collider;
         if (playerCollider == null)
         {
@@ -1164,15 +1168,16 @@ public class CombatController : MonoBehaviour
             }
             BoxCollider box = trigger.GetComponent<BoxCollider>();
             bool inside = box != null && box.enabled && trigger.gameObject.active && IsInside(box, pos);
-            bool wasInside = _triggersInside.Contains(trigger);
+            KeyValuePair<Trigger, Collider> entry = new KeyValuePair<Trigger, Collider>(trigger, playerCollider);
+            bool wasInside = _triggersInside.Contains(entry);
             if (inside && !wasInside)
             {
-                _triggersInside.Add(trigger);
+                _triggersInside.Add(entry);
                 trigger.OnTriggerEnter(playerCollider);
             }
             else if (!inside && wasInside)
             {
-                _triggersInside.Remove(trigger);
+                _triggersInside.Remove(entry);
                 trigger.OnTriggerExit(playerCollider);
             }
         }
@@ -1224,6 +1229,11 @@ public class CombatController : MonoBehaviour
             return;
         }
         RecordVictory();
+        // The other game's summary shows this player's score and rank (OnRPCGetFinalScore).
+        int timeScore, combatScore, lvlScore, comboScore, totalScore, passTime;
+        string rank;
+        GameManager.Instance.CountFinalScore(out timeScore, out combatScore, out lvlScore, out comboScore, out totalScore, out rank, out passTime);
+        _playerController.SendRPC("OnRPCGetFinalScore", RPCMode.Others, totalScore, rank);
         if (IsArenaLevel() && BossRushManager.Instance != null)
         {
             int index = BossRushManager.Instance.getIndex(GameManager.Instance.SelectedStageId);

@@ -415,6 +415,7 @@ public class GameCenterMultiplayerEventListener : MonoBehaviour
         StateMessagePopupManager.Instance.Close();
         GameCenterLobbyController.Instance.IsAutoJoinEnabled = true;
         GameCenterMultiplayerBinding.enableVoiceChat(true);
+        NetworkManager.Instance._multiConnMode = NetworkManager.MULTI_CONNECTION_MODE.GC_INVITE_PHOTON_MODE;
         HomeUIController.Instance.DoToGCLobby();
     }
 

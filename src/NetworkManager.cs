@@ -816,6 +816,7 @@ public class NetworkManager : MonoBehaviour{
 		
 		if(roomsInfo.Count <= 0)
 		{
+			OnPhotonRandomJoinFailed();
 			return;
 		}
 		

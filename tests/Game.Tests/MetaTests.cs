@@ -294,6 +294,10 @@ public class MetaTests
             TestGame.Do("tap _soundTab");
             TestGame.Wait(1);
             Assert.Equal(pos, o._aboutList.ScrollPosition, 2);
+            // The Server page has no OK into the multiplayer lobby: the player stays in the options.
+            TestGame.Do("tap _serverTab");
+            TestGame.Do("tap Options/ServerPanel/_okButton");
+            Assert.Equal("Options", TestGame.Find<HomeUIController>().GetComponent<UIPanelManager>().CurrentPanel.name);
         }
         finally
         {

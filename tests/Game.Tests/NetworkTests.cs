@@ -55,15 +55,19 @@ public class NetworkTests : IDisposable
     {
         readonly Process p;
         readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+        /// <summary>What B printed to standard error (its log's errors and exceptions).</summary>
+        public readonly ConcurrentQueue<string> Errors = new ConcurrentQueue<string>();
 
         public GameB(string save)
         {
             ProcessStartInfo si = new ProcessStartInfo("dotnet");
             foreach (string a in new[] { typeof(Program).Assembly.Location, "--data-dir", save, "--assets", data }) si.ArgumentList.Add(a);
-            si.RedirectStandardInput = si.RedirectStandardOutput = true;
+            si.RedirectStandardInput = si.RedirectStandardOutput = si.RedirectStandardError = true;
             p = Process.Start(si);
             p.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
+            p.ErrorDataReceived += (s, e) => { if (e.Data != null) Errors.Enqueue(e.Data); };
             p.BeginOutputReadLine();
+            p.BeginErrorReadLine();
         }
 
         /// <summary>Runs the command lines and gives what B printed.</summary>
@@ -114,7 +118,8 @@ public class NetworkTests : IDisposable
         game("wait 1");
     }
 
-    // Create (in the lobby) or the Game Center lobby's create, then the first tower's first level.
+    // Create (in the lobby), or what leads from the Game Center lobby's create to the tower select,
+    // then the first tower's first level.
     static void CreateRoom(string create)
     {
         TestGame.Do("tap " + create);
@@ -145,6 +150,10 @@ public class NetworkTests : IDisposable
         TwoGames();
         Lobby(TestGame.Do);
         Lobby(l => b.Do(l));
+        // Quick Join on the empty lobby fails with its popup, whose Close brings the list back.
+        b.Do("tap LobbyUI/_quickJoinButton");
+        Assert.Contains("GeneralPopup(Clone)/_message: " + S("IDS_MULTI_FAILED_QUICK_JOIN_GAME"), b.Do("show"));
+        b.Do("tap GeneralPopup(Clone)/_actionButton");
         CreateRoom("LobbyUI/CreateButton");
         string host = NetworkManager.Instance.GetPlayerNameFull(NetworkManager.Instance.NickName);
         Assert.True(b.Shows("RoomCard(Clone)/_membersInfo: 1/2"));
@@ -207,24 +216,50 @@ public class NetworkTests : IDisposable
         b.Do("release ButtonInput/_button0");
         Assert.True(zombie.HitPoint < hp);
 
-        // A finishes the first zombie, which B's game sees die with the same hit points; A walks
-        // through the door and kills the second.
+        // A finishes the first zombie, which B's game sees die with the same hit points.
         Kill(zombie);
         Wait(0.5f);
         Assert.Equal((float)Math.Round(zombie.HitPoint), Units(b.Do("wait 0.5", "show"), "zombie_01(Clone)").First()[3]);
         Wait(4);
-        TestGame.Do("stick 0 1");
-        for (int i = 0; i < 100 && cc.Enemys.Count == 0; i++) Wait(0.1f);
+        // A walks round the next spawn zone (z 10, a unit wide) to near its spawn point (z 16) and
+        // swings; B's warrior walks into the zone alone, and the host spawns the zombie, which A
+        // steps up to and strikes.
+        Transform mine = cc.PlayerController.transform;
+        foreach (Vector3 at in new[] { new Vector3(1f, 0f, mine.position.z), new Vector3(1f, 0f, 15f) })
+            for (Vector3 d = at - mine.position; d.magnitude > 0.6f; d = at - mine.position)
+                TestGame.Do(FormattableString.Invariant($"stick {d.x} {d.z}"));
         TestGame.Do("stick 0 0");
-        Kill(Assert.Single(cc.Enemys));
-        // The host's victory ends B's level too: both show the two-player summary, with each other's name.
+        TestGame.Do("press ButtonInput/_button0");
+        for (int i = 0; i < 30; i++)
+        {
+            float[] me = Units(b.Do("show"), "PlayerWarrior(Clone)").OrderBy(u => Math.Abs(u[0] - mine.position.x) + Math.Abs(u[2] - mine.position.z)).Last();
+            if (Math.Abs(me[0]) < 0.5f && Math.Abs(me[2] - 10f) < 0.5f) break;
+            b.Do(FormattableString.Invariant($"stick {-me[0]} {10f - me[2]}"), "stick 0 0");
+        }
+        Wait(0.5f);
+        ActionController zombie2 = Assert.Single(cc.Enemys);
+        Vector3 step = zombie2.transform.position - mine.position;
+        TestGame.Do(FormattableString.Invariant($"stick {step.x} {step.z}"));
+        TestGame.Do("stick 0 0");
+        Wait(1);
+        Assert.True(zombie2.HitPoint < zombie2.FullHpValue);
+        // B takes in the zombie's bind and A's hits in one frame; A kills it.
+        b.Do("wait 0.5");
+        Kill(zombie2);
+        // The host's victory ends B's level too: both show the two-player summary, with each other's
+        // name, rank and bonus.
         Assert.True(b.Shows("MultiSummaryUI/_tipsText: " + S("IDS_MULTI_WAIT_HOST")));
         Assert.Contains("MultiSummaryUI/_nickName2: " + NetworkManager.Instance.GetPlayerNameFull(NetworkManager.Instance.NickName), b.Do("show"));
         Wait(4);
+        string shown = b.Do("wait 4", "show").Replace("\r", "");
         MultiSummaryController summary = MultiSummaryController.Instance;
         Assert.True(summary.IsShowing);
         Assert.Equal("1P", summary._idText.Text);
         Assert.Equal(NetworkManager.Instance.GetPlayerNameFull(other._NickName), summary._nickName2.Text);
+        Assert.Contains("MultiSummaryUI/_rankText: " + summary._rankText2.Text + "\n", shown);
+        Assert.Contains("MultiSummaryUI/_rankText2: " + summary._rankText.Text + "\n", shown);
+        Assert.Contains("MultiSummaryUI/_moneyCount: " + summary._moneyCount2.Text + "\n", shown);
+        Assert.DoesNotContain(b.Errors, e => e.Contains("Exception"));
     }
 
     // The position (x, y, z) and hit points of each unit of that name in a game's "show".
@@ -258,9 +293,10 @@ public class NetworkTests : IDisposable
     public void GameCenterInviteBringsTheGuestIntoTheHostsRoom()
     {
         TwoGames();
-        Lobby(TestGame.Do);
-        TestGame.Do("tap LobbyUI/BackButton");
-        // A's player invites from Game Center's own app; B accepts in the game's popup.
+        Lobby(l => b.Do(l));
+        b.Do("tap LobbyUI/BackButton");
+        // A's player, who never chose a server, invites from Game Center's own app; B accepts in the
+        // game's popup.
         TestGame.Do("invite");
         Assert.True(b.Shows(S("IDS_MULTI_INVITE")));
         b.Do("tap GeneralPopup(Clone)/_leftButton");
@@ -271,8 +307,10 @@ public class NetworkTests : IDisposable
         Assert.True(NetworkManager.Instance._isGCHost && GameCenterMultiplayerManager.IsConnneted);
         Assert.False(GameCenterLobbyController.Instance._createButton.IsHidden());
 
-        // A's new room is hidden from the lobby; its name reaches B, which joins it by itself.
-        CreateRoom("GameCenterLobbyUI/_createButton");
+        // A's create asks for the server first; its OK goes on to the tower select. A's new room is
+        // hidden from the lobby; its name reaches B, which joins it by itself.
+        TestGame.Do("tap GameCenterLobbyUI/_createButton");
+        CreateRoom("ServerPanel/_okButton");
         Assert.False(PhotonNetwork.room.visible);
         Assert.True(b.Shows("[panel] HomeUI/RoomPanel"));
         Wait(0.5f);
