@@ -668,10 +668,6 @@ public class CombatController : MonoBehaviour
             return;
         }
         potion.Amount--;
-        if (potion.Amount <= 0)
-        {
-            inventory.Inventory.Remove(potion);
-        }
         if (drugClass == 0)
         {
             _playerController.UsePotionAddHitPoint();

@@ -66,6 +66,22 @@ public class CombatTests
     }
 
     [Fact]
+    public void TheLastPotionDrunkLeavesLevelSelectShowingNone()
+    {
+        Level("tower_01_level_01_normal");
+        Profile.PlayerInventory.GetItemInventory(GameManager.Instance.ItemDatabase["potion_hp"]).Amount = 1;
+        TestGame.Do("tap ButtonInput/_button4");
+        TestGame.Do("tap ButtonInput/_button7");
+        TestGame.Do("tap PauseWindow/_button2");
+        TestGame.Do("tap GeneralPopup(Clone)/_leftButton");
+        TestGame.Wait(3);
+        TestGame.Do("tap SinglePlayButton");
+        TestGame.Do("tap Tower_tower_01/_selectButton");
+        Assert.Equal("LevelSelectPanel", HomeUIController.Instance.GetComponent<UIPanelManager>().CurrentPanel.name);
+        Assert.Equal("Own: 0", LevelSelectController.Instance._hpPotionOwnText.Text);
+    }
+
+    [Fact]
     public void DeadEnemysLootFallsAtItsPlaceAndIsPickedUp()
     {
         Tutorial();
