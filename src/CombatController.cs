@@ -745,6 +745,7 @@ public class CombatController : MonoBehaviour
     public void Pause()
     {
         _inPause = true;
+        Time.timeScale = 0f;
         if (_pauseWindow != null)
         {
             _pauseWindow.Show();
@@ -758,6 +759,7 @@ public class CombatController : MonoBehaviour
     public void Resume()
     {
         _inPause = false;
+        Time.timeScale = 1f;
         if (_pauseWindow != null)
         {
             _pauseWindow.MoveOut();

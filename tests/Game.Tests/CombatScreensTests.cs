@@ -59,6 +59,19 @@ public class CombatScreensTests
     }
 
     [Fact]
+    public void PauseHoldsTheLevelStillUntilResumed()
+    {
+        CombatController cc = Combat("tower_01", "tower_01_level_01_normal");
+        float hp = cc.PlayerController.HitPoint;
+        TestGame.Do("tap ButtonInput/_button7");
+        TestGame.Wait(5);
+        Assert.Equal(hp, cc.PlayerController.HitPoint);
+        TestGame.Do("tap PauseWindow/_button1");
+        TestGame.Wait(5);
+        Assert.True(cc.PlayerController.HitPoint < hp);
+    }
+
+    [Fact]
     public void ShortOfHardCurrencyThePauseBuffOffersPacks()
     {
         Combat("tower_01", "tower_01_level_01_normal");
