@@ -265,6 +265,7 @@ public class CombatController : MonoBehaviour
         if (GameManager.Instance != null)
         {
             GameManager.Instance.ResetScoreCounter();
+            GameManager.Instance.PlayerProfile.TempInventory.Reset();
         }
     }
 

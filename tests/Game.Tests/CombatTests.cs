@@ -105,6 +105,24 @@ public class CombatTests
         Assert.Equal(gained, Profile.CurrentSoftCurrency - sc);
     }
 
+    [Fact]
+    public void LootOfALevelLeftIsNotHandedOverAtTheNextWin()
+    {
+        Level("tower_01_level_01_normal");
+        int elements = Profile.PlayerInventory.GetElementCount(1);
+        Profile.TempInventory.AddItem(GameManager.Instance.ItemDatabase["element_01"], 1);   // picked up
+        TestGame.Do("tap ButtonInput/_button7");
+        TestGame.Do("tap PauseWindow/_button2");
+        TestGame.Do("tap GeneralPopup(Clone)/_leftButton");
+        TestGame.Wait(3);
+        GameManager.Instance.SelectedStageId = "tower_01_level_02_normal";
+        GameManager.Instance.GotoState(GameManager.State.COMBAT);
+        TestGame.Wait(1);
+        CombatController.Instance.MissionFinished(true, true);
+        TestGame.Wait(4);
+        Assert.Equal(elements, Profile.PlayerInventory.GetElementCount(1));
+    }
+
     // Presses attack again and again (held half a second each) until the enemy is dead, or 20 s;
     // an enemy that walked past the warrior (units don't collide) is faced with the stick first.
     static void Kill(ActionController enemy)
