@@ -1236,7 +1236,8 @@ public class CombatController : MonoBehaviour
     }
 
     /// <summary>
-    /// The profile keeps the win, play time, best combo and the next level of the tower unlocked.
+    /// The profile keeps the win, play time, best combo and the next level of the tower unlocked;
+    /// a win of the floor a tower quest names (the tower's last) also opens the towers after it.
     /// </summary>
     private void RecordVictory()
     {
@@ -1253,6 +1254,24 @@ public class CombatController : MonoBehaviour
         if (nextLevelId != levelId)
         {
             profile.UnlockLevel(nextLevelId, 1);
+        }
+        foreach (MissionDataBase missions in MissionManager.Instance.Databases)
+        {
+            foreach (MissionData mission in missions.DataList)
+            {
+                if (mission.Type != MissionType.FinishTower || mission.SubMissionType != levelId)
+                {
+                    continue;
+                }
+                foreach (TowerData tower in gm._towerDataBase._dataTable)
+                {
+                    // Dungeons open by player level instead.
+                    if (!tower._isDungeon && tower.preTowerId == gm.LevelManager[levelId]._towerId)
+                    {
+                        profile.UnlockTower(tower._towerId);
+                    }
+                }
+            }
         }
     }
 

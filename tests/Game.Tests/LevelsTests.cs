@@ -1,5 +1,6 @@
 // Levels played to their end: tower 2's first floor (data/scenes/Level_Tower02_01.json), the
-// boss-rush arena (Level_Arena_01.json) from its stage button back to it, and a lost level.
+// boss-rush arena (Level_Arena_01.json) from its stage button back to it, a lost level, and the
+// tower quest's floor whose win opens the next tower.
 using UnityEngine;
 using Xunit;
 
@@ -27,6 +28,18 @@ public class LevelsTests
         FightToTheSummary();
         Assert.Equal(3, cc.KillCount);
         Assert.NotEqual(string.Empty, Profile.GetLevelRank("tower_02_level_01_normal"));
+    }
+
+    [Fact]
+    public void WinningTheTowerQuestFloorOpensTheNextTower()
+    {
+        TestGame.Level("tower_01", "tower_01_level_03_normal");   // mission_tower_01's floor
+        TestGame.Wait(2);
+        Assert.False(Profile.IsTowerUnLocked("tower_02"));
+        CombatController.Instance.MissionFinished(true, true);
+        Assert.True(Profile.IsTowerUnLocked("tower_02"));
+        Assert.True(Profile.IsLevelUnLocked("tower_02_level_01_normal"));
+        Assert.False(Profile.IsTowerUnLocked("dungeon_04"));   // a dungeon waits for level 5
     }
 
     [Fact]
