@@ -99,6 +99,7 @@ public class CombatScreensTests
     public void DefeatRevivesFreeThenForHardCurrencyThenGivesUp()
     {
         CombatController cc = Combat("tower_01", "tower_01_level_01_normal");
+        ActionController zombie = Assert.Single(cc.Enemys);
         ResurgeWindow window = TestGame.Find<ResurgeWindow>();
         TestGame.Do("tap ResurgeWindow/_button1");   // give up, out of sight behind the UI camera
         Assert.Null(TestGame.Find<GeneralPopupControl>());
@@ -116,6 +117,7 @@ public class CombatScreensTests
         Assert.Equal(hc, Profile.CurrentHardCurrency);
         TestGame.Wait(1.5f);   // the revive clip, then full health
         Assert.Equal(cc.PlayerController.FullHpValue, cc.PlayerController.HitPoint);
+        Assert.True(Vector3.Distance(zombie.transform.position, cc.Player.transform.position) > 3f);   // the revive's blast threw it off
 
         cc.PlayerDeadNotification(true, true);
         TestGame.Wait(2.5f);
