@@ -104,8 +104,9 @@ internal sealed class PhotonLink : MonoBehaviour
 
 	// At the end of the frame, what came in, in order. An RPC is for the level its sender was on:
 	// it waits until this game is on that level too (the scene a match starts loads in between),
-	// and is dropped once one from a later level has come. Then, ten times a second, the state of
-	// this game's views goes out.
+	// and is dropped once one from a later level has come. Then, ten times a second of real time
+	// (Photon's clock, which Time.timeScale, 0 under the pause, does not slow), the state of this
+	// game's views goes out.
 	void LateUpdate()
 	{
 		object[] m;
@@ -120,9 +121,9 @@ internal sealed class PhotonLink : MonoBehaviour
 		held.RemoveRange(0, last + 1);
 		foreach (object[] h in now)
 			if (PhotonNetwork.LevelOf(h) == level) Handle(h);
-		if (Time.time - lastSerialize >= 0.1f || Time.time < lastSerialize)
+		if (Time.realtimeSinceStartup - lastSerialize >= 0.1f || Time.realtimeSinceStartup < lastSerialize)
 		{
-			lastSerialize = Time.time;
+			lastSerialize = Time.realtimeSinceStartup;
 			PhotonNetwork.SendViews();
 		}
 	}
