@@ -265,6 +265,7 @@ public class CombatController : MonoBehaviour
         if (GameManager.Instance != null)
         {
             GameManager.Instance.ResetScoreCounter();
+            GameManager.Instance.PlayerProfile.TempInventory.Reset();
         }
     }
 
@@ -668,10 +669,6 @@ public class CombatController : MonoBehaviour
             return;
         }
         potion.Amount--;
-        if (potion.Amount <= 0)
-        {
-            inventory.Inventory.Remove(potion);
-        }
         if (drugClass == 0)
         {
             _playerController.UsePotionAddHitPoint();
@@ -749,6 +746,7 @@ public class CombatController : MonoBehaviour
     public void Pause()
     {
         _inPause = true;
+        Time.timeScale = 0f;
         if (_pauseWindow != null)
         {
             _pauseWindow.Show();
@@ -762,6 +760,7 @@ public class CombatController : MonoBehaviour
     public void Resume()
     {
         _inPause = false;
+        Time.timeScale = 1f;
         if (_pauseWindow != null)
         {
             _pauseWindow.MoveOut();
@@ -1247,7 +1246,8 @@ public class CombatController : MonoBehaviour
     }
 
     /// <summary>
-    /// The profile keeps the win, play time, best combo and the next level of the tower unlocked.
+    /// The profile keeps the win, play time, best combo and the next level of the tower unlocked;
+    /// a win of the floor a tower quest names (the tower's last) also opens the towers after it.
     /// </summary>
     private void RecordVictory()
     {
@@ -1264,6 +1264,24 @@ public class CombatController : MonoBehaviour
         if (nextLevelId != levelId)
         {
             profile.UnlockLevel(nextLevelId, 1);
+        }
+        foreach (MissionDataBase missions in MissionManager.Instance.Databases)
+        {
+            foreach (MissionData mission in missions.DataList)
+            {
+                if (mission.Type != MissionType.FinishTower || mission.SubMissionType != levelId)
+                {
+                    continue;
+                }
+                foreach (TowerData tower in gm._towerDataBase._dataTable)
+                {
+                    // Dungeons open by player level instead.
+                    if (!tower._isDungeon && tower.preTowerId == gm.LevelManager[levelId]._towerId)
+                    {
+                        profile.UnlockTower(tower._towerId);
+                    }
+                }
+            }
         }
     }
 

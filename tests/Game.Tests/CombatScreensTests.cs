@@ -59,6 +59,19 @@ public class CombatScreensTests
     }
 
     [Fact]
+    public void PauseHoldsTheLevelStillUntilResumed()
+    {
+        CombatController cc = Combat("tower_01", "tower_01_level_01_normal");
+        float hp = cc.PlayerController.HitPoint;
+        TestGame.Do("tap ButtonInput/_button7");
+        TestGame.Wait(5);
+        Assert.Equal(hp, cc.PlayerController.HitPoint);
+        TestGame.Do("tap PauseWindow/_button1");
+        TestGame.Wait(5);
+        Assert.True(cc.PlayerController.HitPoint < hp);
+    }
+
+    [Fact]
     public void ShortOfHardCurrencyThePauseBuffOffersPacks()
     {
         Combat("tower_01", "tower_01_level_01_normal");
@@ -86,6 +99,7 @@ public class CombatScreensTests
     public void DefeatRevivesFreeThenForHardCurrencyThenGivesUp()
     {
         CombatController cc = Combat("tower_01", "tower_01_level_01_normal");
+        ActionController zombie = Assert.Single(cc.Enemys);
         ResurgeWindow window = TestGame.Find<ResurgeWindow>();
         TestGame.Do("tap ResurgeWindow/_button1");   // give up, out of sight behind the UI camera
         Assert.Null(TestGame.Find<GeneralPopupControl>());
@@ -103,6 +117,7 @@ public class CombatScreensTests
         Assert.Equal(hc, Profile.CurrentHardCurrency);
         TestGame.Wait(1.5f);   // the revive clip, then full health
         Assert.Equal(cc.PlayerController.FullHpValue, cc.PlayerController.HitPoint);
+        Assert.True(Vector3.Distance(zombie.transform.position, cc.Player.transform.position) > 3f);   // the revive's blast threw it off
 
         cc.PlayerDeadNotification(true, true);
         TestGame.Wait(2.5f);

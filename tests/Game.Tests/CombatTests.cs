@@ -66,6 +66,22 @@ public class CombatTests
     }
 
     [Fact]
+    public void TheLastPotionDrunkLeavesLevelSelectShowingNone()
+    {
+        Level("tower_01_level_01_normal");
+        Profile.PlayerInventory.GetItemInventory(GameManager.Instance.ItemDatabase["potion_hp"]).Amount = 1;
+        TestGame.Do("tap ButtonInput/_button4");
+        TestGame.Do("tap ButtonInput/_button7");
+        TestGame.Do("tap PauseWindow/_button2");
+        TestGame.Do("tap GeneralPopup(Clone)/_leftButton");
+        TestGame.Wait(3);
+        TestGame.Do("tap SinglePlayButton");
+        TestGame.Do("tap Tower_tower_01/_selectButton");
+        Assert.Equal("LevelSelectPanel", HomeUIController.Instance.GetComponent<UIPanelManager>().CurrentPanel.name);
+        Assert.Equal("Own: 0", LevelSelectController.Instance._hpPotionOwnText.Text);
+    }
+
+    [Fact]
     public void DeadEnemysLootFallsAtItsPlaceAndIsPickedUp()
     {
         Tutorial();
@@ -87,6 +103,24 @@ public class CombatTests
         LootManager.Loot("zombie_elite_01", 0, 0f, 3, at, null, Vector3.zero);
         TestGame.Wait(2);
         Assert.Equal(gained, Profile.CurrentSoftCurrency - sc);
+    }
+
+    [Fact]
+    public void LootOfALevelLeftIsNotHandedOverAtTheNextWin()
+    {
+        Level("tower_01_level_01_normal");
+        int elements = Profile.PlayerInventory.GetElementCount(1);
+        Profile.TempInventory.AddItem(GameManager.Instance.ItemDatabase["element_01"], 1);   // picked up
+        TestGame.Do("tap ButtonInput/_button7");
+        TestGame.Do("tap PauseWindow/_button2");
+        TestGame.Do("tap GeneralPopup(Clone)/_leftButton");
+        TestGame.Wait(3);
+        GameManager.Instance.SelectedStageId = "tower_01_level_02_normal";
+        GameManager.Instance.GotoState(GameManager.State.COMBAT);
+        TestGame.Wait(1);
+        CombatController.Instance.MissionFinished(true, true);
+        TestGame.Wait(4);
+        Assert.Equal(elements, Profile.PlayerInventory.GetElementCount(1));
     }
 
     // Presses attack again and again (held half a second each) until the enemy is dead, or 20 s;
