@@ -1069,13 +1069,9 @@ public class CombatController : MonoBehaviour
         {
             _hud.SetTimer(-1);
         }
-        foreach (SpawnPointInfo point in _groups[groupId])
-        {
-            if (point._door != null)
-            {
-                point._door.SendMessage("OnDoorActive", SendMessageOptions.DontRequireReceiver);
-            }
-        }
+        OnRPCOpenDoors(groupId);
+        // A match's other game spawns no waves of its own, so it opens its doors as the host does.
+        SendRPCToOthers("OnRPCOpenDoors", groupId);
         if (!_clearedGroups.Contains(groupId))
         {
             _clearedGroups.Add(groupId);
@@ -1281,6 +1277,18 @@ public class CombatController : MonoBehaviour
                         profile.UnlockTower(tower._towerId);
                     }
                 }
+            }
+        }
+    }
+
+    [RPC]
+    void OnRPCOpenDoors(int groupId)
+    {
+        foreach (SpawnPointInfo point in _groups[groupId])
+        {
+            if (point._door != null)
+            {
+                point._door.SendMessage("OnDoorActive", SendMessageOptions.DontRequireReceiver);
             }
         }
     }
