@@ -23,6 +23,15 @@ public class CombatTests
         return CombatController.Instance;
     }
 
+    // Pause, Main Menu, Yes: the level is left for the home screen.
+    static void LeaveByMainMenu()
+    {
+        TestGame.Do("tap ButtonInput/_button7");
+        TestGame.Do("tap PauseWindow/_button2");
+        TestGame.Do("tap GeneralPopup(Clone)/_leftButton");
+        TestGame.Wait(3);
+    }
+
     static PlayerProfile Profile { get { return GameManager.Instance.PlayerProfile; } }
 
     [Fact]
@@ -71,10 +80,7 @@ public class CombatTests
         Level("tower_01_level_01_normal");
         Profile.PlayerInventory.GetItemInventory(GameManager.Instance.ItemDatabase["potion_hp"]).Amount = 1;
         TestGame.Do("tap ButtonInput/_button4");
-        TestGame.Do("tap ButtonInput/_button7");
-        TestGame.Do("tap PauseWindow/_button2");
-        TestGame.Do("tap GeneralPopup(Clone)/_leftButton");
-        TestGame.Wait(3);
+        LeaveByMainMenu();
         TestGame.Do("tap SinglePlayButton");
         TestGame.Do("tap Tower_tower_01/_selectButton");
         Assert.Equal("LevelSelectPanel", HomeUIController.Instance.GetComponent<UIPanelManager>().CurrentPanel.name);
@@ -111,10 +117,7 @@ public class CombatTests
         Level("tower_01_level_01_normal");
         int elements = Profile.PlayerInventory.GetElementCount(1);
         Profile.TempInventory.AddItem(GameManager.Instance.ItemDatabase["element_01"], 1);   // picked up
-        TestGame.Do("tap ButtonInput/_button7");
-        TestGame.Do("tap PauseWindow/_button2");
-        TestGame.Do("tap GeneralPopup(Clone)/_leftButton");
-        TestGame.Wait(3);
+        LeaveByMainMenu();
         GameManager.Instance.SelectedStageId = "tower_01_level_02_normal";
         GameManager.Instance.GotoState(GameManager.State.COMBAT);
         TestGame.Wait(1);
