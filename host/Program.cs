@@ -161,7 +161,7 @@ public static class Program
             if ((path == name || path.EndsWith("/" + name)) && Seen(c.transform)) found.Add(c);
         }
         if (found.Count < n && GUI.Shown.Contains("[" + name + "]")) { GUI.Press = name; return; }
-        if (found.Count < n) { Console.WriteLine("no active control " + name + (n > 1 ? " #" + n : "")); return; }
+        if (found.Count < n || !Listed(found[n - 1])) { Console.WriteLine("no active control " + name + (n > 1 ? " #" + n : "")); return; }
         try
         {
             if (how == "press") found[n - 1].Press();
@@ -189,7 +189,7 @@ public static class Program
         {
             if (!Seen(b.transform)) continue;
             string label = Numbered(seen, b.transform);
-            if (!b.IsHidden() && (b.Text != "" || b.methodToInvoke != "" || b.Data != null))
+            if (Listed(b))
                 Console.WriteLine("[button] " + label + (b.Text != "" ? ": " + b.Text : "") + (b.controlIsEnabled ? "" : " (disabled)"));
         }
         // The sprites that the code shows and hides (Hide), such as alert icons, while shown.
@@ -223,6 +223,12 @@ public static class Program
             if (panel != null && !panel.IsShowing) return false;
         }
         return true;
+    }
+
+    // A seen control that show lists and tap reaches: not hidden, with a label or something to do.
+    static bool Listed(AutoSpriteControlBase b)
+    {
+        return !b.IsHidden() && (b.Text != "" || b.methodToInvoke != "" || b.Data != null);
     }
 
     static string Numbered(Dictionary<string, int> seen, Transform t)

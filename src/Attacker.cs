@@ -2,7 +2,7 @@
  * A weapon held by a unit. Its owner opens and closes its hit window from animation events
  * (InAttack, with a new attack id each time). With no physics engine the weapon finds its own
  * contacts: while the window is open, every living unit of the other side within _hitRange of the
- * owner and inside _hitAngle of its facing is touched once per attack id, through the unit's
+ * owner and inside _hitAngle of its facing is touched once per opened window, through the unit's
  * OnTriggerEnter with the weapon's hit collider (whose MessageReciever points back here), and told
  * OnTriggerExit when the window closes. CountHit works out the damage of a hit from the owner's
  * stats, the element mask, the target's resistances and a critical roll; HitPlayer applies the
@@ -57,7 +57,6 @@ public class Attacker : EquipBase
     private EquipList.EquipModel[] _modelList;
 
     private Collider _hitCollider;
-    private int _touchedID = -1;
     private List<ActionController> _touched = new List<ActionController>();
 
     public ActionController Owner
@@ -98,7 +97,8 @@ public class Attacker : EquipBase
     }
 
     /// <summary>
-    /// Closing the window ends every contact of the swing.
+    /// Opening the window starts a new swing and closing it ends every contact of the swing. A hit
+    /// message from a peer gives the weapon a new attack id but no new swing.
     /// </summary>
     public bool InAttack
     {
@@ -106,10 +106,7 @@ public class Attacker : EquipBase
         set
         {
             _inAttack = value;
-            if (!_inAttack)
-            {
-                ReleaseTouched();
-            }
+            ReleaseTouched();
         }
     }
 
@@ -149,12 +146,6 @@ public class Attacker : EquipBase
         {
             return;
         }
-        if (_touchedID != _attackID)
-        {
-            ReleaseTouched();
-            _touchedID = _attackID;
-        }
-
         List<ActionController> pool = TargetPool();
         if (pool == null)
         {

@@ -5,8 +5,9 @@
  * in wave groups from the map's SpawnPointInfo points: the ENEMY_SPAWN trigger with a group's id
  * spawns its first wave, each wave follows when the one before is dead, and a cleared group opens
  * its door. With every main group cleared the level is won and the summary shown; a dead player
- * gets the revive window. There is no physics engine, so Update itself tells trigger zones when the
- * local player walks in or out. It also keeps the level and wave timers, the camera states asked
+ * gets the revive window. There is no physics engine, so Update itself tells trigger zones when a
+ * player walks in or out, and the warriors and enemies when their bodies overlap. A dead unit leaves
+ * the level once it has faded out. It also keeps the level and wave timers, the camera states asked
  * for by triggers and the dragon, and the calls the pause, revive, summary and network screens
  * make on combat.
  */
@@ -188,6 +189,7 @@ public class CombatController : MonoBehaviour
 
     private Trigger[] _triggers = new Trigger[0];
     private List<KeyValuePair<Trigger, Collider>> _triggersInside = new List<KeyValuePair<Trigger, Collider>>();
+    private List<KeyValuePair<Collider, Collider>> _bodiesTouching = new List<KeyValuePair<Collider, Collider>>();
 
     public static CombatController Instance
     {
@@ -357,6 +359,7 @@ public class CombatController : MonoBehaviour
             ShowResurgeWindow(true);
         }
         CheckTriggers();
+        CheckBodies();
     }
 
     /// <summary>
@@ -1011,8 +1014,8 @@ public class CombatController : MonoBehaviour
     }
 
     /// <summary>
-    /// Every unit that dies reports here: it leaves the enemy list, and its group moves on once
-    /// the wave is gone.
+    /// Every unit that dies reports here once it has faded out: it leaves the enemy list and the
+    /// level (back to the pool it came from), and its group moves on once the wave is gone.
     /// </summary>
     public void ReceiveEnemyDead(GameObject obj)
     {
@@ -1038,6 +1041,7 @@ public class CombatController : MonoBehaviour
                 GroupCleared(groupId);
             }
         }
+        GameObjectPool.Instance.Release(obj);
     }
 
     /// <summary>
@@ -1176,6 +1180,57 @@ public class CombatController : MonoBehaviour
                 trigger.OnTriggerExit(playerCollider);
             }
         }
+    }
+
+    /// <summary>
+    /// Tells the warriors and enemies whose colliders overlap, as the physics engine would: each
+    /// gets OnTriggerEnter with the other's collider, then OnTriggerStay every frame they still
+    /// overlap, and OnTriggerExit once apart. CharController pushes a unit out of another with them.
+    /// </summary>
+    private void CheckBodies()
+    {
+        List<Collider> bodies = new List<Collider>();
+        foreach (GameObject player in _players)
+        {
+            if (player != null && player.collider != null)
+            {
+                bodies.Add(player.collider);
+            }
+        }
+        foreach (ActionController enemy in _enemys)
+        {
+            if (enemy != null && enemy.collider != null)
+            {
+                bodies.Add(enemy.collider);
+            }
+        }
+        List<KeyValuePair<Collider, Collider>> touching = new List<KeyValuePair<Collider, Collider>>();
+        for (int i = 0; i < bodies.Count; i++)
+        {
+            for (int j = i + 1; j < bodies.Count; j++)
+            {
+                Collider a = bodies[i];
+                Collider b = bodies[j];
+                if (!a.enabled || !b.enabled || !a.bounds.Intersects(b.bounds))
+                {
+                    continue;
+                }
+                KeyValuePair<Collider, Collider> entry = new KeyValuePair<Collider, Collider>(a, b);
+                string message = _bodiesTouching.Contains(entry) ? "OnTriggerStay" : "OnTriggerEnter";
+                touching.Add(entry);
+                a.SendMessage(message, b, SendMessageOptions.DontRequireReceiver);
+                b.SendMessage(message, a, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+        foreach (KeyValuePair<Collider, Collider> entry in _bodiesTouching)
+        {
+            if (!touching.Contains(entry) && entry.Key != null && entry.Value != null)
+            {
+                entry.Key.SendMessage("OnTriggerExit", entry.Value, SendMessageOptions.DontRequireReceiver);
+                entry.Value.SendMessage("OnTriggerExit", entry.Key, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+        _bodiesTouching = touching;
     }
 
     private static bool IsInside(Collider box, Vector3 pos)

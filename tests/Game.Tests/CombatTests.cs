@@ -126,8 +126,32 @@ public class CombatTests
         Assert.Equal(elements, Profile.PlayerInventory.GetElementCount(1));
     }
 
+    [Fact]
+    public void ZombieStaysOutsideTheWarriorAndKeepsHittingHim()
+    {
+        // Floor 1's zombie walks into the idle warrior and swings on: their bodies push it out of
+        // him, so it never stands on his spot, and its blows keep landing.
+        CombatController cc = Level("tower_01_level_01_normal");
+        ActionController zombie = Assert.Single(cc.Enemys);
+        Transform me = cc.PlayerController.transform;
+        for (int i = 0; i < 3; i++)
+        {
+            TestGame.Do("stick 0 1");
+            TestGame.Wait(3);
+            TestGame.Do("stick 0 0");
+            TestGame.Wait(3);
+        }
+        float hp = cc.PlayerController.HitPoint;
+        for (int i = 0; i < 20; i++)
+        {
+            TestGame.Wait(1);
+            Assert.True(Vector3.Distance(zombie.transform.position, me.position) > 0.5f);
+        }
+        Assert.True(cc.PlayerController.HitPoint < hp);
+    }
+
     // Presses attack again and again (held half a second each) until the enemy is dead, or 20 s;
-    // an enemy that walked past the warrior (units don't collide) is faced with the stick first.
+    // an enemy beside or behind the warrior is faced with the stick first.
     static void Kill(ActionController enemy)
     {
         Transform player = CombatController.Instance.Player.transform;
@@ -201,19 +225,25 @@ public class CombatTests
         CombatController cc = Level("tower_01_level_01_normal");
         Collider door = TestGame.Find<MechanismSimple>()._normalModel.transform.Find("doorMesh").collider;
         Assert.True(door.enabled);
-        // While the group lives, the closed door holds the warrior back.
+        // While the group lives, the closed door holds the warrior back; he steps round the zombie.
+        TestGame.Do("stick 1 0");
+        TestGame.Wait(0.3f);
         TestGame.Do("stick 0 1");
         TestGame.Wait(2);
         TestGame.Do("stick 0 0");
         Assert.InRange(cc.PlayerController.transform.position.z, 4f, 5.5f);
-        Kill(Assert.Single(cc.Enemys));
+        ActionController first = Assert.Single(cc.Enemys);
+        Kill(first);
         for (int i = 0; i < 40 && door.enabled; i++) TestGame.Wait(0.1f);
         Assert.Equal("The door is open!", TestGame.Find<MessageController>()._messageText.Text);
         TestGame.Wait(4);
         Assert.False(door.enabled);
+        Assert.True(first == null);   // faded out and gone
         Assert.True(string.IsNullOrEmpty(SummaryUIController.Instance._rankText.Text));
 
         // Walking through the door into the second zone spawns its zombie.
+        TestGame.Do("stick -1 0");
+        TestGame.Wait(0.3f);
         TestGame.Do("stick 0 1");
         for (int i = 0; i < 100 && cc.Enemys.Count == 0; i++) TestGame.Wait(0.1f);
         TestGame.Do("stick 0 0");

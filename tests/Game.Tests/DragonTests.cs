@@ -34,8 +34,8 @@ public class DragonTests
         return CombatController.Instance;
     }
 
-    // Walks up to the unit, turns to it and swings at it until done, or some 200 s; drinks a
-    // potion when low and takes the revive when dead.
+    // Walks up to the unit (round one in the way), turns to it and swings at it until done, or
+    // some 200 s; drinks a potion when low and takes the revive when dead.
     static void Fight(ActionController target, Func<bool> done)
     {
         ActionController warrior = CombatController.Instance.PlayerController;
@@ -48,8 +48,15 @@ public class DragonTests
             bool far = to.magnitude > 2.2f;
             if (far || Vector3.Angle(player.forward, to) > 45f)
             {
+                Vector3 from = player.position;
                 TestGame.Do("stick " + to.x + " " + to.z);
                 TestGame.Wait(far ? 0.2f : 0.1f);
+                // Held by a unit in the way, he steps round it.
+                if (far && (player.position - from).magnitude < 0.05f)
+                {
+                    TestGame.Do("stick " + to.z + " " + -to.x);
+                    TestGame.Wait(0.3f);
+                }
                 // A swing still going turns only once it is over.
                 for (int j = 0; j < 10 && !far && Vector3.Angle(player.forward, to) > 45f; j++) TestGame.Wait(0.1f);
                 TestGame.Do("stick 0 0");

@@ -26,15 +26,7 @@ public class HomeTests
     static string Panel() { return TestGame.Find<HomeUIController>().GetComponent<UIPanelManager>().CurrentPanel.name; }
 
     // What the host's "show" prints.
-    static string Show()
-    {
-        System.IO.TextWriter console = Console.Out;
-        System.IO.StringWriter shown = new System.IO.StringWriter();
-        Console.SetOut(shown);
-        try { TestGame.Do("show"); }
-        finally { Console.SetOut(console); }
-        return shown.ToString();
-    }
+    static string Show() { return TestGame.Said("show"); }
 
     static PlayerProfile Profile { get { return GameManager.Instance.PlayerProfile; } }
 

@@ -207,6 +207,10 @@ public class NetworkTests : IDisposable
         // B shows a warrior where this game has it (the random names may be alike in both games).
         Assert.Contains(Units(b.Do("show"), "PlayerWarrior(Clone)"), u => Math.Abs(u[0] - other.transform.position.x) < 0.2f);
 
+        // The zombie's swings so far hit A's idle warrior once each (a claw takes 12.4), not on every
+        // frame of a swing.
+        Assert.InRange(cc.PlayerController.FullHpValue - cc.PlayerController.HitPoint, 1f, 25f);
+
         // B's warrior walks to the host's zombie and strikes it: the hits count here, at its owner.
         ActionController zombie = Assert.Single(cc.Enemys);
         float hp = zombie.HitPoint;
@@ -236,7 +240,7 @@ public class NetworkTests : IDisposable
             if (Math.Abs(me[0]) < 0.5f && Math.Abs(me[2] - 10f) < 0.5f) break;
             b.Do(FormattableString.Invariant($"stick {-me[0]} {10f - me[2]}"), "stick 0 0");
         }
-        Wait(0.5f);
+        for (int i = 0; i < 20 && cc.Enemys.Count == 0; i++) Wait(0.1f);
         ActionController zombie2 = Assert.Single(cc.Enemys);
         Vector3 step = zombie2.transform.position - mine.position;
         TestGame.Do(FormattableString.Invariant($"stick {step.x} {step.z}"));

@@ -37,6 +37,8 @@ public class ShopTests
         int sc = Profile.CurrentSoftCurrency;
         TestGame.Do("tap " + Card + "_buyButton 2");     // Long Sword, 500 coins
         Assert.Equal("Purchase successful!", Popup());
+        // Its right button is hidden: show leaves it out, and so does a tap.
+        Assert.Contains("no active control", TestGame.Said("tap GeneralPopup(Clone)/_rightButton"));
         TestGame.Do("tap " + Card + "_buyButton 3");     // War Axe, 10 gems
         Program.Quit();
         TestGame.Boot(dir);

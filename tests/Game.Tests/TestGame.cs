@@ -69,6 +69,17 @@ public static class TestGame
     /// <summary>A host command line: "tap NAME", "key Escape", "wait 2", "show".</summary>
     public static void Do(string line) { Program.Do(line); }
 
+    /// <summary>What the host prints for a command line.</summary>
+    public static string Said(string line)
+    {
+        TextWriter console = Console.Out;
+        StringWriter said = new StringWriter();
+        Console.SetOut(said);
+        try { Program.Do(line); }
+        finally { Console.SetOut(console); }
+        return said.ToString();
+    }
+
     static string Here([CallerFilePath] string path = "") { return Path.GetDirectoryName(path); }
 
     public static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
