@@ -225,12 +225,14 @@ public class CombatTests
         CombatController cc = Level("tower_01_level_01_normal");
         Collider door = TestGame.Find<MechanismSimple>()._normalModel.transform.Find("doorMesh").collider;
         Assert.True(door.enabled);
-        // While the group lives, the closed door holds the warrior back; he steps round the zombie.
-        TestGame.Do("stick 1 0");
-        TestGame.Wait(0.3f);
+        // While the group lives, the corridor's side and the closed door hold the warrior back as
+        // he steps round the zombie.
+        TestGame.Do("stick 1 0.3");
+        TestGame.Wait(0.7f);
         TestGame.Do("stick 0 1");
         TestGame.Wait(2);
         TestGame.Do("stick 0 0");
+        Assert.InRange(cc.PlayerController.transform.position.x, 3f, 4f);
         Assert.InRange(cc.PlayerController.transform.position.z, 4f, 5.5f);
         ActionController first = Assert.Single(cc.Enemys);
         Kill(first);
@@ -241,12 +243,13 @@ public class CombatTests
         Assert.True(first == null);   // faded out and gone
         Assert.True(string.IsNullOrEmpty(SummaryUIController.Instance._rankText.Text));
 
-        // Walking through the door into the second zone spawns its zombie.
-        TestGame.Do("stick -1 0");
-        TestGame.Wait(0.3f);
+        // Walking through the door by the corridor's side into the second zone spawns its zombie.
+        TestGame.Do("stick 1 0");
+        TestGame.Wait(1);
         TestGame.Do("stick 0 1");
         for (int i = 0; i < 100 && cc.Enemys.Count == 0; i++) TestGame.Wait(0.1f);
         TestGame.Do("stick 0 0");
+        Assert.InRange(cc.PlayerController.transform.position.x, 3f, 4f);
         Kill(Assert.Single(cc.Enemys));
         // Both groups cleared: its death (clip, then 2 s fading), then the summary after its delay.
         for (int i = 0; i < 100 && string.IsNullOrEmpty(SummaryUIController.Instance._rankText.Text); i++) TestGame.Wait(0.1f);
