@@ -2844,7 +2844,7 @@ public class ActionController : IObjectEW
                             {
                                 if (_weaponTrail[i])
                                 {
-                                    _weaponTrail[i].SetMaterial(_allSkill[_currentAttackIdx]._bladeSlide);
+                                    _weaponTrail[i].SetMaterial(_dashBase._bladeSlide);
                                     _weaponTrail[i].Emit = true;
                                 }
                             }
@@ -4994,20 +4994,26 @@ public class ActionController : IObjectEW
     private void CountHurt(float damage, ActionController ac, int hurtID, float effectTime, EW_HIT_TYPE eht, bool isCriticalHit, object orgObj, bool needDumping)
     {
         BufferEffect.GetBufferNewValue(this, damage, EW_BUFFER_TYPE.DEFENSE, ref damage);
-        ConsoleManager.Instance.OutputToConsole(ac.thisObject.name + " damage to " + thisObject.name + " = " + damage, EW_OUTPUT_TYPE.DAMAGE);
-        DamageFromWho(damage, ac);
-        ReduceHp(damage, ac._id, isCriticalHit, EW_HIT_DOT_TYPE_SET.UNVALID);
+        ConsoleManager.Instance.OutputToConsole((ac != null ? ac.thisObject.name : "bullet") + " damage to " + thisObject.name + " = " + damage, EW_OUTPUT_TYPE.DAMAGE);
+        if (ac != null)
+        {
+            DamageFromWho(damage, ac);
+        }
+        ReduceHp(damage, ac != null ? ac._id : "bullet", isCriticalHit, EW_HIT_DOT_TYPE_SET.UNVALID);
 
-        ac.EventHitTarget();
+        if (ac != null)
+        {
+            ac.EventHitTarget();
+        }
 
         PowerPoint += GameManager.Instance.LateGameConst.MPGetWhenHurt;
         _hurtID = hurtID;
 
-        if (_AI != null)
+        if (_AI != null && ac != null)
         {
             _AI.SetThreat(damage, ac);
         }
-        if (IsAlive)
+        if (IsAlive && ac != null)
         {
             ac._isHitPlayer = true;
         }
@@ -5034,7 +5040,7 @@ public class ActionController : IObjectEW
                         BulletBase tempBullet = (BulletBase)orgObj;
                         tempBullet.AddHitBackList(this);
                     }
-                    else
+                    else if (ac != null)
                     {
                         ac.AddHitBackList(this);
                     }
@@ -5056,7 +5062,10 @@ public class ActionController : IObjectEW
 
                 if (_hurtBase != null)
                 {
-                    _hurtBase._hitInfo.AttackTransform = ac.thisTransform;
+                    if (ac != null)
+                    {
+                        _hurtBase._hitInfo.AttackTransform = ac.thisTransform;
+                    }
                     _hurtBase._hitInfo.SelfHitpoint = HitPoint;
                     _hurtBase._hitInfo.Damage = damage;
                     _hurtBase._hitInfo.ThresHold = _threshold;
@@ -5069,7 +5078,7 @@ public class ActionController : IObjectEW
 
                 // Both branches request hurt on the owning side. Hits at or above _thresholdMax
                 // with a launch speed also move a dead unit to the dead layer before launching.
-                if (damage < _thresholdMax || _hurtBase._hitInfo.FlySpeedUp <= 0.0f || _beHitType == EW_HIT_TYPE.FORCE_DIZZY || _beHitType == EW_HIT_TYPE.FORCE_DOWN || _beHitType == EW_HIT_TYPE.FORCE_HURT)
+                if (damage < _thresholdMax || _hurtBase == null || _hurtBase._hitInfo.FlySpeedUp <= 0.0f || _beHitType == EW_HIT_TYPE.FORCE_DIZZY || _beHitType == EW_HIT_TYPE.FORCE_DOWN || _beHitType == EW_HIT_TYPE.FORCE_HURT)
                 {
                     if (!IsAlive)
                     {
@@ -5108,11 +5117,11 @@ public class ActionController : IObjectEW
         // Only melee hits pass needDumping, which slows the attacker's animation for impact feel.
         if (needDumping)
         {
-            if (ac.AniViewer && !_inGameTimeScale && ac._useDual)
+            if (ac.AniViewer && !ac._inGameTimeScale && ac._useDual)
             {
                 ac.AniViewer.SlowDownAnimation(GameManager.Instance.LateGameConst.DualDumpingSUp, GameManager.Instance.LateGameConst.DualDumpingSDown, GameManager.Instance.LateGameConst.DualDumpingSMin, GameManager.Instance.LateGameConst.DualDumpingSMinTime);
             }
-            else if (ac.AniViewer && !_inGameTimeScale && !ac._useDual)
+            else if (ac.AniViewer && !ac._inGameTimeScale && !ac._useDual)
             {
                 ac.AniViewer.SlowDownAnimation(GameManager.Instance.LateGameConst.HeavyDumpingSUp, GameManager.Instance.LateGameConst.HeavyDumpingSDown, GameManager.Instance.LateGameConst.HeavyDumpingSMin, GameManager.Instance.LateGameConst.HeavyDumpingSMinTime);
             }
@@ -6017,7 +6026,7 @@ public class ActionController : IObjectEW
 
         if (_orgTransform == null)
         {
-            retTransform = _orgTransform;
+            _orgTransform = retTransform;
             _changeWeaponType = ewt;
         }
 
