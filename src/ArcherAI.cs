@@ -11,6 +11,7 @@ using UnityEngine;
 public class ArcherAI : AI
 {
     private NavMeshAgent _navAgent;
+    private bool _hasAttackTicket;
 
     public override void Awake()
     {
@@ -184,8 +185,8 @@ public class ArcherAI : AI
                         // the target's ground position, with y set to zero.
                         float rangleRadius = Random.Range(_runInnerRaduis, _runOuterRaduis);
 
-						runEndPos.x+=rangleRadius*Mathf.Sin((float)angle);
-						runEndPos.z+=rangleRadius*Mathf.Cos((float)angle);
+						runEndPos.x+=rangleRadius*Mathf.Sin(angle * Mathf.Deg2Rad);
+						runEndPos.z+=rangleRadius*Mathf.Cos(angle * Mathf.Deg2Rad);
 						
 
                         _navAgent.destination = runEndPos;
@@ -248,9 +249,9 @@ public class ArcherAI : AI
                 _holdTimeInIdle = Random.Range(_holdTimeInIdleMin, _holdTimeInIdleMax);
                 break;
             case EW_STATE_LIST.STATE_ATTACK:
-                // The returned flag is not used here; OnLeaveState returns the ticket when the
-                // attack ends.
-                AiManager.Instance.AddAttackTicket(this);
+                // The returned flag records whether a ticket was taken; OnLeaveState returns it
+                // when the attack ends.
+                _hasAttackTicket = AiManager.Instance.AddAttackTicket(this);
                 break;
         }
     }
@@ -302,7 +303,11 @@ public class ArcherAI : AI
                 // interrupted attack does not keep a ticket.
                 SeekEveryFrame = false;
                 EndToRotateToTarget();
-                AiManager.Instance.RemoveAttackTicket(this);
+                if (_hasAttackTicket)
+                {
+                    AiManager.Instance.RemoveAttackTicket(this);
+                    _hasAttackTicket = false;
+                }
                 int idx = 0;
                 int rand = 0;
                 if (TargetTransform != null)
