@@ -65,6 +65,8 @@ public class BossRushManager : MonoBehaviour
         DateTime now = System.DateTime.Now;
 
         DateTime cutTime = new DateTime(now.Year, now.Month, now.Day, _levelDatas._refreshHour, _levelDatas._refreshMin, 0);
+        if (DateTime.Compare(now, cutTime) < 0)
+            cutTime = cutTime.AddDays(-1);
 
         if (DateTime.Compare(lastRefreshTime,cutTime) < 0 &&
             DateTime.Compare(now, cutTime) > 0 )//if (last < cut < now) reset
