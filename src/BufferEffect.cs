@@ -86,9 +86,9 @@ public class BufferEffect
 	public void StopBuffer()
 	{
 
-		// The particle is destroyed only while the buff is still active, but the value is zeroed
+		// The particle is destroyed whenever it exists, and the value is zeroed
 		// either way.
-		if(IsInEffect  && _bufferEffectPlayer != null)
+		if(_bufferEffectPlayer != null)
 		{
 			MonoBehaviour.Destroy(_bufferEffectPlayer.gameObject);
 			_bufferEffectPlayer = null;
