@@ -202,7 +202,7 @@ public class CameraController : MonoBehaviour
 			position = Vector3.Lerp(this._oldCamera.Target.position, position, num);
 			if (num >= 1f)
 			{
-				if (num > 1f)
+				if (num >= 1f)
 				{
 					this.IsCameraTransforming = false;
 				}
