@@ -142,6 +142,7 @@ public class Crystal : ActionController {
         while (_inState) {      
             if (AniViewer.AllOver()) {
                 _hurtAniOver = true;
+                speedBack = 0f;
             }
 
             // The state is left only after the animation ends, with no back speed left and the
