@@ -208,8 +208,8 @@ public class DragonAI : AI
         AIStageOverrideData[] aiStageOverrideData = _enemyAIStageOverrideData._enemyAIStageOverrideDataArr;
         EnemyBossDragon dragon = (EnemyBossDragon)_owner;
         
-        // When the table has no entry for the current stage, the current values are kept.
-        if (aiStageOverrideData.Length - 1 < (int)dragon.BossState) {
+        // When the table has no entry for the given stage, the current values are kept.
+        if (aiStageOverrideData.Length - 1 < (int)bossState) {
             //怪物后面加新技能会取不到，不改配置表就直接走通用逻辑
             return;
         }
