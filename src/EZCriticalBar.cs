@@ -80,6 +80,7 @@ public class EZCriticalBar : MonoBehaviour {
 		}else{
 			_currUIShowLife = 0;
 			_showUI = false;
+			ShowUI(false);
 		}
 	}
 	
