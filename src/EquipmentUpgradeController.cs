@@ -743,12 +743,18 @@ public class EquipmentUpgradeController : MonoBehaviour {
 		}
 		else if( _upgradeItemType == ItemData.ItemType.Element )
 		{
-			// Element combining always reports enough here without comparing the held count.
+			// Element combining reports not enough when fewer elements of this level are held than
+			// the combine needs.
 			_elementLackDescText.Hide( true );
 			_elementLackCountText.Text = string.Empty;
 			_elementCountText.Color = Color.green;
 			
 			_elementToBuy = 0;
+			if( elementCount < _elementCost )
+			{
+				_elementToBuy = _elementCost - elementCount;
+				return false;
+			}
 			return true;
 		}
 		
