@@ -71,6 +71,32 @@ public class GameCenterMultiplayerEventListener : MonoBehaviour
 
     private void OnDestroy()
     {
+        GameCenterMultiplayerManager.matchmakerCancelled -= matchmakerCancelled;
+        GameCenterMultiplayerManager.matchmakerFoundMatch -= matchmakerFoundMatch;
+        GameCenterMultiplayerManager.matchmakerFailedEvent -= matchmakerFailedEvent;
+        GameCenterMultiplayerManager.friendRequestControllerFinished -= friendRequestControllerFinished;
+        GameCenterMultiplayerManager.playerConnected -= playerConnected;
+        GameCenterMultiplayerManager.playerDisconnected -= playerDisconnected;
+        GameCenterMultiplayerManager.playerConnectionFailed -= playerConnectionFailed;
+        GameCenterMultiplayerManager.inviteRequestWasReceived -= inviteRequestWasReceived;
+        GameCenterMultiplayerManager.playerBeganSpeaking -= playerBeganSpeaking;
+        GameCenterMultiplayerManager.playerStoppedSpeaking -= playerStoppedSpeaking;
+        GameCenterMultiplayerManager.findMatchFailed -= findMatchFailed;
+        GameCenterMultiplayerManager.findMatchFinished -= findMatchFinished;
+        GameCenterMultiplayerManager.addPlayersToMatchFailed -= addPlayersToMatchFailed;
+        GameCenterMultiplayerManager.findActivityFailed -= findActivityFailed;
+        GameCenterMultiplayerManager.findActivityFinished -= findActivityFinished;
+        GameCenterMultiplayerManager.findActivityForGroupFailed -= findActivityForGroupFailed;
+        GameCenterMultiplayerManager.findActivityForGroupFinished -= findActivityForGroupFinished;
+        GameCenterMultiplayerManager.retrieveMatchesBestScoresFailed -= retrieveMatchesBestScoresFailed;
+        GameCenterMultiplayerManager.retrieveMathesBestScoresFinished -= retrieveMatchesBestScoresFinished;
+        GCReceiver.wasReceivedRawBytes -= wasReceivedRawBytes;
+        GCReceiver.wasReceivedRoomName -= wasReceivedRoomName;
+        GCReceiver.wasReceivedSwitchToHost -= wasReceivedSwitchToHost;
+        GCReceiver.wasReceivedHostStatusIDS -= wasReceivedHostStatusIDS;
+        GCReceiver.wasReceivedHostServerRegion -= wasReceivedHostServerRegion;
+        GCReceiver.wasReceivedHostLeaveRoom -= wasReceivedHostLeaveRoom;
+        GCReceiver.wasReceivedRemoteMode -= wasReceivedRemoteMode;
     }
 
 
@@ -445,16 +471,16 @@ public class GameCenterMultiplayerEventListener : MonoBehaviour
     }
 
     /// <summary>
-    /// Both peers run this with the other's id, so the ids are compared in opposite order. Say the
-    /// remote hash is 10 and the local one 5: here 10 &gt; 5, so this side hosts, while the peer
-    /// tests 5 &gt; 10 and becomes client. The rule depends on both devices computing the same hash
-    /// for the same string. If the hashes are equal, both sides become client.
+    /// Both peers run this with the other's id, so the ids are compared in opposite order. If the
+    /// remote id sorts after the local one, this side hosts, while the peer sees the reverse and
+    /// becomes client. The ordinal comparison gives the same result on every device. If the ids
+    /// are equal, both sides become client.
     /// </summary>
     void decideHostMode(string remotePlayerID)
     {
         Debug.Log("remote player id hash :" + remotePlayerID.GetHashCode());
         Debug.Log("my id hash :" + GameCenterBinding.playerIdentifier().GetHashCode());
-        if (remotePlayerID.GetHashCode() > GameCenterBinding.playerIdentifier().GetHashCode())
+        if (string.CompareOrdinal(remotePlayerID, GameCenterBinding.playerIdentifier()) > 0)
         {
             NetworkManager.Instance._isGCHost = true;
         }
