@@ -153,6 +153,7 @@ public class GiftManager : MonoBehaviour {
                 GiftData giftItem = new GiftData();
                 giftItem._productID = (string)giftItemTable["productID"];
                 int count = (int)((double)giftItemTable["Count"]);
+                giftItem._count = count;
                 giftItem._type = (string)giftItemTable["TextType"];
                 if (!isJustVerify){
                     GiftDataList.Add(giftItem);
