@@ -190,7 +190,7 @@ public class HUD : MonoBehaviour
 		_frameRed.Color = color;
 		
 		_headSpeed = _headAlpha/_headTimer;
-		_frameSpeed = _headAlpha/_frameTimer;
+		_frameSpeed = _frameAlpha/_frameTimer;
 		
 		// Must be read before any SetXpPrecent call, because later sizes are fractions of this
 		// width.
@@ -290,7 +290,7 @@ public class HUD : MonoBehaviour
 			color.a = 0;
 			_frameRed.Color = color;
 			
-			_frameSpeed = _headAlpha/_headTimer;
+			_frameSpeed = _frameAlpha/_frameTimer;
 		}
 	}
 
