@@ -385,13 +385,12 @@ public class HomeUIController : MonoBehaviour
             {
                 isShowingHcNotEnough = false;
                 PopupManager.Instance.Close();
-                // This is a separate if, so after the upgrade panel is reopened, the else-if chain
-                // below can still open one more screen.
+                // When the upgrade panel is reopened, the rest of the chain below is skipped.
                 if (isShowingEquipmentUpgrade)
                 {
                     GoToEquipmentUpgrade();
                 }
-                if (isShowingPackDetails)
+                else if (isShowingPackDetails)
                 {
                     DoGoToStore();
                 }
@@ -842,6 +841,7 @@ public class HomeUIController : MonoBehaviour
         }
         else if (_gotoOption)
         {
+            GameManager.Instance.GoToOption = false;
             _gotoOption = false;
             GoToOption();
         }
