@@ -127,6 +127,10 @@ public class IAPPackDetailController : MonoBehaviour
 			string bonusText = LanguageTextManager.GetString("IDS_FREE_IAP");
 			_iapCurrencyExtraCount.Text = string.Format(bonusText, bonusAddString);
 		}
+		else
+		{
+			_iapCurrencyExtraCount.Text = string.Empty;
+		}
 	}
 	
 	private void SetupExtraItem(StoreData data)
@@ -189,6 +193,17 @@ public class IAPPackDetailController : MonoBehaviour
 		}
 		else 
 		{
+			Transform oldIcon = _extraItemIconAnchor.FindChild("icon");
+			if(null != oldIcon)
+			{
+				Destroy(oldIcon.gameObject);
+			}
+			_attIcon.Hide(true);
+			_defIcon.Hide(true);
+			_attDescText.Text = string.Empty;
+			_basicValue.Text = string.Empty;
+			_maxValue.Text = string.Empty;
+			_descText.Text = string.Empty;
 			
 		}
 		
