@@ -232,13 +232,15 @@ public class InventoryController : MonoBehaviour {
 	public void TutorialUnlockScroll()
 	{
 		_list.touchScroll = true;
-        _tapjoyButton.controlIsEnabled = true;
+        if (null != _tapjoyButton)
+            _tapjoyButton.controlIsEnabled = true;
 	}
 	
 	public void TutorialLockScroll()
 	{
 		_list.touchScroll = false;
-        _tapjoyButton.controlIsEnabled = false;
+        if (null != _tapjoyButton)
+            _tapjoyButton.controlIsEnabled = false;
 	}
 
 	/// <summary>
@@ -848,6 +850,7 @@ public class InventoryController : MonoBehaviour {
 		GameManager.Instance.PlayerProfile.RemoveItemInventory(info);
 		
 		RefreshInventoryList();
+		RebuildFilter();
 		_list.ResetListCount(_inventoryList.Count);
 		
 		OnItemRemoved();
@@ -1003,6 +1006,20 @@ public class InventoryController : MonoBehaviour {
 		JumpTo(InventoryFilterType.EW_INVENTORY_FILTER_DRUG);
 	}
 #endregion	
+	private void RebuildFilter()
+	{
+		ResetFilter();
+		int[] codes = { 15, 16, 20, 21, 22, 23, 24, 40, 30 };
+		for(int index = 0; index < _inventoryList.Count; index++)
+		{
+			int slot = Array.IndexOf(codes, GetItemTypeInventory(_inventoryList[index].ItemData));
+			if(slot != -1 && inventoryFilter[slot] == -1)
+			{
+				inventoryFilter[slot] = index;
+			}
+		}
+	}
+
 	public void ResetFilter()
 	{
 		int length = inventoryFilter.Length;
