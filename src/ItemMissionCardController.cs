@@ -86,11 +86,11 @@ public class ItemMissionCardController : MonoBehaviour {
     }
 	private void SetupItemCard() {
         if (_data != null) {
-			// When the mission has no icon prefab, any icon made earlier is left in place.
+			// Any icon made earlier is removed; a new one is made only when the mission has an icon prefab.
+            if (_itemIcon != null) {
+                Destroy(_itemIcon);
+            }
 			if (_data.ThumbIconPrefab != null) {
-                if (_itemIcon != null) {
-                    Destroy(_itemIcon);
-                }
                 _itemIcon = Instantiate(_data.ThumbIconPrefab) as GameObject;
                 _itemIcon.transform.parent = _iconAnchor;
                 _itemIcon.transform.localPosition = Vector3.zero;
@@ -436,7 +436,11 @@ public class ItemMissionCardController : MonoBehaviour {
             break;
         case MissionType.FinishTower:
             if (GameManager.Instance.PlayerProfile.LevelPlayerTimes.ContainsKey(data.SubMissionType)) {
-                countText = GameManager.Instance.PlayerProfile.LevelPlayerTimes[data.SubMissionType].ToString() + @"/" + data.TargetNumber.ToString();
+                if (GameManager.Instance.PlayerProfile.LevelPlayerTimes[data.SubMissionType] >= data.TargetNumber) {
+                    countText = data.TargetNumber.ToString() + @"/" + data.TargetNumber.ToString();
+                } else {
+                    countText = GameManager.Instance.PlayerProfile.LevelPlayerTimes[data.SubMissionType].ToString() + @"/" + data.TargetNumber.ToString();
+                }
             } else {
                 countText = "0" + @"/" + data.TargetNumber.ToString();
             }
