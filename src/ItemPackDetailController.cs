@@ -182,7 +182,7 @@ public class ItemPackDetailController : MonoBehaviour
 		}
 		if( _isVisibleLimit == true )
 		{
-			StartCoroutine(CountDownVisibleLimit());
+			StartCoroutine("CountDownVisibleLimit");
 		}
 		if( _isSaleOffLimit == true )
 		{
@@ -343,7 +343,7 @@ public class ItemPackDetailController : MonoBehaviour
 			_isVisibleLimit = true;
 			_visibleStartTime = TimeUtils.ConvertFromStringWithSplit( _storeData._visibleStartTime, ",");
 			_visibleEndTime = TimeUtils.ConvertFromStringWithSplit( _storeData._visibleEndTime, ",");		
-			StartCoroutine(CountDownVisibleLimit());		
+			StartCoroutine("CountDownVisibleLimit");		
 		}
 		else
 		{
@@ -588,6 +588,14 @@ public class ItemPackDetailController : MonoBehaviour
 			// (int)(30.009) = 30, shown as "30%".
 			_onSaleNumberText.Text = ( (int)((_storeData._saleOff + 0.0001f) * 100) ).ToString() + "%";
 			_onSaleText.Text = LanguageTextManager.GetString("IDS_SALE_OFF");
+			if(_storeData._saleOffBuyCost.HardCurrency > 0)
+			{
+				_sellPrice.Text = "# " + _onSalePriceColorTag + _storeData._saleOffBuyCost.HardCurrency.ToString();
+			}
+			else
+			{
+				_sellPrice.Text = "@ " + _onSalePriceColorTag + _storeData._saleOffBuyCost.SoftCurrency.ToString();
+			}
 			
 			// The old price shows the list BuyCost, hard currency when set and soft otherwise.
 			if(_storeData.BuyCost.HardCurrency > 0)
@@ -609,6 +617,18 @@ public class ItemPackDetailController : MonoBehaviour
 			_onSaleOldPriceText.Text = string.Empty;
 			
 			Cost cost = _storeData.BuyCost;
+			if (cost.HardCurrency > 0)
+			{
+				_sellPrice.Text = "# " + _priceColorTag + cost.HardCurrency.ToString();
+			}
+			else if (cost.SoftCurrency > 0)
+			{
+				_sellPrice.Text = "@ " + _priceColorTag + cost.SoftCurrency.ToString();
+			}
+			else
+			{
+				_sellPrice.Text = string.Empty;
+			}
 		}
 	}
 	
@@ -810,8 +830,8 @@ public class ItemPackDetailController : MonoBehaviour
 	            PopupManager.Instance.ShowGeneralPopup(title, btnMessage, this, "ClosePopup");
 	
 	            SoundManager.Instance.PlaySoundEffect("ui_buy_sc");
-				// The list price decides which analytics call is made; the hard-currency report
-				// passes the amount actually charged, which may be the sale price.
+				// The list price decides which analytics call is made; both reports pass the amount
+				// actually charged, which may be the sale price.
 				if(_storeData.BuyCost.SoftCurrency <= 0)
 				{
 					PluginManager.Instance.trackHcConsume(PluginManager.HcSource.E_HCS_STORE,_storeData.Id, PluginManager.HcConsumeType2.pack, cost.HardCurrency);
@@ -819,7 +839,7 @@ public class ItemPackDetailController : MonoBehaviour
 				}
 				else
 				{
-					PluginManager.Instance.trackScConsume("Health_Potion_In_Store",_storeData.BuyCost.SoftCurrency, _storeData.Id);	
+					PluginManager.Instance.trackScConsume("Health_Potion_In_Store",cost.SoftCurrency, _storeData.Id);	
 				}
 	        }
 			else
