@@ -123,7 +123,7 @@ public class LevelRecommendPopupController : MonoBehaviour
 		string recommendItem = LanguageTextManager.GetString(itemData._displayName);
 		string descText = LanguageTextManager.GetString("IDS_RECOMMEND_ARMOR_LEAVE_STAGE");
 		
-		Setup(leftButtonUpConfig, leftButtonDownConfig, rightButtonConfig, true, false, def, mutationsStr, priceStr, string.Empty, recommendItem, descText, icon);
+		Setup(leftButtonUpConfig, leftButtonDownConfig, rightButtonConfig, false, true, def, mutationsStr, priceStr, string.Empty, recommendItem, descText, icon);
 
 	}
 
