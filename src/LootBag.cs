@@ -73,6 +73,7 @@ public static class LootBag
         if (_elementCount + count >= 0)
         {
             _elementCount += count;
+            return true;
         }
         return false;
     }
