@@ -140,6 +140,7 @@ public class MechanismDesert : Mechanism
         if (AniViewer)
         {
             AniViewer.DisconnectFuntion(ref AniViewer.AnimationOver, AttackAniOver);
+            AniViewer.DisconnectFuntion(ref AniViewer.AttackIsStart, AttackStart);
             AniViewer.DisconnectFuntion(ref AniViewer.AttackIsEnd, AttackEnd);
         }
         // AttackEnd(0) closes any attack the loop left running before the next state starts.
