@@ -188,7 +188,7 @@ public class MissionManager : MonoBehaviour {
 								if (!string.IsNullOrEmpty(data.AchievementId) &&  data.AchievementId != "0") {
 									bool alreadyReported = false;
 									foreach (IAchievement achievement in achievements) {
-										if (achievement.id == data.Id) {
+										if (achievement.id == data.AchievementId) {
 											alreadyReported = true;
 											break;
 										}
