@@ -716,6 +716,7 @@ public class NetworkManager : MonoBehaviour{
 				if(_isShowPopUp)
 				{
 					PopupManager.Instance.Close();
+					_isShowPopUp = false;
 				}
 			}					
 		}
