@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using System;
+using System.Globalization;
 
 [AddComponentMenu("Network Sync/RPC Controller  Component")]
 public class NetworkRPCController : MonoBehaviour
@@ -159,6 +160,12 @@ public class NetworkRPCController : MonoBehaviour
 			return;
 		}
 		
+		if(	_controller.HasActionSwitchFlag(EW_ACTION.SWITCH_INVINCIBLE) ||
+			_controller.HasActionSwitchFlag(EW_ACTION.SWITCH_GOD)  )
+		{
+			return;
+		}
+		
 		ActionController attackerController = (ActionController)attackerObj;
 		
 		if ( !IsValidIndex(attackerController._currentWeapon, currWeaponIdx) )
@@ -280,7 +287,7 @@ public class NetworkRPCController : MonoBehaviour
 		
 		for(int i=0; i<params2.Length && IsValidIndex(this._player.Hit_Params, i); ++i)
 		{
-			this._player.Hit_Params[i] = float.Parse(params2[i]);
+			this._player.Hit_Params[i] = float.Parse(params2[i], CultureInfo.InvariantCulture);
 		}
 		
 		this._player.FullHpValue		= maxHp;
