@@ -72,6 +72,10 @@ public class PlaneCharController : CharController
 
     public override void EnableCollision(bool enabled)
     {
+        if (enabled && !_isEnableCollision)
+        {
+            this._lastPos = this._thisTransform.localPosition;
+        }
         _isEnableCollision = enabled;
     }
 }
