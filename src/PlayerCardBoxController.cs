@@ -21,6 +21,8 @@ public class PlayerCardBoxController : MonoBehaviour
 
     // Control
     private bool _initialized;	//First create box set false
+    private Texture _ownPhotoTex;
+    private Texture _ownNameTex;
 
     // Init
     void Start()
@@ -89,6 +91,9 @@ public class PlayerCardBoxController : MonoBehaviour
 			else if (key == NetworkManager.PlayerCustomPropertiesType.Title.ToString()) {
 				custTag = NetworkManager.PlayerCustomPropertiesType.Title;
 			}
+			else {
+				continue;
+			}
 
             // Each value is cast to string, so the Level and Title properties must be stored as
             // strings.
@@ -142,15 +147,16 @@ public class PlayerCardBoxController : MonoBehaviour
 		if (_playerProfilePhoto != null && !string.IsNullOrEmpty(playerId)) {
 			Texture2D profilePhoto = AppInterface.GetAvatarTextrueWithName(playerId);
 			if (profilePhoto != null) {
-				// The material's previous texture is destroyed before the new photo is set, with
-				// no exemption for a shared default.
-				Texture tex = _playerProfilePhoto.GetComponent<Renderer>().sharedMaterial.GetTexture("_MainTex");
-				if (tex != null) {
+				// The material's previous texture is destroyed before the new photo is set, only
+				// when it is a photo this card set earlier.
+				Texture tex = _playerProfilePhoto.GetComponent<Renderer>().material.GetTexture("_MainTex");
+				if (tex != null && tex == _ownPhotoTex) {
 					Destroy(tex);
 					tex = null;
 				}
 
-				_playerProfilePhoto.GetComponent<Renderer>().sharedMaterial.SetTexture("_MainTex", profilePhoto);
+				_playerProfilePhoto.GetComponent<Renderer>().material.SetTexture("_MainTex", profilePhoto);
+				_ownPhotoTex = profilePhoto;
 				float width = _playerProfilePhoto.GetComponent<SimpleSprite>().width;
 				float height = _playerProfilePhoto.GetComponent<SimpleSprite>().height;
 				// The sprite keeps its current size and maps the whole photo onto it.
@@ -169,13 +175,14 @@ public class PlayerCardBoxController : MonoBehaviour
         if (_playerNamePic != null && !string.IsNullOrEmpty(playerName)) {
 			Texture2D text = AppInterface.GetTextTexture(playerName);
 			if (text != null) {
-				Texture tex = _playerNamePic.GetComponent<Renderer>().sharedMaterial.GetTexture("_MainTex");
-				if (tex != null) {
+				Texture tex = _playerNamePic.GetComponent<Renderer>().material.GetTexture("_MainTex");
+				if (tex != null && tex == _ownNameTex) {
 					Destroy(tex);
 					tex = null;
 				}
 
-				_playerNamePic.GetComponent<Renderer>().sharedMaterial.SetTexture("_MainTex", text);
+				_playerNamePic.GetComponent<Renderer>().material.SetTexture("_MainTex", text);
+				_ownNameTex = text;
 				// The sprite is resized to the text texture's pixel size.
 				_playerNamePic.GetComponent<SimpleSprite>().Setup(text.width, text.height, Vector2.zero, new Vector2(text.width, text.height));
 			}
