@@ -82,11 +82,11 @@ public class PlayerCardListController : MonoBehaviour
         _playerList.Clear();
 
         for (int i = 0; i < playCardControllers.Length; i++) {
-            // The first two slots show waiting text; all later slots are deactivated until filled.
+            // The first two slots show waiting text; later slots without a player are deactivated.
             if (i < 2) {
                 playCardControllers[i].SetupPlayerCard(null);
             }
-            else {
+            else if (i >= PhotonNetwork.playerList.Length) {
                 playCardControllers[i].gameObject.SetActiveRecursively(false);
             }
         }
@@ -146,6 +146,9 @@ public class PlayerCardListController : MonoBehaviour
                 if (player.isLocal) {
                     // NID is the local player's sorted position, so the lowest ID gets 0.
                     NetworkManager.Instance.NID = i;
+                }
+                if (!playCardControllers[i].gameObject.active) {
+                    playCardControllers[i].gameObject.SetActiveRecursively(true);
                 }
                 playCardControllers[i].SetupPlayerCard(player);
             }
