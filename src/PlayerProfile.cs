@@ -109,6 +109,7 @@ public class PlayerProfile
                     EquipBase attribute = w.GetComponent<EquipBase>();
                     _playerInventory.AddItem(data, _itemInfos[i], attribute._attributeList);
                 }
+                GameObject.Destroy(w);
             }
         }
     }
@@ -509,6 +510,7 @@ public class PlayerProfile
                     _currentLevel = maxLevel;
                     XpPercentChange(1);
                     xpTmp = 0;
+                    break;
                 }
 
                 PluginManager.Instance.trackLevelUp();
