@@ -379,7 +379,7 @@ public class PlayerSimple : ActionController
                     {
                         // A set found at slot 6 is moved back to start at slot 5. Trace for a
                         // two-attacker set at slot 5 or 6: it fills slots 5 and 6, i ends at 7,
-                        // and the outer loop's own increment continues at 8.
+                        // is stepped back to 6, and the outer loop's own increment continues at 7.
                         if (i == 6)
                         {
                             i--;
@@ -394,6 +394,7 @@ public class PlayerSimple : ActionController
                             attacker._isSingle = true;
                             i++;
                         }
+                        i--;
                         Destroy(obj);
                     }
                     else
