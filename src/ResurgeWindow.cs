@@ -111,7 +111,7 @@ public class ResurgeWindow : MonoBehaviour
         _context.Text = LanguageTextManager.GetString("IDS_INFO_LOSE_WARNING");
         _title.Text = LanguageTextManager.GetString("IDS_INFO_MC_DEAD");
 
-        if (GameManager.Instance.SelectedGameMode == GameManager.GameMode.Multiplay)
+        if (GameManager.Instance != null && GameManager.Instance.SelectedGameMode == GameManager.GameMode.Multiplay)
         {
             _tipText.Text = LanguageTextManager.GetString("IDS_INFO_LOSE_WARNING_MULTI");
         }
@@ -164,7 +164,10 @@ public class ResurgeWindow : MonoBehaviour
 	/// </summary>
 	void DoGiveUp()
 	{
-		PopupManager.Instance.Close();
+		if (PopupManager.Instance != null)
+		{
+			PopupManager.Instance.Close();
+		}
 		CombatController.Instance.GiveUp();
 		IntentionManager.Instance.IsTimeUp = _isTimeUp;
 		IntentionManager.Instance.onExitCombat();
@@ -332,7 +335,7 @@ public class ResurgeWindow : MonoBehaviour
 	        }
 			// The cost label shows only once the free revive is used; before that, the free label
 			// shows instead.
-			if (GameManager.Instance.PlayerProfile.UseRreeHcToRevive == true)
+			if (GameManager.Instance != null && GameManager.Instance.PlayerProfile.UseRreeHcToRevive == true)
 			{
 				_hcFree.Hide(true);
 				_hcValue.Hide(false);
@@ -381,9 +384,9 @@ public class ResurgeWindow : MonoBehaviour
 			Destroy(panel);
 		}
 
-        GameManager.Instance.PlayerProfile.TempInventory.SortByScore();
         if (GameManager.Instance != null)
         {
+            GameManager.Instance.PlayerProfile.TempInventory.SortByScore();
             foreach (ItemInventory inv in GameManager.Instance.PlayerProfile.TempInventory.Inventory)
             {
                 GameObject prefab = inv.ItemData.PicPrefab;
