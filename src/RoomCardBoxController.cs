@@ -63,6 +63,7 @@ public class RoomCardBoxController : MonoBehaviour
         string playerLv = string.Empty;
 
         foreach (string key in roomInfo.customProperties.Keys) {
+            custTag = NetworkManager.RoomCustomPropertiesType.INVALID;
             if (key == NetworkManager.RoomCustomPropertiesType.LevelID.ToString()) {
                 custTag = NetworkManager.RoomCustomPropertiesType.LevelID;
             }
