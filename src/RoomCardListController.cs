@@ -78,7 +78,7 @@ public class RoomCardListController : MonoBehaviour
         _randomRoomCount = GameManager.Instance.LateGameConst.GET_RANDOM_ROOMS_COUNT;
 	}
 
-    void OnDestory()
+    void OnDestroy()
     {
         if (_roomCardBox)
         {
