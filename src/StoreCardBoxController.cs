@@ -151,14 +151,15 @@ public class StoreCardBoxController : MonoBehaviour
     /// <summary>
     /// Restarts the visible and sale countdowns from the flags FillData left behind. The sale
     /// countdown is stopped by name first so only one copy runs. That works because it is started
-    /// by name. The visible countdown is started from an enumerator, so only StopAllCoroutines can
-    /// halt it.
+    /// by name. The visible countdown is also started by name, so it can be stopped by name as
+    /// well.
     /// </summary>
     private void OnEnable()
     {
         if (this._isVisibleLimit)
         {
-            base.StartCoroutine(this.CountDownVisibleLimit());
+            base.StopCoroutine("CountDownVisibleLimit");
+            base.StartCoroutine("CountDownVisibleLimit");
         }
         if (this._isSaleOffLimit)
         {
@@ -717,13 +718,14 @@ public class StoreCardBoxController : MonoBehaviour
         this._ownCountText.Text = string.Empty;
         this.SetAttributeCount();
         // The visible end time is parsed only when the start time is not "0". The countdown is
-        // started from an enumerator, so a later StopCoroutine by name cannot halt it.
+        // started by name, so any copy left by an earlier offer is stopped by name first.
+        base.StopCoroutine("CountDownVisibleLimit");
         if (this._storeData._visibleStartTime != "0")
         {
             this._isVisibleLimit = true;
             this._visibleStartTime = TimeUtils.ConvertFromStringWithSplit(this._storeData._visibleStartTime, ",");
             this._visibleEndTime = TimeUtils.ConvertFromStringWithSplit(this._storeData._visibleEndTime, ",");
-            base.StartCoroutine(this.CountDownVisibleLimit());
+            base.StartCoroutine("CountDownVisibleLimit");
         }
         else
         {
