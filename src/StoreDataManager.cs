@@ -158,11 +158,13 @@ public class StoreDataManager : MonoBehaviour {
         {
             // no cache - load from streaming assets
             bundleUrl = IO.Path.Combine(Application.streamingAssetsPath, BundleFileName);
+            if ( !bundleUrl.Contains( "://" ) )
+                bundleUrl = "file://" + bundleUrl;
         }
         else
         {
             // The cache is a local path, so it needs the file scheme for WWW; the streaming-assets
-            // path above is used as it stands.
+            // path above gets it only when it has no scheme of its own.
             bundleUrl = "file://" + cacheFileName;
         }
         
