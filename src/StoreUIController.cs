@@ -61,6 +61,10 @@ public class StoreUIController : MonoBehaviour
     /// GoToGangnamItem. -1 means none was found.
     /// </summary>
     private int _gangnamItemIndex = -1;
+    /// <summary>
+    /// The list height from the editor, read once before the first scaling. -1 until then.
+    /// </summary>
+    private float _baseListHeight = -1f;
 
     public UIButton _buttonMoreGame;
     public PackedSprite _moreGameBadgeBg;
@@ -114,7 +118,11 @@ public class StoreUIController : MonoBehaviour
         // The height set in the editor is read as a value for a 640-pixel-high screen and scaled
         // to the real screen. For example, 400 on a 1280-pixel screen becomes 1280 * 400 / 640 =
         // 800, and the width is set to the full screen width.
-        float listHeight = _scrollList.viewableArea.y;
+        if (_baseListHeight < 0)
+        {
+            _baseListHeight = _scrollList.viewableArea.y;
+        }
+        float listHeight = _baseListHeight;
         _scrollList.viewableArea.y = Screen.height * listHeight / 640;
         _scrollList.viewableArea.x = Screen.width;
         // Applies the new viewable area before any items are added to the list.
@@ -260,6 +268,9 @@ public class StoreUIController : MonoBehaviour
 		    // The category start map is rebuilt on every call, so a category that is no longer
 		    // present drops out.
 		    _storeCategoryIndex = new Dictionary<string, int>();
+		    _storeIAPHcIndex = -1;
+		    _storeIAPScIndex = -1;
+		    _gangnamItemIndex = -1;
 		    int index = 0;
 		    string lastCategory = string.Empty;
 		    DateTime dtNow = TimeUtils.GetPSTDateTime();
@@ -275,8 +286,8 @@ public class StoreUIController : MonoBehaviour
                 }
 
                 // The hard-currency count is tested first, so an IAP entry with both counts above
-                // zero counts as a hard-currency pack. The index fields are not reset to -1 in
-                // this method, so an index found in an earlier build of the list is kept.
+                // zero counts as a hard-currency pack. The index fields are reset to -1 before
+                // the loop, so each build of the list records its own indexes.
                 if (data._isIap)
                 {
                     if (!IAPManager.Instance.IsProductValid(data.IapCost.IapId.ToLower()))
@@ -1127,9 +1138,13 @@ public class StoreUIController : MonoBehaviour
     public IEnumerator UpdateList()
     {
         Debug.Log("In UpdateList");
-        // Runs the same sequence as Start, rescaling the list area from its current size and
+        // Runs the same sequence as Start, rescaling the list area from the editor height and
         // rebuilding the list, filters and category order, but without rewiring the buttons.
-        float listHeight = _scrollList.viewableArea.y;
+        if (_baseListHeight < 0)
+        {
+            _baseListHeight = _scrollList.viewableArea.y;
+        }
+        float listHeight = _baseListHeight;
         _scrollList.viewableArea.y = Screen.height * listHeight / 640;
         _scrollList.viewableArea.x = Screen.width;
         _scrollList.SetupCameraAndSizes();
