@@ -37,6 +37,8 @@ public class AI : MonoBehaviour
     public int[] _specialActionWeight;
 
     protected float _holdTimeInIdle;
+    // Whether the current attack took a ticket, so that only a ticket taken is given back.
+    protected bool _hasAttackTicket;
     protected float _holdTimeInRunRandom;
     protected float _attackSafeDistanceSqrt;
     protected bool _inAttackPre;
@@ -437,7 +439,7 @@ public class AI : MonoBehaviour
     {
         if (esl == EW_STATE_LIST.STATE_ATTACK && AiManager.Instance != null)
         {
-            AiManager.Instance.AddAttackTicket(this);
+            _hasAttackTicket = AiManager.Instance.AddAttackTicket(this);
         }
     }
 
@@ -447,9 +449,10 @@ public class AI : MonoBehaviour
         {
             SeekEveryFrame = false;
             EndToRotateToTarget();
-            if (AiManager.Instance != null)
+            if (AiManager.Instance != null && _hasAttackTicket)
             {
                 AiManager.Instance.RemoveAttackTicket(this);
+                _hasAttackTicket = false;
             }
         }
     }

@@ -11,7 +11,6 @@ using UnityEngine;
 public class ArcherAI : AI
 {
     private NavMeshAgent _navAgent;
-    private bool _hasAttackTicket;
 
     public override void Awake()
     {
