@@ -464,7 +464,7 @@ public class PlayerWarrior : ActionController {
 
             string[] arStr = new string[39];
             for (int i = 0; i < Hit_Params.Length; i++) {
-                string v = Hit_Params[i].ToString();
+                string v = Hit_Params[i].ToString(System.Globalization.CultureInfo.InvariantCulture);
                 arStr[i] = v;
             }
             string sss = string.Join(",", arStr);
