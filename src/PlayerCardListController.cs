@@ -47,7 +47,7 @@ public class PlayerCardListController : MonoBehaviour
         }
     }
 
-    private void OnDestory()
+    private void OnDestroy()
     {
         StopUpdatePlayerList();
     }
