@@ -343,6 +343,7 @@ public class ItemPackDetailController : MonoBehaviour
 			_isVisibleLimit = true;
 			_visibleStartTime = TimeUtils.ConvertFromStringWithSplit( _storeData._visibleStartTime, ",");
 			_visibleEndTime = TimeUtils.ConvertFromStringWithSplit( _storeData._visibleEndTime, ",");		
+			StopCoroutine("CountDownVisibleLimit");
 			StartCoroutine("CountDownVisibleLimit");		
 		}
 		else
