@@ -2913,12 +2913,12 @@ public partial class GameManager : MonoBehaviour
 		void onCustomTap(string info)
 		{
 			// The tap info must have at least four '|'-separated parts (key, name, x, y), or the
-			// indexing throws. float.Parse uses the current culture for x and y.
+			// indexing throws. x and y are parsed in the invariant culture, whatever the device's.
 			string[] s = info.Split('|');
 			string key = s[0];
 			string name = s[1];
-			float x = float.Parse(s[2]);
-			float y = float.Parse(s[3]);
+			float x = float.Parse(s[2], System.Globalization.CultureInfo.InvariantCulture);
+			float y = float.Parse(s[3], System.Globalization.CultureInfo.InvariantCulture);
 			Debug.Log("Unity: onCustomTap [" + key + "] " + name + " at (" + x + "," + y + ")");
 			// The keys match the custom placements set up in Awake. Subscribers who tap the
 			// free-credits button see the benefits page, and everyone else is sent to the VIP
