@@ -183,6 +183,7 @@ public class HomeTests
         Assert.Equal("StorePanel", Panel());
         LevelRecommendPopupController popup = TestGame.Find<LevelRecommendPopupController>();
         Assert.Equal("BuyAndEquipLevelRecommendArmor", popup._rightButton.methodToInvoke);
+        Assert.True(popup._attIcon.IsHidden() && !popup._defIcon.IsHidden());   // armour shows defence
         int score = GameManager.Instance.GetLevelRecommendData("tower_01_level_02_normal")._armorScore;
         EW_EQUIP_TYPE slot = Profile.GetArmorTypeNeedImproveMost(score);
         int sc = Profile.CurrentSoftCurrency, gear = Profile.PlayerInventory.GetWeaponAndArmorCount();

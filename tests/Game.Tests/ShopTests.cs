@@ -123,6 +123,10 @@ public class ShopTests
         TestGame.Do("tap InventoryUI/_buttonSell");
         Assert.Equal(sc, Profile.CurrentSoftCurrency);
         Assert.DoesNotContain(old, Profile.PlayerInventory.Inventory);
+        // After the sale a jump lands on the first potion of the shorter list.
+        TestGame.Do("tap InventoryFilterUI/_filterButton");
+        TestGame.Do("tap FilterButton(Clone) 9");      // Potions
+        Assert.Equal("potion_hp", inv._list.GetItem(inv._list.ScrollIndex).gameObject.GetComponent<ItemCardBoxController>().ItemInventory.ItemData._nameId);
     }
 
     [Fact]
