@@ -202,10 +202,7 @@ public class CameraController : MonoBehaviour
 			position = Vector3.Lerp(this._oldCamera.Target.position, position, num);
 			if (num >= 1f)
 			{
-				if (num >= 1f)
-				{
-					this.IsCameraTransforming = false;
-				}
+				this.IsCameraTransforming = false;
 				// Clearing _oldCamera ends the blend, so the callback is sent by SendMessage once
 				// per transition.
 				this._oldCamera = null;
