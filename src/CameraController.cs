@@ -141,18 +141,18 @@ public class CameraController : MonoBehaviour
 			this._coreCamera.backgroundColor = RenderSettings.fogColor;
 		}
 		int deviceLevel = GameManager.Instance.GetDeviceLevel();
-		int layer = LayerMask.NameToLayer("LOD_low");
-		int layer2 = LayerMask.NameToLayer("LOD_high");
+		int lowLayer = LayerMask.NameToLayer("LOD_low");
+		int highLayer = LayerMask.NameToLayer("LOD_high");
 		// Both LOD layers are cleared, then exactly one is turned on: a device level of 2 or below
 		// sees LOD_low, and level 3 sees LOD_high.
-		this._coreCamera.cullingMask &= ~((1 << layer) | (1 << layer2));
+		this._coreCamera.cullingMask &= ~((1 << lowLayer) | (1 << highLayer));
 		if (deviceLevel <= 2)
 		{
-			this._coreCamera.cullingMask |= (1 << layer);
+			this._coreCamera.cullingMask |= (1 << lowLayer);
 		}
 		else
 		{
-			this._coreCamera.cullingMask |= (1 << layer2);
+			this._coreCamera.cullingMask |= (1 << highLayer);
 		}
 		// A neutral pose with no rotation or radius and the default field of view, used as the
 		// starting pose when a skill camera begins while none is active.
@@ -197,10 +197,10 @@ public class CameraController : MonoBehaviour
 			// The blend weight is timer over duration, capped at 1, so a 2 s transition is half
 			// done after 1 s; a zero duration finishes on the first frame with a positive
 			// deltaTime.
-			float num = Mathf.Min(this._timer / this._duration, 1f);
-			this._currentCamera.UpdateLocal(num, this._oldCamera, ref this._coreCamera, ref this.thisTransform);
-			position = Vector3.Lerp(this._oldCamera.Target.position, position, num);
-			if (num >= 1f)
+			float blend = Mathf.Min(this._timer / this._duration, 1f);
+			this._currentCamera.UpdateLocal(blend, this._oldCamera, ref this._coreCamera, ref this.thisTransform);
+			position = Vector3.Lerp(this._oldCamera.Target.position, position, blend);
+			if (blend >= 1f)
 			{
 				this.IsCameraTransforming = false;
 				// Clearing _oldCamera ends the blend, so the callback is sent by SendMessage once
@@ -220,19 +220,19 @@ public class CameraController : MonoBehaviour
 			// This is the time past the fade-in plus the hold. For fadeIn 0.5, last 1 and fadeOut
 			// 0.5, the weight is 0.5 at 0.25 s, 1 from 0.5 s to 1.5 s, 0.5 again at 1.75 s, and
 			// the skill camera ends at 2 s.
-			float num2 = this._skillTime - this._skillCamera._fadeIn - this._skillCamera._last;
-			if (num2 <= 0f)
+			float timePastHold = this._skillTime - this._skillCamera._fadeIn - this._skillCamera._last;
+			if (timePastHold <= 0f)
 			{
-				float num3 = Mathf.Min(this._skillTime / this._skillCamera._fadeIn, 1f);
+				float fadeInWeight = Mathf.Min(this._skillTime / this._skillCamera._fadeIn, 1f);
 				// The fade-in blends every parameter from the previous skill camera's pose; the
 				// fade-out only scales this camera's own parameters toward zero.
-				this._skillCamera.RunCamera(num3, ref this._coreCamera, ref this.thisTransform, this._lastSkillCamera);
+				this._skillCamera.RunCamera(fadeInWeight, ref this._coreCamera, ref this.thisTransform, this._lastSkillCamera);
 			}
 			else
 			{
-				float num4 = 1f - Mathf.Min(num2 / this._skillCamera._fadeOut, 1f);
-				this._skillCamera.RunCamera(num4, ref this._coreCamera, ref this.thisTransform);
-				if (num2 >= this._skillCamera._fadeOut)
+				float fadeOutWeight = 1f - Mathf.Min(timePastHold / this._skillCamera._fadeOut, 1f);
+				this._skillCamera.RunCamera(fadeOutWeight, ref this._coreCamera, ref this.thisTransform);
+				if (timePastHold >= this._skillCamera._fadeOut)
 				{
 					// Ending the skill move also cuts any shake it started.
 					this._skillCamera = null;
@@ -246,24 +246,21 @@ public class CameraController : MonoBehaviour
 			// the camera back along that offset; adding the focus point afterwards moves the
 			// camera without changing that aim.
 			this.thisTransform.LookAt(Vector3.zero);
-			Transform transform = this.thisTransform;
-			transform.position += position;
+			this.thisTransform.position += position;
 		}
 		else
 		{
 			if (this.IsCameraTransforming)
 			{
 				this.thisTransform.LookAt(Vector3.zero);
-				Transform transform2 = this.thisTransform;
-				transform2.position += position;
+				this.thisTransform.position += position;
 				this.UpdateRotationToFollowPlayer(this._timer / this._duration);
 			}
 			else
 			{
 				// Once the over-the-shoulder view has settled, only the position follows; the
 				// rotation stays as it was last set.
-				Transform transform3 = this.thisTransform;
-				transform3.position += position;
+				this.thisTransform.position += position;
 			}
 		}
 		this._coreCamera.fov *= this._fovFactor;
@@ -275,23 +272,23 @@ public class CameraController : MonoBehaviour
 	protected float _rotationOffsetAngle;
 	/// <summary>
 	/// Eases the rotation toward a yaw of _rotationOffsetAngle about world up, and rotates the
-	/// offset from the target by the same yaw, with 0.017453292 converting degrees to radians. The
+	/// offset from the target by the same yaw, with Mathf.Deg2Rad converting degrees to radians. The
 	/// formula matches Quaternion.AngleAxis about up, so (1,0,0) maps to (cos a, 0, -sin a). It
 	/// runs after LookAt has reset the pose in the same frame, so percent is the share of the way
 	/// toward the yawed pose.
 	/// </summary>
 	public void UpdateRotationToFollowPlayer(float percent)
 	{
-		Quaternion b = Quaternion.AngleAxis(this._rotationOffsetAngle, Vector3.up);
-		this.thisTransform.rotation = Quaternion.Lerp(this.thisTransform.rotation, b, percent);
-		Vector3 a = this.thisTransform.position - this._currentCamera.Target.position;
-		float num = 0.017453292f * this._rotationOffsetAngle;
-		Vector3 b2 = Vector3.one;
-		b2.x = a.x * Mathf.Cos(num) + a.z * Mathf.Sin(num);
-		b2.z = -a.x * Mathf.Sin(num) + a.z * Mathf.Cos(num);
-		b2.y = a.y;
-		Vector3 b3 = this._currentCamera.Target.position + b2;
-		this.thisTransform.position = Vector3.Lerp(this.thisTransform.position, b3, percent);
+		Quaternion targetRotation = Quaternion.AngleAxis(this._rotationOffsetAngle, Vector3.up);
+		this.thisTransform.rotation = Quaternion.Lerp(this.thisTransform.rotation, targetRotation, percent);
+		Vector3 offset = this.thisTransform.position - this._currentCamera.Target.position;
+		float radians = Mathf.Deg2Rad * this._rotationOffsetAngle;
+		Vector3 yawedOffset = Vector3.one;
+		yawedOffset.x = offset.x * Mathf.Cos(radians) + offset.z * Mathf.Sin(radians);
+		yawedOffset.z = -offset.x * Mathf.Sin(radians) + offset.z * Mathf.Cos(radians);
+		yawedOffset.y = offset.y;
+		Vector3 targetPosition = this._currentCamera.Target.position + yawedOffset;
+		this.thisTransform.position = Vector3.Lerp(this.thisTransform.position, targetPosition, percent);
 	}
 	public void SetSkillCamera(SkillCamera camera)
 	{
@@ -337,7 +334,7 @@ public class CameraController : MonoBehaviour
 	public void SetCameraAnimationByName(string cameraName)
 	{
 		int index = 0;
-		bool flag = false;
+		bool found = false;
 		SkillCameraList skillCameraList;
 		if (!this.Is3rdRoleCameraEnabled)
 		{
@@ -359,11 +356,11 @@ public class CameraController : MonoBehaviour
 			if (skillCameraList._skillCameraList[i]._cameraName == cameraName)
 			{
 				index = i;
-				flag = true;
+				found = true;
 				break;
 			}
 		}
-		if (flag)
+		if (found)
 		{
 			this.SetCameraAnimation(index);
 		}

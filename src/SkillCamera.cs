@@ -23,24 +23,24 @@ public class SkillCamera
 	}
 	public void RunCamera(float percent, ref Camera cam, ref Transform trans)
 	{
-		Vector3 vector = trans.position;
-		vector = Quaternion.AngleAxis(this._horizontalRotation * percent, Vector3.up) * vector;
+		Vector3 offset = trans.position;
+		offset = Quaternion.AngleAxis(this._horizontalRotation * percent, Vector3.up) * offset;
 		// Pitch turns about the horizontal axis perpendicular to the already yawed offset, so it
 		// tilts the camera up or down around the target.
-		vector = Quaternion.AngleAxis(this._verticalRotation * percent, Vector3.Cross(Vector3.up, vector.normalized)) * vector;
-		vector += vector.normalized * (this._radius * percent);
-		trans.position = vector;
+		offset = Quaternion.AngleAxis(this._verticalRotation * percent, Vector3.Cross(Vector3.up, offset.normalized)) * offset;
+		offset += offset.normalized * (this._radius * percent);
+		trans.position = offset;
 		cam.fov = Mathf.Lerp(cam.fov, this._fieldOfView, percent);
 	}
 	public void RunCamera(float percent, ref Camera cam, ref Transform trans, SkillCamera lastCam)
 	{
-		Vector3 vector = trans.position;
+		Vector3 offset = trans.position;
 		// Each parameter is interpolated from lastCam to this camera; with 0 and 30 degrees of yaw
 		// at weight 0.5, the turn is 15 degrees.
-		vector = Quaternion.AngleAxis(this._horizontalRotation * percent + lastCam._horizontalRotation * (1f - percent), Vector3.up) * vector;
-		vector = Quaternion.AngleAxis(this._verticalRotation * percent + lastCam._verticalRotation * (1f - percent), Vector3.Cross(Vector3.up, vector.normalized)) * vector;
-		vector += vector.normalized * (this._radius * percent + lastCam._radius * (1f - percent));
-		trans.position = vector;
+		offset = Quaternion.AngleAxis(this._horizontalRotation * percent + lastCam._horizontalRotation * (1f - percent), Vector3.up) * offset;
+		offset = Quaternion.AngleAxis(this._verticalRotation * percent + lastCam._verticalRotation * (1f - percent), Vector3.Cross(Vector3.up, offset.normalized)) * offset;
+		offset += offset.normalized * (this._radius * percent + lastCam._radius * (1f - percent));
+		trans.position = offset;
 		cam.fov = Mathf.Lerp(lastCam._fieldOfView, this._fieldOfView, percent);
 	}
 }
