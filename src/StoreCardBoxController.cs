@@ -372,26 +372,26 @@ public class StoreCardBoxController : MonoBehaviour
     /// </summary>
     private void SetupSaleInfo()
     {
-        DateTime pSTDateTime = TimeUtils.GetPSTDateTime();
+        DateTime pstNow = TimeUtils.GetPSTDateTime();
         // Reset on every call so a sale that has expired, seen when the countdown re-runs this,
         // drops the limit flag.
         this._isSaleOffLimit = false;
-        bool flag = false;
+        bool onSale = false;
         if (this._storeData._saleOff >= 1E-05f)
         {
             if (this._storeData._saleStartTime != "0" && this._storeData._saleEndTime != "0")
             {
                 this._saleStartTime = TimeUtils.ConvertFromStringWithSplit(this._storeData._saleStartTime, ",");
                 this._saleEndTime = TimeUtils.ConvertFromStringWithSplit(this._storeData._saleEndTime, ",");
-                if (pSTDateTime.CompareTo(this._saleStartTime) >= 0 && pSTDateTime.CompareTo(this._saleEndTime) <= 0)
+                if (pstNow.CompareTo(this._saleStartTime) >= 0 && pstNow.CompareTo(this._saleEndTime) <= 0)
                 {
-                    flag = true;
+                    onSale = true;
                     this._isSaleOffLimit = true;
                 }
             }
             else
             {
-                flag = true;
+                onSale = true;
             }
         }
         // Restarted by name so repeated FillData or expiry calls never leave two sale countdowns
@@ -401,7 +401,7 @@ public class StoreCardBoxController : MonoBehaviour
             base.StopCoroutine("CountDownSaleOffLimit");
             base.StartCoroutine("CountDownSaleOffLimit");
         }
-        if (flag)
+        if (onSale)
         {
             this._isSaleOff = true;
             this._onSaleBg.Hide(false);
@@ -496,12 +496,12 @@ public class StoreCardBoxController : MonoBehaviour
             }
             if (null != this._itemData && this._itemData._nameId == "potion_hp")
             {
-                int currentLevel2 = GameManager.Instance.PlayerProfile.CurrentLevel;
+                int currentLevel = GameManager.Instance.PlayerProfile.CurrentLevel;
                 // Discounted HP potion price: the level price times the sale factor, rounded half
                 // up. For example, 200 × 0.3 + 0.5 = 60.5, which truncates to 60. Buy computes the
                 // charge with the same formula.
-                int num = (int)((float)PotionManager.Instance.GetHpPotionPrice(currentLevel2) * this._storeData._saleOff + 0.5f);
-                this._sellPrice.Text = "@ " + this._onSalePriceColorTag + StringUtils.GetSplitNumberString(num);
+                int salePrice = (int)(PotionManager.Instance.GetHpPotionPrice(currentLevel) * this._storeData._saleOff + 0.5f);
+                this._sellPrice.Text = "@ " + this._onSalePriceColorTag + StringUtils.GetSplitNumberString(salePrice);
                 this._freeText.Text = string.Empty;
                 return;
             }
@@ -536,27 +536,27 @@ public class StoreCardBoxController : MonoBehaviour
             }
             else
             {
-                string text2 = string.Empty;
+                string text = string.Empty;
                 if (this._storeData.IapCost._hcCount > 0)
                 {
-                    text2 = LanguageTextManager.GetString("IDS_NAME_CREDITS");
+                    text = LanguageTextManager.GetString("IDS_NAME_CREDITS");
                 }
                 else
                 {
                     if (this._storeData.IapCost._scCount > 0)
                     {
-                        text2 = LanguageTextManager.GetString("IDS_NAME_COINS");
+                        text = LanguageTextManager.GetString("IDS_NAME_COINS");
                     }
                 }
-                int count2 = this._storeData.IapCost._hcCount + this._storeData.IapCost._scCount;
-                string splitNumberString2 = StringUtils.GetSplitNumberString(count2);
-                this._iapCountText.Text = string.Format(text2, splitNumberString2);
+                int count = this._storeData.IapCost._hcCount + this._storeData.IapCost._scCount;
+                string splitNumberString = StringUtils.GetSplitNumberString(count);
+                this._iapCountText.Text = string.Format(text, splitNumberString);
             }
             if (null != this._itemData && this._itemData._nameId == "potion_hp")
             {
-                int currentLevel3 = GameManager.Instance.PlayerProfile.CurrentLevel;
-                int hpPotionPrice2 = PotionManager.Instance.GetHpPotionPrice(currentLevel3);
-                this._sellPrice.Text = "@ " + this._priceColorTag + StringUtils.GetSplitNumberString(hpPotionPrice2);
+                int currentLevel = GameManager.Instance.PlayerProfile.CurrentLevel;
+                int hpPotionPrice = PotionManager.Instance.GetHpPotionPrice(currentLevel);
+                this._sellPrice.Text = "@ " + this._priceColorTag + StringUtils.GetSplitNumberString(hpPotionPrice);
                 this._freeText.Text = string.Empty;
             }
         }
@@ -596,10 +596,10 @@ public class StoreCardBoxController : MonoBehaviour
         this._iapGiftText.Hide(true);
         // The gift icon is created only by SetupBank, so any leftover from an earlier IAP offer is
         // removed here.
-        Transform transform = this._iapGiftIconAnchor.Find("icon");
-        if (null != transform)
+        Transform child = this._iapGiftIconAnchor.Find("icon");
+        if (null != child)
         {
-            UnityEngine.Object.Destroy(transform.gameObject);
+            UnityEngine.Object.Destroy(child.gameObject);
         }
         this._maxValue.Text = string.Empty;
         this._itemName.Text = LanguageTextManager.GetString(this._storeData._displayName);
@@ -636,48 +636,48 @@ public class StoreCardBoxController : MonoBehaviour
         // Old children are detached before Destroy because Unity destroys objects only at the end
         // of the frame. Detaching stops later Find calls from returning the dying object, and
         // stops it from sitting beside the new icon with the same name.
-        transform = this._itemIconAnchor.Find("icon");
-        if (null != transform)
+        child = this._itemIconAnchor.Find("icon");
+        if (null != child)
         {
-            transform.parent = null;
-            UnityEngine.Object.Destroy(transform.gameObject);
+            child.parent = null;
+            UnityEngine.Object.Destroy(child.gameObject);
         }
-        transform = this._itemIconAnchor.Find("mask");
-        if (null != transform)
+        child = this._itemIconAnchor.Find("mask");
+        if (null != child)
         {
-            transform.parent = null;
-            UnityEngine.Object.Destroy(transform.gameObject);
+            child.parent = null;
+            UnityEngine.Object.Destroy(child.gameObject);
         }
-        transform = this._itemPackIconAnchorOne.Find("bundleIcon1");
-        if (null != transform)
+        child = this._itemPackIconAnchorOne.Find("bundleIcon1");
+        if (null != child)
         {
-            transform.parent = null;
-            UnityEngine.Object.Destroy(transform.gameObject);
+            child.parent = null;
+            UnityEngine.Object.Destroy(child.gameObject);
         }
-        transform = this._itemPackIconAnchorOne.Find("bundleMark");
-        if (null != transform)
+        child = this._itemPackIconAnchorOne.Find("bundleMark");
+        if (null != child)
         {
-            transform.parent = null;
-            UnityEngine.Object.Destroy(transform.gameObject);
+            child.parent = null;
+            UnityEngine.Object.Destroy(child.gameObject);
         }
-        transform = this._itemPackIconAnchorTwo.Find("bundleIcon2");
-        if (null != transform)
+        child = this._itemPackIconAnchorTwo.Find("bundleIcon2");
+        if (null != child)
         {
-            transform.parent = null;
-            UnityEngine.Object.Destroy(transform.gameObject);
+            child.parent = null;
+            UnityEngine.Object.Destroy(child.gameObject);
         }
-        transform = this._itemPackIconAnchorThree.Find("bundleIcon3");
-        if (null != transform)
+        child = this._itemPackIconAnchorThree.Find("bundleIcon3");
+        if (null != child)
         {
-            transform.parent = null;
-            UnityEngine.Object.Destroy(transform.gameObject);
+            child.parent = null;
+            UnityEngine.Object.Destroy(child.gameObject);
         }
         // The main icon always comes from the offer's store icon prefab, whatever the type.
         // Type-specific masks and bundle icons are added on top.
-        GameObject gameObject = UnityEngine.Object.Instantiate(this._storeData.StoreIcon) as GameObject;
-        gameObject.name = "icon";
-        gameObject.transform.parent = this._itemIconAnchor;
-        gameObject.transform.localPosition = new Vector3(0f, 0f, -1f);
+        GameObject icon = UnityEngine.Object.Instantiate(this._storeData.StoreIcon) as GameObject;
+        icon.name = "icon";
+        icon.transform.parent = this._itemIconAnchor;
+        icon.transform.localPosition = new Vector3(0f, 0f, -1f);
         if (this._storeData.SugestedItem)
         {
             this._featuredBar.Hide(false);
@@ -764,13 +764,13 @@ public class StoreCardBoxController : MonoBehaviour
         {
             this._fancyHatIcon.Hide(true);
         }
-        GameObject gameObject = UnityEngine.Object.Instantiate(this._itemData.MaskPrefab) as GameObject;
-        gameObject.name = "mask";
-        gameObject.transform.parent = this._itemIconAnchor;
+        GameObject mask = UnityEngine.Object.Instantiate(this._itemData.MaskPrefab) as GameObject;
+        mask.name = "mask";
+        mask.transform.parent = this._itemIconAnchor;
         // Placed 0.1 further along negative z than the icon at -1, so the mask and icon never
         // share a depth.
-        gameObject.transform.localPosition = new Vector3(0f, 0f, -1.1f);
-        gameObject.GetComponent<PackedSprite>().Color = this._itemData._maskColor;
+        mask.transform.localPosition = new Vector3(0f, 0f, -1.1f);
+        mask.GetComponent<PackedSprite>().Color = this._itemData._maskColor;
         this._defIcon.Hide(true);
         this._attIcon.Hide(false);
         // Score from the minimum-roll attributes. SetBasicValue replaces this text with a version
@@ -801,11 +801,11 @@ public class StoreCardBoxController : MonoBehaviour
         {
             this._fancyHatIcon.Hide(true);
         }
-        GameObject gameObject = UnityEngine.Object.Instantiate(this._itemData.MaskPrefab) as GameObject;
-        gameObject.name = "mask";
-        gameObject.transform.parent = this._itemIconAnchor;
-        gameObject.transform.localPosition = new Vector3(0f, 0f, -1.1f);
-        gameObject.GetComponent<PackedSprite>().Color = this._itemData._maskColor;
+        GameObject mask = UnityEngine.Object.Instantiate(this._itemData.MaskPrefab) as GameObject;
+        mask.name = "mask";
+        mask.transform.parent = this._itemIconAnchor;
+        mask.transform.localPosition = new Vector3(0f, 0f, -1.1f);
+        mask.GetComponent<PackedSprite>().Color = this._itemData._maskColor;
         this._defIcon.Hide(false);
         this._attIcon.Hide(true);
         this._itemBasicValue.Text = this.GetStoreItemScore(this._attList, this._itemData).ToString();
@@ -896,7 +896,7 @@ public class StoreCardBoxController : MonoBehaviour
         this._detailButton.Hide(false);
         this._detailButton.scriptWithMethodToInvoke = this;
         this._detailButton.methodToInvoke = "ShowDetail";
-        GameObject gameObject = null;
+        GameObject icon = null;
         GameObject picPrefab = null;
         picPrefab = GameManager.Instance.ItemDatabase[this._storeData.Items[0].ItemID].PicPrefab;
         if (picPrefab != null)
@@ -907,18 +907,18 @@ public class StoreCardBoxController : MonoBehaviour
             // icon. _itemData is the definition of that same first entry.
             if (itemType == ItemData.ItemType.Weapon)
             {
-                GameObject gameObject2 = UnityEngine.Object.Instantiate(this._itemData.MaskPrefab) as GameObject;
-                gameObject2.name = "bundleMark";
-                gameObject2.transform.parent = this._itemPackIconAnchorOne;
-                gameObject2.transform.localPosition = new Vector3(0f, 0f, -1.1f);
-                gameObject2.transform.localScale = new Vector3(this._itemPackOneScale, this._itemPackOneScale, this._itemPackOneScale);
-                gameObject2.GetComponent<PackedSprite>().Color = this._itemData._maskColor;
+                GameObject mask = UnityEngine.Object.Instantiate(this._itemData.MaskPrefab) as GameObject;
+                mask.name = "bundleMark";
+                mask.transform.parent = this._itemPackIconAnchorOne;
+                mask.transform.localPosition = new Vector3(0f, 0f, -1.1f);
+                mask.transform.localScale = new Vector3(this._itemPackOneScale, this._itemPackOneScale, this._itemPackOneScale);
+                mask.GetComponent<PackedSprite>().Color = this._itemData._maskColor;
             }
-            gameObject = (UnityEngine.Object.Instantiate(picPrefab) as GameObject);
-            gameObject.transform.parent = this._itemPackIconAnchorOne;
-            gameObject.transform.localPosition = new Vector3(0f, 0f, -1f);
-            gameObject.transform.localScale = new Vector3(this._itemPackOneScale, this._itemPackOneScale, this._itemPackOneScale);
-            gameObject.name = "bundleIcon1";
+            icon = (UnityEngine.Object.Instantiate(picPrefab) as GameObject);
+            icon.transform.parent = this._itemPackIconAnchorOne;
+            icon.transform.localPosition = new Vector3(0f, 0f, -1f);
+            icon.transform.localScale = new Vector3(this._itemPackOneScale, this._itemPackOneScale, this._itemPackOneScale);
+            icon.name = "bundleIcon1";
             if (this._storeData.Items[0].Count > 1)
             {
                 this._itemPackCountTextOne.Text = "x" + this._storeData.Items[0].Count.ToString();
@@ -927,11 +927,11 @@ public class StoreCardBoxController : MonoBehaviour
         picPrefab = GameManager.Instance.ItemDatabase[this._storeData.Items[1].ItemID].PicPrefab;
         if (picPrefab != null)
         {
-            gameObject = (UnityEngine.Object.Instantiate(picPrefab) as GameObject);
-            gameObject.transform.parent = this._itemPackIconAnchorTwo;
-            gameObject.transform.localPosition = new Vector3(0f, 0f, -1f);
-            gameObject.transform.localScale = new Vector3(this._itemPackTwoScale, this._itemPackTwoScale, this._itemPackTwoScale);
-            gameObject.name = "bundleIcon2";
+            icon = (UnityEngine.Object.Instantiate(picPrefab) as GameObject);
+            icon.transform.parent = this._itemPackIconAnchorTwo;
+            icon.transform.localPosition = new Vector3(0f, 0f, -1f);
+            icon.transform.localScale = new Vector3(this._itemPackTwoScale, this._itemPackTwoScale, this._itemPackTwoScale);
+            icon.name = "bundleIcon2";
             if (this._storeData.Items[1].Count > 1)
             {
                 this._itemPackCountTextTwo.Text = "x" + this._storeData.Items[1].Count.ToString();
@@ -940,11 +940,11 @@ public class StoreCardBoxController : MonoBehaviour
         picPrefab = GameManager.Instance.ItemDatabase[this._storeData.Items[2].ItemID].PicPrefab;
         if (picPrefab != null)
         {
-            gameObject = (UnityEngine.Object.Instantiate(picPrefab) as GameObject);
-            gameObject.transform.parent = this._itemPackIconAnchorThree;
-            gameObject.transform.localPosition = new Vector3(0f, 0f, -1f);
-            gameObject.transform.localScale = new Vector3(this._itemPackThreeScale, this._itemPackThreeScale, this._itemPackThreeScale);
-            gameObject.name = "bundleIcon3";
+            icon = (UnityEngine.Object.Instantiate(picPrefab) as GameObject);
+            icon.transform.parent = this._itemPackIconAnchorThree;
+            icon.transform.localPosition = new Vector3(0f, 0f, -1f);
+            icon.transform.localScale = new Vector3(this._itemPackThreeScale, this._itemPackThreeScale, this._itemPackThreeScale);
+            icon.name = "bundleIcon3";
             if (this._storeData.Items[2].Count > 1)
             {
                 this._itemPackCountTextThree.Text = "x" + this._storeData.Items[2].Count.ToString();
@@ -967,12 +967,12 @@ public class StoreCardBoxController : MonoBehaviour
             this._iapGiftButton.methodToInvoke = "ShowIapPackDetail";
             this._iapGiftText.Hide(false);
             this._iapGiftText.Text = LanguageTextManager.GetString("IDS_IAP_CARD_GIFT");
-            GameObject gameObject = UnityEngine.Object.Instantiate(this._itemData.PicPrefab) as GameObject;
-            gameObject.name = "icon";
-            gameObject.transform.parent = this._iapGiftIconAnchor;
-            gameObject.transform.localPosition = new Vector3(0f, 0f, -1f);
+            GameObject icon = UnityEngine.Object.Instantiate(this._itemData.PicPrefab) as GameObject;
+            icon.name = "icon";
+            icon.transform.parent = this._iapGiftIconAnchor;
+            icon.transform.localPosition = new Vector3(0f, 0f, -1f);
             // The gift icon is shrunk to 30% in x and y while z stays at 1.
-            gameObject.transform.localScale = new Vector3(0.3f, 0.3f, 1f);
+            icon.transform.localScale = new Vector3(0.3f, 0.3f, 1f);
         }
         this._itemName.Text = LanguageTextManager.GetString(this._storeData._displayName);
         string text = string.Empty;
@@ -992,18 +992,18 @@ public class StoreCardBoxController : MonoBehaviour
         int count = this._storeData.IapCost._hcCount + this._storeData.IapCost._scCount;
         string splitNumberString = StringUtils.GetSplitNumberString(count);
         this._iapCountText.Text = string.Format(text, splitNumberString);
-        int num = this._storeData.IapCost._bonusAdd;
-        if (num > 0)
+        int bonusAdd = this._storeData.IapCost._bonusAdd;
+        if (bonusAdd > 0)
         {
-            string splitNumberString2 = StringUtils.GetSplitNumberString(this._storeData.IapCost._bonusAdd);
-            string @string = LanguageTextManager.GetString("IDS_FREE_IAP");
+            string bonusAddString = StringUtils.GetSplitNumberString(this._storeData.IapCost._bonusAdd);
+            string bonusText = LanguageTextManager.GetString("IDS_FREE_IAP");
             if (this._storeData._id.Equals("iap_hc_1_sub") || this._storeData._id.Equals("iap_hc_2_sub") || this._storeData._id.Equals("iap_hc_3_sub") || this._storeData._id.Equals("iap_hc_4_sub") || this._storeData._id.Equals("iap_hc_5_sub") || this._storeData._id.Equals("iap_hc_6_sub"))
             {
                 this._iapBonusText.Text = this._storeData._iapCost.Description;
             }
             else
             {
-                this._iapBonusText.Text = string.Format(@string, splitNumberString2);
+                this._iapBonusText.Text = string.Format(bonusText, bonusAddString);
             }
         }
         if (this._storeData._iapCost._iapIdAndroid.Length > 1)
@@ -1045,50 +1045,42 @@ public class StoreCardBoxController : MonoBehaviour
             if (itemType == ItemData.ItemType.Armor)
             {
                 ArmorData armorData = (ArmorData)data;
-                int value = armorData._basicDefMin;
-                attList.AddParam(EW_HIT_PARAMS.PHYSICAL_RESIST, (float)value, true);
+                attList.AddParam(EW_HIT_PARAMS.PHYSICAL_RESIST, armorData._basicDefMin, true);
                 if (armorData._attrId1 != null && armorData._attrId1 != "0")
                 {
                     EW_HIT_PARAMS key = CraftManager.ParseAttribute(armorData._attrId1);
-                    int value2 = armorData._attrMin1;
-                    attList.AddParam(key, (float)value2, true);
+                    attList.AddParam(key, armorData._attrMin1, true);
                 }
                 if (armorData._attrId2 != null && armorData._attrId2 != "0")
                 {
-                    EW_HIT_PARAMS key2 = CraftManager.ParseAttribute(armorData._attrId2);
-                    int value3 = armorData._attrMin2;
-                    attList.AddParam(key2, (float)value3, true);
+                    EW_HIT_PARAMS key = CraftManager.ParseAttribute(armorData._attrId2);
+                    attList.AddParam(key, armorData._attrMin2, true);
                 }
                 if (armorData._attrId3 != null && armorData._attrId3 != "0")
                 {
-                    EW_HIT_PARAMS key3 = CraftManager.ParseAttribute(armorData._attrId3);
-                    int value4 = armorData._attrMin3;
-                    attList.AddParam(key3, (float)value4, true);
+                    EW_HIT_PARAMS key = CraftManager.ParseAttribute(armorData._attrId3);
+                    attList.AddParam(key, armorData._attrMin3, true);
                 }
             }
         }
         else
         {
             WeaponData weaponData = (WeaponData)data;
-            int value5 = weaponData._basicAttMin;
-            attList.AddParam(EW_HIT_PARAMS.PHYSICAL_DAMAGE, (float)value5, true);
+            attList.AddParam(EW_HIT_PARAMS.PHYSICAL_DAMAGE, weaponData._basicAttMin, true);
             if (weaponData._attrId1 != null && weaponData._attrId1 != "0")
             {
-                EW_HIT_PARAMS key4 = CraftManager.ParseAttribute(weaponData._attrId1);
-                int value6 = weaponData._attrMin1;
-                attList.AddParam(key4, (float)value6, true);
+                EW_HIT_PARAMS key = CraftManager.ParseAttribute(weaponData._attrId1);
+                attList.AddParam(key, weaponData._attrMin1, true);
             }
             if (weaponData._attrId2 != null && weaponData._attrId2 != "0")
             {
-                EW_HIT_PARAMS key5 = CraftManager.ParseAttribute(weaponData._attrId2);
-                int value7 = weaponData._attrMin2;
-                attList.AddParam(key5, (float)value7, true);
+                EW_HIT_PARAMS key = CraftManager.ParseAttribute(weaponData._attrId2);
+                attList.AddParam(key, weaponData._attrMin2, true);
             }
             if (weaponData._attrId3 != null && weaponData._attrId3 != "0")
             {
-                EW_HIT_PARAMS key6 = CraftManager.ParseAttribute(weaponData._attrId3);
-                int value8 = weaponData._attrMin3;
-                attList.AddParam(key6, (float)value8, true);
+                EW_HIT_PARAMS key = CraftManager.ParseAttribute(weaponData._attrId3);
+                attList.AddParam(key, weaponData._attrMin3, true);
             }
         }
         return attList;
@@ -1100,25 +1092,25 @@ public class StoreCardBoxController : MonoBehaviour
     /// </summary>
     private int GetStoreItemScore(EquipAttList attList, ItemData data)
     {
-        float num = 0f;
+        float score = 0f;
         if (ItemData.GetItemType(data) == ItemData.ItemType.Armor)
         {
             foreach (EquipAttributes current in attList._equipAttributes)
             {
-                num += current.HitValues * CraftManager.GetArmorAttValue(current.HitParames, data._level);
+                score += current.HitValues * CraftManager.GetArmorAttValue(current.HitParames, data._level);
             }
         }
         else
         {
             if (ItemData.GetItemType(data) == ItemData.ItemType.Weapon)
             {
-                foreach (EquipAttributes current2 in attList._equipAttributes)
+                foreach (EquipAttributes current in attList._equipAttributes)
                 {
-                    num += current2.HitValues * CraftManager.GetWeaponAttValue(current2.HitParames, data._level);
+                    score += current.HitValues * CraftManager.GetWeaponAttValue(current.HitParames, data._level);
                 }
             }
         }
-        return (int)num;
+        return (int)score;
     }
     /// <summary>
     /// More than one item makes a pack, even if the offer is an IAP. A single IAP item makes a bank
@@ -1198,9 +1190,9 @@ public class StoreCardBoxController : MonoBehaviour
             // When in-app purchase is switched off, an information popup replaces the purchase.
             if (!ICInAppPurchase.GetInstance().IsTurnedOn())
             {
-                string text = LanguageTextManager.GetString("IDS_APP_TEXT1");
-                string text2 = LanguageTextManager.GetString("IDS_BUTTON_OK");
-                PopupManager.Instance.ShowGeneralPopup(text, text2, this, "ClosePopup");
+                string message = LanguageTextManager.GetString("IDS_APP_TEXT1");
+                string buttonText = LanguageTextManager.GetString("IDS_BUTTON_OK");
+                PopupManager.Instance.ShowGeneralPopup(message, buttonText, this, "ClosePopup");
                 return;
             }
             Debug.Log("Purcahse: " + this._storeData._id);
@@ -1216,8 +1208,8 @@ public class StoreCardBoxController : MonoBehaviour
                 IAPManager.Instance.BuyProduct(this._storeData.IapCost.IapId, false);
             }
             bool isHc = this._storeData.IapCost._hcCount > 0;
-            int num = (!isHc) ? this._storeData.IapCost._scCount : this._storeData.IapCost._hcCount;
-            PluginManager.Instance.trackIAPPurchaseAttempt(PluginManager.HcSource.E_HCS_STORE, isHc, this._storeData.IapCost.IapId, num, 0);
+            int amount = (!isHc) ? this._storeData.IapCost._scCount : this._storeData.IapCost._hcCount;
+            PluginManager.Instance.trackIAPPurchaseAttempt(PluginManager.HcSource.E_HCS_STORE, isHc, this._storeData.IapCost.IapId, amount, 0);
             return;
         }
         else
@@ -1257,17 +1249,16 @@ public class StoreCardBoxController : MonoBehaviour
                         {
                             if (itemType == ItemData.ItemType.Drug || itemType == ItemData.ItemType.Element)
                             {
-                                ItemInfo itemInfo2 = GameManager.Instance.PlayerProfile.PlayerInventory.CreateItemInfo();
-                                GameManager.Instance.PlayerProfile.PlayerInventory.AddItem(itemData, itemInfo2, this._storeData.Items[i].Count);
+                                ItemInfo itemInfo = GameManager.Instance.PlayerProfile.PlayerInventory.CreateItemInfo();
+                                GameManager.Instance.PlayerProfile.PlayerInventory.AddItem(itemData, itemInfo, this._storeData.Items[i].Count);
                                 StoreUIController.Instance.RefreshOwnCount();
                             }
                         }
                     }
-                    string text3 = LanguageTextManager.GetString("IDS_IAP_PURCHASE_HUGE_SUCCESSFUL");
-                    string text4 = LanguageTextManager.GetString("IDS_BUTTON_OK");
-                    PopupManager.Instance.ShowGeneralPopup(text3, text4, this, "ClosePopup");
+                    string message = LanguageTextManager.GetString("IDS_IAP_PURCHASE_HUGE_SUCCESSFUL");
+                    string buttonText = LanguageTextManager.GetString("IDS_BUTTON_OK");
+                    PopupManager.Instance.ShowGeneralPopup(message, buttonText, this, "ClosePopup");
                     SoundManager.Instance.PlaySoundEffect("ui_buy_sc");
-                    int currentLevel = GameManager.Instance.PlayerProfile.CurrentLevel;
                     // Any soft currency in the charged cost tracks a soft-currency spend.
                     // Otherwise the spend is tracked as hard currency of the pack type.
                     if (cost.SoftCurrency <= 0)
@@ -1299,64 +1290,64 @@ public class StoreCardBoxController : MonoBehaviour
                 // refresh, before any currency is touched.
                 if (this._itemData._nameId == "potion_hp" && this._ownCount >= GameManager.Instance.LateGameConst.MAX_HP_POTION_COUNT)
                 {
-                    string text5 = LanguageTextManager.GetString("IDS_ONLY_BUY");
-                    string text6 = string.Format(text5, GameManager.Instance.LateGameConst.MAX_HP_POTION_COUNT);
-                    string text7 = LanguageTextManager.GetString("IDS_BUTTON_OK");
-                    PopupManager.Instance.ShowGeneralPopup(text6, text7, this, "ClosePopup");
+                    string format = LanguageTextManager.GetString("IDS_ONLY_BUY");
+                    string message = string.Format(format, GameManager.Instance.LateGameConst.MAX_HP_POTION_COUNT);
+                    string buttonText = LanguageTextManager.GetString("IDS_BUTTON_OK");
+                    PopupManager.Instance.ShowGeneralPopup(message, buttonText, this, "ClosePopup");
                     return;
                 }
                 // The hard part of the cost comes from the sale or regular cost. The soft part is
                 // recomputed for HP potions from the player's level, discounted with the same
                 // rounding as the displayed sale price.
-                Cost cost2 = new Cost();
+                Cost cost = new Cost();
                 if (this._isSaleOff)
                 {
-                    cost2.HardCurrency = this._storeData._saleOffBuyCost.HardCurrency;
+                    cost.HardCurrency = this._storeData._saleOffBuyCost.HardCurrency;
                 }
                 else
                 {
-                    cost2.HardCurrency = this._storeData.BuyCost.HardCurrency;
+                    cost.HardCurrency = this._storeData.BuyCost.HardCurrency;
                 }
                 if (this._itemData._nameId == "potion_hp")
                 {
-                    int currentLevel2 = GameManager.Instance.PlayerProfile.CurrentLevel;
-                    cost2.SoftCurrency = PotionManager.Instance.GetHpPotionPrice(currentLevel2);
+                    int currentLevel = GameManager.Instance.PlayerProfile.CurrentLevel;
+                    cost.SoftCurrency = PotionManager.Instance.GetHpPotionPrice(currentLevel);
                     if (this._isSaleOff)
                     {
-                        cost2.SoftCurrency = (int)((float)cost2.SoftCurrency * this._storeData._saleOff + 0.5f);
+                        cost.SoftCurrency = (int)(cost.SoftCurrency * this._storeData._saleOff + 0.5f);
                     }
                 }
                 else
                 {
                     if (this._isSaleOff)
                     {
-                        cost2.SoftCurrency = this._storeData._saleOffBuyCost.SoftCurrency;
+                        cost.SoftCurrency = this._storeData._saleOffBuyCost.SoftCurrency;
                     }
                     else
                     {
-                        cost2.SoftCurrency = this._storeData.BuyCost.SoftCurrency;
+                        cost.SoftCurrency = this._storeData.BuyCost.SoftCurrency;
                     }
                 }
-                if (GameManager.Instance.PlayerProfile.TryApplyCost(cost2, "Buy " + this._storeData._displayName, "DEBIT_IN_APP_PURCHASE", "Buy " + this._storeData._displayName))
+                if (GameManager.Instance.PlayerProfile.TryApplyCost(cost, "Buy " + this._storeData._displayName, "DEBIT_IN_APP_PURCHASE", "Buy " + this._storeData._displayName))
                 {
                     // Equipment is added with a fresh minimum-roll attribute list and confirmed
                     // with a popup. Elements and potions are added by count and refresh the owned
                     // labels on the store cards.
                     if (this._type == EW_STORE_ITEM_TYPE.STORE_ITEM_ARMOR || this._type == EW_STORE_ITEM_TYPE.STORE_ITEM_WEAPON)
                     {
-                        ItemInfo itemInfo3 = GameManager.Instance.PlayerProfile.PlayerInventory.CreateItemInfo();
-                        EquipAttList attList2 = this.GetAttList(this._itemData);
-                        GameManager.Instance.PlayerProfile.PlayerInventory.AddItem(this._itemData, itemInfo3, attList2, this._storeData.Items[0].Count);
-                        string text8 = LanguageTextManager.GetString("IDS_IAP_PURCHASE_HUGE_SUCCESSFUL");
-                        string text9 = LanguageTextManager.GetString("IDS_BUTTON_OK");
-                        PopupManager.Instance.ShowGeneralPopup(text8, text9, this, "ClosePopup");
+                        ItemInfo itemInfo = GameManager.Instance.PlayerProfile.PlayerInventory.CreateItemInfo();
+                        EquipAttList attList = this.GetAttList(this._itemData);
+                        GameManager.Instance.PlayerProfile.PlayerInventory.AddItem(this._itemData, itemInfo, attList, this._storeData.Items[0].Count);
+                        string message = LanguageTextManager.GetString("IDS_IAP_PURCHASE_HUGE_SUCCESSFUL");
+                        string buttonText = LanguageTextManager.GetString("IDS_BUTTON_OK");
+                        PopupManager.Instance.ShowGeneralPopup(message, buttonText, this, "ClosePopup");
                     }
                     else
                     {
                         if (this._type == EW_STORE_ITEM_TYPE.STORE_ITEM_ELEMENT || this._type == EW_STORE_ITEM_TYPE.STORE_ITEM_DRUG)
                         {
-                            ItemInfo itemInfo4 = GameManager.Instance.PlayerProfile.PlayerInventory.CreateItemInfo();
-                            GameManager.Instance.PlayerProfile.PlayerInventory.AddItem(this._itemData, itemInfo4, this._storeData.Items[0].Count);
+                            ItemInfo itemInfo = GameManager.Instance.PlayerProfile.PlayerInventory.CreateItemInfo();
+                            GameManager.Instance.PlayerProfile.PlayerInventory.AddItem(this._itemData, itemInfo, this._storeData.Items[0].Count);
                             StoreUIController.Instance.RefreshOwnCount();
                         }
                     }
@@ -1373,45 +1364,44 @@ public class StoreCardBoxController : MonoBehaviour
                         TutorialManager.Instance.EnterTutorialUI("after_buy_110");
                         HomeUIController.Instance._storeBack.controlIsEnabled = true;
                     }
-                    int currentLevel3 = GameManager.Instance.PlayerProfile.CurrentLevel;
                     // A cost with no soft currency tracks a hard-currency spend, labelled
                     // equipment with armor or weapon, or element, or potion. Otherwise a
                     // soft-currency spend is tracked.
-                    if (cost2.SoftCurrency <= 0)
+                    if (cost.SoftCurrency <= 0)
                     {
-                        PluginManager.HcConsumeType2 item = PluginManager.HcConsumeType2.element;
-                        PluginManager.HcConsumeType3 item2 = PluginManager.HcConsumeType3.none;
+                        PluginManager.HcConsumeType2 itemKind = PluginManager.HcConsumeType2.element;
+                        PluginManager.HcConsumeType3 equipmentKind = PluginManager.HcConsumeType3.none;
                         if (this._type == EW_STORE_ITEM_TYPE.STORE_ITEM_ARMOR || this._type == EW_STORE_ITEM_TYPE.STORE_ITEM_WEAPON)
                         {
-                            item = PluginManager.HcConsumeType2.equipment;
+                            itemKind = PluginManager.HcConsumeType2.equipment;
                             if (this._type == EW_STORE_ITEM_TYPE.STORE_ITEM_ARMOR)
                             {
-                                item2 = PluginManager.HcConsumeType3.armor;
+                                equipmentKind = PluginManager.HcConsumeType3.armor;
                             }
                             else
                             {
-                                item2 = PluginManager.HcConsumeType3.weapon;
+                                equipmentKind = PluginManager.HcConsumeType3.weapon;
                             }
                         }
                         else
                         {
                             if (this._type == EW_STORE_ITEM_TYPE.STORE_ITEM_ELEMENT)
                             {
-                                item = PluginManager.HcConsumeType2.element;
+                                itemKind = PluginManager.HcConsumeType2.element;
                             }
                             else
                             {
                                 if (this._type == EW_STORE_ITEM_TYPE.STORE_ITEM_DRUG)
                                 {
-                                    item = PluginManager.HcConsumeType2.rage;
+                                    itemKind = PluginManager.HcConsumeType2.rage;
                                 }
                             }
                         }
-                        PluginManager.Instance.trackHcConsume(PluginManager.HcSource.E_HCS_STORE, this._storeData.Id, item, item2, cost2.HardCurrency);
+                        PluginManager.Instance.trackHcConsume(PluginManager.HcSource.E_HCS_STORE, this._storeData.Id, itemKind, equipmentKind, cost.HardCurrency);
                     }
                     else
                     {
-                        PluginManager.Instance.trackScConsume("Health_Potion_In_Store", cost2.SoftCurrency, this._storeData.Id);
+                        PluginManager.Instance.trackScConsume("Health_Potion_In_Store", cost.SoftCurrency, this._storeData.Id);
                     }
                 }
                 else
