@@ -190,7 +190,6 @@ public class StoreCardBoxController : MonoBehaviour
     {
         if (this._type == EW_STORE_ITEM_TYPE.STORE_ITEM_ARMOR || this._type == EW_STORE_ITEM_TYPE.STORE_ITEM_WEAPON)
         {
-            string @string = LanguageTextManager.GetString("IDS_ATTRIBUTE_COUNT");
             int attCount = this._attList.GetAttCount();
             if (attCount > 0)
             {
