@@ -37,8 +37,6 @@ public class AI : MonoBehaviour
     public int[] _specialActionWeight;
 
     protected float _holdTimeInIdle;
-    // Whether the current attack took a ticket, so that only a ticket taken is given back.
-    protected bool _hasAttackTicket;
     protected float _holdTimeInRunRandom;
     protected float _attackSafeDistanceSqrt;
     protected bool _inAttackPre;
@@ -439,7 +437,7 @@ public class AI : MonoBehaviour
     {
         if (esl == EW_STATE_LIST.STATE_ATTACK && AiManager.Instance != null)
         {
-            _hasAttackTicket = AiManager.Instance.AddAttackTicket(this);
+            AiManager.Instance.AddAttackTicket(this);
         }
     }
 
@@ -449,10 +447,9 @@ public class AI : MonoBehaviour
         {
             SeekEveryFrame = false;
             EndToRotateToTarget();
-            if (AiManager.Instance != null && _hasAttackTicket)
+            if (AiManager.Instance != null)
             {
                 AiManager.Instance.RemoveAttackTicket(this);
-                _hasAttackTicket = false;
             }
         }
     }

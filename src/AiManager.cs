@@ -4,6 +4,7 @@
  * attack starts and RemoveAttackTicket when it ends. Modules with _ignoreTicket always pass and
  * never change the count.
  */
+using System.Collections.Generic;
 using UnityEngine;
 
 public class AiManager : MonoBehaviour
@@ -37,6 +38,8 @@ public class AiManager : MonoBehaviour
 
     public int _maxTicketsCanHave;
     private int _currentTicketsCount;
+    // The modules holding a ticket, once for each ticket taken.
+    private List<AI> _ticketHolders = new List<AI>();
 
     void Start ()
     {
@@ -65,6 +68,7 @@ public class AiManager : MonoBehaviour
         if (_currentTicketsCount < _maxTicketsCanHave)
         {
             _currentTicketsCount ++;
+            _ticketHolders.Add(aiModule);
             return true;
         }
         return false;
@@ -74,8 +78,9 @@ public class AiManager : MonoBehaviour
     {
         if (aiModule._ignoreTicket)
             return true;
-        // The count never drops below zero, so an unmatched remove returns false.
-        if (_currentTicketsCount > 0)
+        // Only a module holding a ticket gives one back, so one that AddAttackTicket refused leaves
+        // the count alone. The count never drops below zero, so an unmatched remove returns false.
+        if (_ticketHolders.Remove(aiModule) && _currentTicketsCount > 0)
         {
             _currentTicketsCount--;
             return true;

@@ -248,9 +248,9 @@ public class ArcherAI : AI
                 _holdTimeInIdle = Random.Range(_holdTimeInIdleMin, _holdTimeInIdleMax);
                 break;
             case EW_STATE_LIST.STATE_ATTACK:
-                // The returned flag records whether a ticket was taken; OnLeaveState returns it
-                // when the attack ends.
-                _hasAttackTicket = AiManager.Instance.AddAttackTicket(this);
+                // The returned flag is not used here; OnLeaveState returns the ticket when the
+                // attack ends.
+                AiManager.Instance.AddAttackTicket(this);
                 break;
         }
     }
@@ -302,11 +302,7 @@ public class ArcherAI : AI
                 // interrupted attack does not keep a ticket.
                 SeekEveryFrame = false;
                 EndToRotateToTarget();
-                if (_hasAttackTicket)
-                {
-                    AiManager.Instance.RemoveAttackTicket(this);
-                    _hasAttackTicket = false;
-                }
+                AiManager.Instance.RemoveAttackTicket(this);
                 int idx = 0;
                 int rand = 0;
                 if (TargetTransform != null)

@@ -378,7 +378,7 @@ public class DragonAI : AI
                 }
 
                 // A ticket is taken for every attack, god attacks included.
-                _hasAttackTicket = AiManager.Instance.AddAttackTicket(this);
+                AiManager.Instance.AddAttackTicket(this);
                 break;
         }
     }
@@ -392,11 +392,7 @@ public class DragonAI : AI
             case EW_STATE_LIST.STATE_ATTACK:
                 SeekEveryFrame = false;
                 EndToRotateToTarget();
-                if (_hasAttackTicket)
-                {
-                    AiManager.Instance.RemoveAttackTicket(this);
-                    _hasAttackTicket = false;
-                }
+                AiManager.Instance.RemoveAttackTicket(this);
                 int idx = 0;
                 int rand = 0;
                 if (TargetTransform != null)
