@@ -312,90 +312,7 @@ public class InventoryController : MonoBehaviour {
 			_list.EventFillData = new System.Action<IUIListObject, int>(FillData); // format: void ExampleMethod(IUIListObject listObj, int index)
 			_list.EventFreeData = new System.Action<IUIListObject, int>(FreeData);	
 			
-			// Cleared before the scan so each slot records only the first matching index of this
-			// build.
-			ResetFilter();
-			
-			int index = 0;
-			foreach (ItemInventory item in _inventoryList)
-			{
-				ItemData data = item.ItemData;
-				// Category code is _type*10+_class, with all 30s collapsed to 30 and everything
-				// from 40 up to 40. For example, _type 2 and _class 3 give 23, which goes to slot
-				// 5; 37 becomes 30 and goes to slot 8; 52 becomes 40 and goes to slot 7. Codes not
-				// in the switch, such as 10 or 17, record nothing.
-				int type = data._type * 10 + data._class;
-				
-				if(type >= 30 && type < 40)
-				{
-					type = 30;
-				}
-				else if(type >= 40)
-				{
-					type = 40;
-				}
-				switch(type)
-				{
-				case 15:
-					if(inventoryFilter[0] == -1)
-					{					
-						inventoryFilter[0] = index;
-					}
-					break;
-				case 16:
-					if(inventoryFilter[1] == -1)
-					{
-						inventoryFilter[1] = index;
-					}
-					break;
-				case 20:
-					if(inventoryFilter[2] == -1)
-					{
-						inventoryFilter[2] = index;
-					}
-					break;
-				case 21:
-					if(inventoryFilter[3] == -1)
-					{
-						inventoryFilter[3] = index;
-					}
-					break;
-				case 22:
-					if(inventoryFilter[4] == -1)
-					{
-						inventoryFilter[4] = index;
-					}
-					break;
-				case 23:
-					if(inventoryFilter[5] == -1)
-					{
-						inventoryFilter[5] = index;
-					}
-					break;
-				case 24:
-					if(inventoryFilter[6] == -1)
-					{
-						inventoryFilter[6] = index;
-					}
-					break;
-				case 30:
-					if(inventoryFilter[8] == -1)
-					{
-						inventoryFilter[8] = index;
-					}
-					break;
-				case 40:
-					if(inventoryFilter[7] == -1)
-					{
-						inventoryFilter[7] = index;
-					}
-					break;
-				default:
-					break;
-				}
-				
-				index++;
-			}
+			RebuildFilter();
 		}
 		
 		// Runs even when GameManager is missing, so the buttons always match the current
@@ -1006,6 +923,12 @@ public class InventoryController : MonoBehaviour {
 		JumpTo(InventoryFilterType.EW_INVENTORY_FILTER_DRUG);
 	}
 #endregion	
+	/// <summary>
+	/// Records in inventoryFilter the first list index of each category, cleared first so each
+	/// build of the list has its own. Slot i takes the category code codes[i]: for example, _type 2
+	/// and _class 3 give 23, which goes to slot 5; 37 becomes 30 and goes to slot 8; 52 becomes 40
+	/// and goes to slot 7. Codes not listed, such as 10 or 17, record nothing.
+	/// </summary>
 	private void RebuildFilter()
 	{
 		ResetFilter();
@@ -1030,8 +953,8 @@ public class InventoryController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Gives the same category code SetupList uses for inventoryFilter; for example, _type 1 and
-	/// _class 6 return 16.
+	/// Gives the category code RebuildFilter maps to an inventoryFilter slot; for example, _type 1
+	/// and _class 6 return 16.
 	/// </summary>
 	public int GetItemTypeInventory(ItemData data)
 	{
