@@ -301,12 +301,10 @@ public class ItemPackDetailController : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Fills text and wiring that do not depend on the item type, and starts the visibility
-	/// countdown when a window is set.
+	/// Shows the list price, BuyCost, as the sell price.
 	/// </summary>
-	private void SetupCommon()
+	private void SetupListPrice()
 	{
-		_itemName.Text = LanguageTextManager.GetString(_storeData._displayName);
 		Cost cost = _storeData.BuyCost;
 		// A pack with both costs at zero shows no price.
 		if (cost.HardCurrency == 0 && cost.SoftCurrency == 0)
@@ -326,6 +324,16 @@ public class ItemPackDetailController : MonoBehaviour
 	            _sellPrice.Text = "@ " + _priceColorTag + cost.SoftCurrency.ToString();	
 	        }
 		}
+	}
+
+	/// <summary>
+	/// Fills text and wiring that do not depend on the item type, and starts the visibility
+	/// countdown when a window is set.
+	/// </summary>
+	private void SetupCommon()
+	{
+		_itemName.Text = LanguageTextManager.GetString(_storeData._displayName);
+		SetupListPrice();
 		// EZ GUI calls these methods by name, so renaming Buy or ClosePackDetail silently breaks
 		// the buttons.
 		_buyButton.scriptWithMethodToInvoke = this;
@@ -617,19 +625,7 @@ public class ItemPackDetailController : MonoBehaviour
 			_onSaleText.Text = string.Empty;
 			_onSaleOldPriceText.Text = string.Empty;
 			
-			Cost cost = _storeData.BuyCost;
-			if (cost.HardCurrency > 0)
-			{
-				_sellPrice.Text = "# " + _priceColorTag + cost.HardCurrency.ToString();
-			}
-			else if (cost.SoftCurrency > 0)
-			{
-				_sellPrice.Text = "@ " + _priceColorTag + cost.SoftCurrency.ToString();
-			}
-			else
-			{
-				_sellPrice.Text = string.Empty;
-			}
+			SetupListPrice();
 		}
 	}
 	
