@@ -113,11 +113,13 @@ public class StoreUIController : MonoBehaviour
         _instance = null;
     }
 
-    IEnumerator Start()
+    /// <summary>
+    /// The height set in the editor is read as a value for a 640-pixel-high screen and scaled to
+    /// the real screen. For example, 400 on a 1280-pixel screen becomes 1280 * 400 / 640 = 800,
+    /// and the width is set to the full screen width.
+    /// </summary>
+    private void ScaleListArea()
     {
-        // The height set in the editor is read as a value for a 640-pixel-high screen and scaled
-        // to the real screen. For example, 400 on a 1280-pixel screen becomes 1280 * 400 / 640 =
-        // 800, and the width is set to the full screen width.
         if (_baseListHeight < 0)
         {
             _baseListHeight = _scrollList.viewableArea.y;
@@ -127,6 +129,11 @@ public class StoreUIController : MonoBehaviour
         _scrollList.viewableArea.x = Screen.width;
         // Applies the new viewable area before any items are added to the list.
         _scrollList.SetupCameraAndSizes();
+    }
+
+    IEnumerator Start()
+    {
+        ScaleListArea();
 
         // Waits until the filtered list is built. StoreDataManager may not be ready yet, and every
         // later step reads _storeDataList.
@@ -1140,14 +1147,7 @@ public class StoreUIController : MonoBehaviour
         Debug.Log("In UpdateList");
         // Runs the same sequence as Start, rescaling the list area from the editor height and
         // rebuilding the list, filters and category order, but without rewiring the buttons.
-        if (_baseListHeight < 0)
-        {
-            _baseListHeight = _scrollList.viewableArea.y;
-        }
-        float listHeight = _baseListHeight;
-        _scrollList.viewableArea.y = Screen.height * listHeight / 640;
-        _scrollList.viewableArea.x = Screen.width;
-        _scrollList.SetupCameraAndSizes();
+        ScaleListArea();
 
         yield return StartCoroutine(InitStoreDataList());
         InitCategoryOrder();
