@@ -151,8 +151,7 @@ public class StoreUIController : MonoBehaviour
         _buttonBack.scriptWithMethodToInvoke = this;
         _buttonBack.methodToInvoke = "BackButtonTapped";
 
-        // The free-currency button is optional in this method: with none assigned it is simply not
-        // wired.
+        // The free-currency button is optional: with none assigned it is simply not wired.
         if (null != _tapjoyButton)
         {
             _tapjoyButton.scriptWithMethodToInvoke = this;
@@ -225,14 +224,21 @@ public class StoreUIController : MonoBehaviour
     public void BeginTutorial()
     {
         // Turns off the free-currency button and touch scrolling so that tutorial steps are not
-        // disturbed. FinishTutorial turns both back on.
-        _tapjoyButton.controlIsEnabled = false;
+        // disturbed. FinishTutorial turns both back on. A store without the button, which Start
+        // allows, only locks scrolling.
+        if (null != _tapjoyButton)
+        {
+            _tapjoyButton.controlIsEnabled = false;
+        }
         _scrollList.touchScroll = false;
     }
 
     public void FinishTutorial()
     {
-        _tapjoyButton.controlIsEnabled = true;
+        if (null != _tapjoyButton)
+        {
+            _tapjoyButton.controlIsEnabled = true;
+        }
         _scrollList.touchScroll = true;
     }
 
