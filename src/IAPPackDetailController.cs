@@ -141,16 +141,16 @@ public class IAPPackDetailController : MonoBehaviour
 		ItemData itemData = GameManager.Instance.ItemDatabase[strId];
 		
 		ItemData.ItemType type = ItemData.GetItemType(itemData);
+		// clean up
+		Transform iconTransform = _extraItemIconAnchor.FindChild("icon");
+		if(null != iconTransform)
+		{
+			Destroy(iconTransform.gameObject);
+		}
+		
 		if( ItemData.ItemType.Weapon == type
 		   || ItemData.ItemType.Armor == type)
 		{
-			// clean up
-			Transform iconTransform = _extraItemIconAnchor.FindChild("icon");
-			if(null != iconTransform)
-			{
-				Destroy(iconTransform.gameObject);
-			}
-			
 			// init again
 			GameObject icon = Instantiate(itemData.PicPrefab) as GameObject;
 			icon.name = "icon";
@@ -193,11 +193,6 @@ public class IAPPackDetailController : MonoBehaviour
 		}
 		else 
 		{
-			Transform oldIcon = _extraItemIconAnchor.FindChild("icon");
-			if(null != oldIcon)
-			{
-				Destroy(oldIcon.gameObject);
-			}
 			_attIcon.Hide(true);
 			_defIcon.Hide(true);
 			_attDescText.Text = string.Empty;
